@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class CutsceneTransform : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

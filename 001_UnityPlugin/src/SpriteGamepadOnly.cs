@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class SpriteGamepadOnly : MonoBehaviour {
+
+    private SpriteRenderer SprHide;
+    private ControllerInterface.ControllerType ControlType;
+    public bool ForPCOnly;
+
+	void Start () {
+        SprHide = GetComponent<SpriteRenderer>();	
+	}
+	
+	void Update () {
+        // Visibility changes only when the input type changes, not every frame.
+        if (ControllerInterface.Instance.controllerType != ControlType)
+        {
+            ControlType = ControllerInterface.Instance.controllerType;
+            // Normally shown only for gamepad; ForPCOnly inverts this to every other input type.
+            SprHide.enabled = !ForPCOnly ? ControlType == ControllerInterface.ControllerType.GamePad : ControlType != ControllerInterface.ControllerType.GamePad;
+        }
+	}
+}
