@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Sound;
 using UnityEngine.UI;
-using ControllerLibrary;
 
 
 public class Script_HeadCollector : MonoBehaviour
