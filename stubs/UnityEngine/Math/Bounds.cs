@@ -1,0 +1,57 @@
+// Part of the plain stand-in of the Unity engine: axis-aligned bounding box, real tests.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Bounds
+	{
+		Vector3 m_Center;
+		Vector3 m_Extents;
+
+		public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
+
+		public Vector3 center { get { return m_Center; } }
+		public Vector3 extents { get { return m_Extents; } }
+		public Vector3 size { get { return m_Extents * 2f; } }
+		public Vector3 min { get { return m_Center - m_Extents; } }
+		public Vector3 max { get { return m_Center + m_Extents; } }
+
+		void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
+
+		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
+		public void Encapsulate(Bounds bounds) { SetMinMax(Vector3.Min(min, bounds.min), Vector3.Max(max, bounds.max)); }
+
+		public bool Contains(Vector3 point)
+		{
+			Vector3 lo = min, hi = max;
+			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+		}
+
+		public bool Intersects(Bounds bounds)
+		{
+			Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
+			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
+		}
+
+		// Slab test: distance is where the ray enters the box (negative when its origin is inside).
+		public bool IntersectRay(Ray ray, out float distance)
+		{
+			float near = float.NegativeInfinity, far = float.PositiveInfinity;
+			Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(d[i]) < 1E-12f)
+				{
+					if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; }
+					continue;
+				}
+				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
+				near = Math.Max(near, Math.Min(t1, t2));
+				far = Math.Min(far, Math.Max(t1, t2));
+			}
+			distance = near;
+			return near <= far && far >= 0f;
+		}
+	}
+}
