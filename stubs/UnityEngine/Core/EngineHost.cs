@@ -137,6 +137,7 @@ namespace UnityEngine
         internal static void Added(Component c)
         {
             GameObject go = c.gameObject;
+            FillSerialized(c, 0);
             if (go.isAsset) return;
             if (c is MonoBehaviour mb) behaviours.Add(mb);
             if (go.activeInHierarchy) Wake(c);
@@ -385,7 +386,7 @@ namespace UnityEngine
             if (position.HasValue) root.transform.localPosition = position.Value;
             if (rotation.HasValue) root.transform.localRotation = rotation.Value;
             foreach (var pair in map)
-                if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
+                if (pair.Key is Component) { CopyFields(pair.Key, pair.Value, map); FillSerialized(pair.Value, 0); }
             if (root.activeInHierarchy)
                 foreach (GameObject g in root.transform.Walk(false).ToArray())
                     foreach (Component c in g.components.ToArray())
@@ -440,6 +441,22 @@ namespace UnityEngine
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializable(t.GetGenericArguments()[0]);
             return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
                 || (t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType) || t.Assembly == typeof(Object).Assembly;
+        }
+
+        // Unity's serializer leaves no serialized string, array, list or plain serializable object null.
+        internal static void FillSerialized(object target, int depth)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
+                object v = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0)
+                    : t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : null;
+                if (v == null) continue;
+                f.SetValue(target, v);
+                if (!t.IsArray && !(v is IList) && v.GetType().Assembly != typeof(Object).Assembly) FillSerialized(v, depth + 1);
+            }
         }
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)

@@ -180,3 +180,13 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine
+{
+    public sealed class RectTransform : Transform
+    {
+        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
+        public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
+        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
+    }
+}
