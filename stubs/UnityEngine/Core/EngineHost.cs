@@ -426,9 +426,8 @@ namespace UnityEngine
                 var list = new List<FieldInfo>();
                 for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!f.IsNotSerialized && !f.IsInitOnly
-                            && (t.Assembly == typeof(Object).Assembly || f.IsPublic || f.IsDefined(typeof(SerializeField), false))
-                            && IsSerializable(f.FieldType))
+                        if (!f.IsNotSerialized && (t.Assembly == typeof(Object).Assembly
+                            || (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializable(f.FieldType))))
                             list.Add(f);
                 fieldCache[type] = fields = list.ToArray();
             }
@@ -439,8 +438,8 @@ namespace UnityEngine
         {
             if (t.IsArray) return IsSerializable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializable(t.GetGenericArguments()[0]);
-            return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
-                || (t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType) || t.Assembly == typeof(Object).Assembly;
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.Assembly == typeof(Object).Assembly
+                || (t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType);
         }
 
         // Unity's serializer leaves no serialized string, array, list or plain serializable object null.
@@ -458,6 +457,8 @@ namespace UnityEngine
                 if (!t.IsArray && !(v is IList) && v.GetType().Assembly != typeof(Object).Assembly) FillSerialized(v, depth + 1);
             }
         }
+
+        internal static void CopyInto(Object from, Object to) { CopyFields(from, to, new Dictionary<Object, Object>()); }
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
@@ -478,14 +479,20 @@ namespace UnityEngine
                     for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map, depth + 1, false), i);
                 return copy;
             }
+            if (v is IDictionary dict)
+            {
+                var copy = (IDictionary)Activator.CreateInstance(t);
+                foreach (DictionaryEntry e in dict) copy[e.Key] = CopyValue(e.Value, map, depth + 1, false);
+                return copy;
+            }
             if (v is IList list && t.IsGenericType)
             {
                 var copy = (IList)Activator.CreateInstance(t);
                 foreach (object item in list) copy.Add(CopyValue(item, map, depth + 1, false));
                 return copy;
             }
-            object clone = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
-            if (t.GetConstructor(Type.EmptyTypes) != null) clone = Activator.CreateInstance(t);
+            object clone = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
             foreach (FieldInfo f in SerializedFields(t))
                 f.SetValue(clone, CopyValue(f.GetValue(v), map, depth + 1, false));
             return clone;
