@@ -718,7 +718,7 @@ public class AnarCam : MonoBehaviour {
 			// The hint frame flips between white and black about every 0.67 s.
 			Color colBlink = (Mathf.Floor(blinkMinimapTuto) % 2 == 1 ? Color.white : Color.black);
 			TutoMinimapFrame.color = new Color(colBlink.r, colBlink.g, colBlink.b, TutoMinimapFrame.color.a);
-            if (ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Joystick)
+            if (ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.GamePad)
             {
                 TutoMinimapText.enabled = true;
                 TutoMinimapTextPC.enabled = false;
@@ -793,7 +793,7 @@ public class AnarCam : MonoBehaviour {
 		// across a 7x4 HUD area at depth 40.
 		if (PlayerController.instance.aimPoint.transform.position == new Vector3(-999, -999, -999) || WinAnimationPlayed || PlayerController.nbActiveRioters <= 0 || instance.CutscenePos != 1 || gameoversaturation != 1 || PlayerController.instance.Key_Infos)
 		{
-            if (ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Joystick || PlayerController.instance.MouseCamMode)
+            if (ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.GamePad || PlayerController.instance.MouseCamMode)
 				LockTargetContainer.localScale = Vector3.zero;
 			else {
                 LockTargetContainer.localScale = Vector3.one;
@@ -2170,7 +2170,7 @@ public class AnarCam : MonoBehaviour {
 				spriteRendererLockTargetShadow.color = colorLockShadowExplosive;
 				spriteRendererLockSubTargetShadow.color = colorLockShadowExplosive;
 				
-                if (ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Joystick)
+                if (ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.GamePad)
                 {
                     spriteRendererLockLT.transform.localScale = Vector3.one;
 					InputSpriteExplosives.SetActive (false);
@@ -2421,7 +2421,7 @@ public class AnarCam : MonoBehaviour {
                     }
                 }
             }
-            if (tasks[t].currentTask == Task.TaskType.Flag)
+            if (tasks[t].currentTask == Task.TaskType.FreeFlag)
 			{
 				if (tasks[t].OriginalParameter == 1)
 				{

@@ -245,7 +245,7 @@ public class Barrack : MonoBehaviour {
 									coplist[coplist.Count - 1].myspawnbarrack = this;
 									copInstance.canFlee = false;
 									if (protectPoint) {
-										if (copInstance.typeCops == CuteCop.TypeCops.BASIC) {
+										if (copInstance.typeCops == CuteCop.CopType.Classic) {
 											copInstance.Attack(protectPoint.gameObject);
 										} else {
 											copInstance.crowdChase = true;

@@ -197,7 +197,7 @@ public class BossSharkTsunami : MonoBehaviour
 			// freed.
 			if (carac.navMeshAgent.enabled && carac.alive)
 			{
-				carac.DamagesReceived(25);
+				carac.DamagesReceived(25, null);
 			}
 
 		}
@@ -208,7 +208,7 @@ public class BossSharkTsunami : MonoBehaviour
 			if (carac.alive )
 			{
 				carac.StunEffect(5, false);
-				carac.DamagesReceived(25);
+				carac.DamagesReceived(25, null);
 			}
 
 		}

@@ -152,7 +152,7 @@ public class BuildingTrigger : MonoBehaviour
 			// first frame swaps only if the type differs from the field's default.
 			if (ControllerInterface.Instance.controllerType != typeOfControl) {
 				typeOfControl = ControllerInterface.Instance.controllerType;
-				if (typeOfControl == ControllerInterface.ControllerType.XBOX)
+				if (typeOfControl == ControllerInterface.ControllerType.GamePad)
 					myRenderer.material.SetTexture ("_MainTex", ManagerGame.instance.BuildingTrigger_Xbox);
 				else
 					myRenderer.material.SetTexture ("_MainTex", ManagerGame.instance.BuildingTrigger_PC);

@@ -5,6 +5,7 @@ using UnityEngine;
 
 public class CuteCharacters : MonoBehaviour
 {
+	public enum Type { Rioter = 0, cop = 1 }
 	public int type;
 	internal GameObject BodyObject;
 	internal GameObject myhead;

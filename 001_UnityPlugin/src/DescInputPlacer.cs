@@ -84,7 +84,7 @@ public class DescInputPlacer : MonoBehaviour
 
 			// Mouse shows the InputPad_ icon, 1.25 times larger; any other controller shows the
 			// Input_ icon.
-			if(ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Mouse)
+			if(ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Keyboard)
 			{
 				// Pos.y maps to local z; local y stays 0.
 				InputPad_Building.localPosition = new Vector3(inputPlace.Pos_Building.x, 0, inputPlace.Pos_Building.y);
@@ -141,7 +141,7 @@ public class DescInputPlacer : MonoBehaviour
 				}
 			}
 
-			if(ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Mouse)
+			if(ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Keyboard)
 			{
 				InputPad_Stomp.localPosition = new Vector3(inputPlace.Pos_Stomp.x, 0, inputPlace.Pos_Stomp.y);
 				InputPad_Stomp.localScale = Vector3.one * inputPlace.Scale_Stomp * 1.25f;
@@ -194,7 +194,7 @@ public class DescInputPlacer : MonoBehaviour
 				}
 			}
 
-			if(ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Mouse)
+			if(ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Keyboard)
 			{
 				InputPad_Dash.localPosition = new Vector3(inputPlace.Pos_Dash.x, 0, inputPlace.Pos_Dash.y);
 				InputPad_Dash.localScale = Vector3.one * inputPlace.Scale_Dash * 1.25f;
@@ -247,7 +247,7 @@ public class DescInputPlacer : MonoBehaviour
 				}
 			}
 			
-			if(ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Mouse)
+			if(ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Keyboard)
 			{
 				InputPad_LTrigger.localPosition = new Vector3(inputPlace.Pos_Trigger.x, 0, inputPlace.Pos_Trigger.y);
 				InputPad_LTrigger.localScale = Vector3.one * inputPlace.Scale_Trigger * 1.25f;

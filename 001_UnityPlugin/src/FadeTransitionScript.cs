@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 public class FadeTransitionScript : MonoBehaviour
 {
+		public enum FadeMode { ToFull = 0 }
 		internal int mode = -1;
 		float alpha;
 		public string leveltarget="";

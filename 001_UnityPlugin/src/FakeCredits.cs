@@ -20,7 +20,7 @@ public class FakeCredits : MonoBehaviour {
 			// Min clamps progress to exactly 1, so this test is reached once and the transition
 			// starts only once.
 			if (progress == 1f) {
-				MainMenu.MenuComeBackScreen = MenuScreen.IntroTitle;
+				MainMenu.MenuComeBackScreen = MainMenu.MenuScreen.IntroTitle;
 				FadeTransitionScript.ToUse.PlayTransition("MenuFinal", false);
 			}
 		}

@@ -112,7 +112,7 @@ public class Frozen : MonoBehaviour
 			this.navAcceleration = this.frozenCuteCharacter.navMeshAgent.acceleration;
 			this.frozenCuteCharacter.navMeshAgent.speed = 35f;
 			this.frozenCuteCharacter.navMeshAgent.acceleration = 4f;
-			if (this.frozenCuteCharacter.type == CuteCharacters.CharacterType.COP)
+			if (this.frozenCuteCharacter.type == (int)CuteCharacters.Type.cop)
 			{
 				this.frozenCuteCharacter.animator.SetFloat("speedBlend", 0f);
 			}

@@ -213,7 +213,7 @@ public class GUIManager : MonoBehaviour
             GameObject[] gos = GameObject.FindGameObjectsWithTag("Character");
             foreach (GameObject go in gos)
             {
-                if (go.GetComponent<CuteCharacters>() && go.GetComponent<CuteCharacters>().type == CuteCharacters.Type.Manif && go.GetComponent<CuteCharacters>().alive && go.GetComponent<SleepMode>().isSleeping == true)
+                if (go.GetComponent<CuteCharacters>() && go.GetComponent<CuteCharacters>().type == (int)CuteCharacters.Type.Rioter && go.GetComponent<CuteCharacters>().alive && go.GetComponent<SleepMode>().isSleeping == true)
                     ++nbManifSleeping;
             }
             nbSleepingAtStart = nbManifSleeping;
@@ -310,7 +310,7 @@ public class GUIManager : MonoBehaviour
     {
         if (!ManagerGame.instance.gamePaused)
             return;
-        if (ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Gamepad)
+        if (ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.GamePad)
         {
             if (controlsGamepad.activeSelf == false || byPassCheck)
             {

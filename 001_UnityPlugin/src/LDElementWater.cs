@@ -35,7 +35,7 @@ public class LDElementWater : MonoBehaviour
 		if (collisionInfos.transform.tag == "Character") {
 			characterInside.Add (collisionInfos.gameObject);
 		}
-		if (!electrified && collisionInfos.GetComponent<Props>() && collisionInfos.GetComponent<Props>().propsType == Props.PropsType.conductor) {
+		if (!electrified && collisionInfos.GetComponent<Props>() && collisionInfos.GetComponent<Props>().propsType == (int)Props.PropsType.conductor) {
 			// A conductor electrifies the water only when lying free or thrown, not while it is
 			// held.
 			if (!collisionInfos.GetComponent<Props>().carried || collisionInfos.GetComponent<Props>().thrown) {

@@ -531,8 +531,8 @@ public class LevelSelector : MonoBehaviour{
 	    
 	    
 	    //If black screen and in transition, do nothing
-	    if(FadeTransitionScript.Instance != null && FadeTransitionScript.Instance.mode == FadeTransitionScript.FadeMode.ToFull) {return;}
-	    if(MainMenu.Instance.targetScreen == MenuScreen.GaugeCusto) { return; }
+	    if(FadeTransitionScript.Instance != null && FadeTransitionScript.Instance.mode == (int)FadeTransitionScript.FadeMode.ToFull) {return;}
+	    if(MainMenu.Instance.targetScreen == MainMenu.MenuScreen.GaugeCusto) { return; }
 	    
 	    
 	    //unlock sequences
@@ -688,7 +688,7 @@ public class LevelSelector : MonoBehaviour{
 				if(prevpop < 3f)
 			    {
 				    
-						MainMenu.Instance.MoveScreen(MenuScreen.TownSelect);
+						MainMenu.Instance.MoveScreen(MainMenu.MenuScreen.TownSelect);
 						MustPlayUnlock = false;
 						UnlockAnimationOver = true;
 						
@@ -1240,7 +1240,7 @@ public class LevelSelector : MonoBehaviour{
 		
 		//Validate new navigation
 		if(clicked && ShowSelector && (MainMenu.Instance.TransitionPos == 0) && Active && (Mathf.CeilToInt(DelayBeforeCanValidate) == 0)
-		  && MainMenu.Instance.currentScreen == MenuScreen.DistrictSelect && UnlockAnimationOver && ShowSelector) {
+		  && MainMenu.Instance.currentScreen == MainMenu.MenuScreen.DistrictSelect && UnlockAnimationOver && ShowSelector) {
 			bool unlockSpf = false;
 			if(links[levelselected].CanVisit || unlockSpf) {
 				
@@ -1337,7 +1337,7 @@ public class LevelSelector : MonoBehaviour{
 								
 								MainMenu.Instance.JumpAllRioters();
 								Active = false;
-								MainMenu.Instance.MoveScreen(MenuScreen.GaugeCusto);
+								MainMenu.Instance.MoveScreen(MainMenu.MenuScreen.GaugeCusto);
 								MainMenu.Instance.gaugeEditor.mapgoback = this;
 								MainMenu.Instance.gaugeEditor.GoBackToTownScreen = false;
 							}else if (PreviewDistricts.instance.Choice == 0)

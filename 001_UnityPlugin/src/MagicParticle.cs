@@ -24,7 +24,7 @@ public class MagicParticle
     /// </summary>
     /// <param name="PlayOnStart"></param>
     /// <returns></returns>
-    public GameObject GetOne(bool PlayOnStart)
+    public GameObject GetOne(bool PlayOnStart = true)
     {
         return Particle.manager.Get(part, PlayOnStart);
     }

@@ -749,7 +749,7 @@ public class MainMenu : MonoBehaviour {
 		{
 			myCI = ControllerInterface.Instance.controllerType;
 
-			if(myCI == ControllerInterface.ControllerType.GPad)
+			if(myCI == ControllerInterface.ControllerType.GamePad)
 			{
 				for(int u = 0; u < CISpr.Length; u++)
 				{
@@ -1706,7 +1706,7 @@ public class MainMenu : MonoBehaviour {
 		for(int u = 0; u < crowd.Length;u++)
 		{
 			if(crowd[u].name != "DemoRioter" && crowd[u].GetComponent<CuteRioter>())
-				crowd[u].GetComponent<CuteRioter>().ChangeDemoHead();
+				crowd[u].GetComponent<CuteRioter>().ChangeDemoHead(-1, false, false);
 		}
 	}
 

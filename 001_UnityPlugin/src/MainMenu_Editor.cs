@@ -3,7 +3,7 @@ using UnityEngine;
 [ExecuteInEditMode]
 public class MainMenu_Editor : MonoBehaviour
 {
-	public MenuScreen TestScreen;
+	public MainMenu.MenuScreen TestScreen;
     public bool FixWaku;
     public Font FontWaku;
     public Font FontNewWaku;

@@ -472,7 +472,7 @@ public class ManagerGame : MonoBehaviour {
 							if (fromProp)
 								aimable.GetComponent<CharacterDrone>().Damages(3, fromProp.gameObject);
 							else
-								aimable.GetComponent<CharacterDrone>().Damages(3);
+								aimable.GetComponent<CharacterDrone>().Damages(3, null);
 						}
 						else if (aimable.GetComponent<MeleeHitBox>()) {
 							aimable.GetComponent<MeleeHitBox>().ExplosiveDamage(expdammages);

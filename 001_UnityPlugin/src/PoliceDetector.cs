@@ -43,7 +43,7 @@ public class PoliceDetector : MonoBehaviour {
 			{
 				CuteCharacters cuteCharacter = other.GetComponent<CuteCharacters>();
 				// Rioter, we detect him !!
-				if (cuteCharacter.characterActive && cuteCharacter.type == CuteCharacters.Type.Rioter)
+				if (cuteCharacter.characterActive && cuteCharacter.type == (int)CuteCharacters.Type.Rioter)
 				{
 					// Mode 0 is set on these two cop types as soon as a rioter is seen.
 					if (cuteCop.typeCops == CuteCop.CopType.Grenadeer) transform.parent.GetComponent<CuteCopGrenadeer>().grenadeerMode = 0;
@@ -64,7 +64,7 @@ public class PoliceDetector : MonoBehaviour {
 					}
 
 				}
-				else if (!cuteCop.flee && cuteCharacter.characterActive && cuteCharacter.type != CuteCharacters.Type.Rioter)
+				else if (!cuteCop.flee && cuteCharacter.characterActive && cuteCharacter.type != (int)CuteCharacters.Type.Rioter)
 				{
 					// Any active non-rioter character is assumed to carry a CuteCop here.
 					if (other.GetComponent<CuteCop>().flee)
@@ -111,7 +111,7 @@ public class PoliceDetector : MonoBehaviour {
 				// He see rioter, he ask to biatch it !
 				if (other.transform.tag == "Character")
 				{
-					if (other.GetComponent<CuteCharacters>().characterActive && other.GetComponent<CuteCharacters>().type == CuteCharacters.Type.Rioter)
+					if (other.GetComponent<CuteCharacters>().characterActive && other.GetComponent<CuteCharacters>().type == (int)CuteCharacters.Type.Rioter)
 					{
 						// The copter cone hides and disables itself after one sighting; nothing in
 						// this class turns it back on.

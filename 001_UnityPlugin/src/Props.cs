@@ -24,6 +24,7 @@ public class Props : MonoBehaviour {
 	#region MainParameters
 
 	[Header("Main Parameters")]
+    public enum PropsType { conductor = 2 }
     public int propsType;
     public bool oneTimeThrowable;
 	public bool carried;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Sound;
+using static Sound;
 using UnityEngine.UI;
 
 
@@ -366,7 +366,7 @@ public class Script_HeadCollector : MonoBehaviour
         {
             // The alert sound plays when the phase crosses 0.2, only on the town select screen,
             // and at most three times per run of this component.
-            if (oldpanelbllink < 0.2f && PanelBlink >= 0.2f && MainMenu.Instance.currentScreen == MenuScreen.TownSelect && NumberNewPlayAlert < 3)
+            if (oldpanelbllink < 0.2f && PanelBlink >= 0.2f && MainMenu.Instance.currentScreen == MainMenu.MenuScreen.TownSelect && NumberNewPlayAlert < 3)
             {
                 Manager.PowerUp.Play(1.6f, 0.4f);
                 NumberNewPlayAlert++;
@@ -872,7 +872,7 @@ public class Script_HeadCollector : MonoBehaviour
         else
         {
             if (UpdateCrowd)
-                DemoRioter.ChangeDemoHead(animalRef[select], AnimalSelection[animalRef[select]] == -1);
+                DemoRioter.ChangeDemoHead(animalRef[select], AnimalSelection[animalRef[select]] == -1, true);
 
             if (AnimalSelection[animalRef[select]] == -1 )
             {

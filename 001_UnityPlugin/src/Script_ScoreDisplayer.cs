@@ -262,7 +262,7 @@ public class Script_ScoreDisplayer : MonoBehaviour
 		{
 			myControlType = ControllerInterface.Instance.controllerType;
 			
-			if(myControlType == ControllerInterface.ControllerType.OnePlusAxis)
+			if(myControlType == ControllerInterface.ControllerType.GamePad)
 			{
 				AutoSkipFill.sprite = Button_White;
 				Button_1.sprite = Button_A;
@@ -793,7 +793,7 @@ public class Script_ScoreDisplayer : MonoBehaviour
 				Glossary.GetWithFont("UI_DispenserInMenu", UI_RewardDesc, Glossary.GlossaryEntry.Any);
 
 				MustComeBackToMenu = true;
-				MainMenu.MenuComeBackScreen = MenuScreen.GaugeCusto;
+				MainMenu.MenuComeBackScreen = MainMenu.MenuScreen.GaugeCusto;
 			}
 			else
 			{
@@ -1037,8 +1037,8 @@ public class Script_ScoreDisplayer : MonoBehaviour
 			if(FadeTransitionScript.ToUse == null)
 				Instantiate( Resources.Load("Prefabs/Divers/FadeTransition", typeof(GameObject)));
 			
-			if(MainMenu.MenuComeBackScreen != MenuScreen.GaugeCusto)
-				MainMenu.MenuComeBackScreen = MenuScreen.DistrictSelect;
+			if(MainMenu.MenuComeBackScreen != MainMenu.MenuScreen.GaugeCusto)
+				MainMenu.MenuComeBackScreen = MainMenu.MenuScreen.DistrictSelect;
 			
 			if(SendToFakeCredits)
 				FadeTransitionScript.ToUse.PlayTransition("FakeCredits");

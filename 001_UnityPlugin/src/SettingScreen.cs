@@ -435,7 +435,7 @@ public class SettingScreen : MonoBehaviour
                                 needToResetInput = true;
                                 Debug.Log("Destroy EVERYTHING!!!");
                                 SaveLoad.ResetEverything();
-                                MainMenu.MenuComeBackScreen = MenuScreen.IntroTitle;
+                                MainMenu.MenuComeBackScreen = MainMenu.MenuScreen.IntroTitle;
                                 FadeTransitionScript.ToUse.PlayTransition("MenuFinal", false);
                                 settingPanels[actPanel].settingElements[actOption].actFill = 0.0f;
                             }

@@ -486,10 +486,10 @@ public class SharkBoss : MonoBehaviour {
 								CuteCharacters character = hit.transform.GetComponent<CuteCharacters>();
 								if(character.type == 0) {
 									// riot we can push him
-									character.DamagesReceived(50);
+									character.DamagesReceived(50, null);
 								} else {
 									// cop we kill him
-									character.DamagesReceived(1000);
+									character.DamagesReceived(1000, null);
 								}
 							} else if(hit.transform.GetComponent<Mine>()) {
 								hit.transform.GetComponent<Mine>().DestroyMine();

@@ -75,7 +75,7 @@ public class SmokeGrenade : MonoBehaviour
 		if (smokeActivated && !smokeDone && other.transform.tag == "Character") {
 			CuteCharacters characters = other.GetComponent<CuteCharacters> ();
 			// Only active classic characters can be put to sleep.
-			if (characters.characterActive && characters.type == CuteCharacters.TypeCharacters.classic) {
+			if (characters.characterActive && characters.type == (int)CuteCharacters.Type.Rioter) {
 				if (Random.Range(0, 100) < chanceToMakeSleep) {
 					characters.GetComponent<SleepMode>().SleepingSmoke(true);
 				}

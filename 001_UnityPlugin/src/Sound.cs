@@ -25,7 +25,7 @@ public class SoundEffect_Simple
         // Uses the manager's position, for sounds that are not tied to a place.
         Sound.Manager.Play(Sound.Manager.transform.position, mysound, UnityEngine.Random.Range(MinPitch, MaxPitch), Output, 1, null);
     }
-    public void Play(float pitch, float Volume)
+    public void Play(float pitch, float Volume = 1)
     {
         Sound.Manager.Play(Sound.Manager.transform.position, mysound, pitch , Output, Volume, null);
     }

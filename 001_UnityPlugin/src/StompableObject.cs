@@ -1,5 +1,5 @@
 using UnityEngine;
-using Sound;
+using static Sound;
 
 public class StompableObject : MonoBehaviour
 {
@@ -41,7 +41,7 @@ public class StompableObject : MonoBehaviour
 				if (character) {
 					if(OtherCollider.transform.tag=="Character"){
 						// A character-tagged hit deals 1000, enough to be treated as lethal.
-						character.DamagesReceived (1000);
+						character.DamagesReceived (1000, null);
 					}
 				} else {
 					Props prop=OtherCollider.gameObject.GetComponent<Props>();

@@ -1,6 +1,6 @@
 using UnityEngine;
-using Particle;
-using Sound;
+using static Particle;
+using static Sound;
 using System.Collections.Generic;
 
 /// <summary>

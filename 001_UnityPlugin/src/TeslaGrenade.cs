@@ -288,7 +288,7 @@ public class TeslaGrenade : MonoBehaviour
 			}
 			else
 			{
-				GetComponent<Rigidbody>().velocity = (0f - (base.transform.parent.position - base.transform.position).normalized) * force;
+				GetComponent<Rigidbody>().velocity = -(base.transform.parent.position - base.transform.position).normalized * force;
 			}
 			base.transform.parent = null;
 			GetComponent<Props>().carried = false;

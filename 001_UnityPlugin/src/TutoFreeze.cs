@@ -82,7 +82,7 @@ public class TutoFreeze : MonoBehaviour {
             {
                 for (int i = 0; i < ContinueButtons.Length; i++)
                 {
-                    ContinueButtons[i].sprite = myCI == ControllerInterface.ControllerType.XBox360 ? Spr_ButtonValid : Spr_MouseClick;
+                    ContinueButtons[i].sprite = myCI == ControllerInterface.ControllerType.GamePad ? Spr_ButtonValid : Spr_MouseClick;
                 }
             }
         }
@@ -155,7 +155,7 @@ public class TutoFreeze : MonoBehaviour {
                 else
                 {
 					if (PlayerController.instance.Key_Attack && !PlayerController.instance.Prev_Attack &&
-                        ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.XBox360 ||
+                        ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.GamePad ||
                         ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.Keyboard && Input.GetMouseButtonDown(0))
                     {
 						NextStep();
@@ -212,7 +212,7 @@ public class TutoFreeze : MonoBehaviour {
         for (int i = 0; i < Texts_ToTranslate.Length; i++)
         {
             Glossary.GetWithFont(AssociatedKeys[i], Texts_ToTranslate[i]);
-            if (ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.XBox360)
+            if (ControllerInterface.Instance.controllerType == ControllerInterface.ControllerType.GamePad)
             {
                 Texts_ToTranslate[i].text = Texts_ToTranslate[i].text.Replace("[X]", "<color=" + ColorToHex(XColor) + ">X</color>");
                 Texts_ToTranslate[i].text = Texts_ToTranslate[i].text.Replace("[B]", "<color=" + ColorToHex(BColor) + ">B</color>");
