@@ -68,7 +68,7 @@ namespace UnityEngine
     }
 
     // Called by an Animator's controller on entering a state; there is no controller, so nothing calls it.
-    public abstract class StateMachineBehaviour : Object
+    public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }

@@ -13,7 +13,7 @@ namespace UnityEngine
         public static string TextArea(Rect position, string text) { return text; }
     }
 
-    public sealed class GUISkin : Object
+    public sealed class GUISkin : ScriptableObject
     {
         readonly Dictionary<string, GUIStyle> styles = new Dictionary<string, GUIStyle>();
 
