@@ -62,6 +62,14 @@ namespace UnityEngine
         /// A GameObject that lives as an asset (a prefab): not in the scene, no messages until it is instantiated.
         public static GameObject CreatePrefab(string name) { return new GameObject(name, true); }
 
+        /// A blank asset of a project (a texture, a clip, a mixer...), as a scene or a prefab refers to it.
+        public static T CreateAsset<T>(string name) where T : Object
+        {
+            var asset = (T)Activator.CreateInstance(typeof(T), true);
+            asset.name = name;
+            return asset;
+        }
+
         /// What Resources.Load(path) answers.
         public static void AddResource(string path, Object asset) { resources[path] = asset; }
 

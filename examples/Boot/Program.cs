@@ -1,0 +1,47 @@
+// The start of the game. Unity would open the first scene, whose object carries GameInitialization, with the
+// fade transition prefab in the project's Resources and the HUD camera in the scene; this does that host's part,
+// then runs the frame loop until the game quits or the frame count (first argument, 600 by default) is reached.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Audio;
+
+static class Program
+{
+    static void Main(string[] args)
+    {
+        int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
+
+        // Prefabs/Divers/FadeTransition: the black overlay with the loading sprite as first child, the logo and the stripes.
+        GameObject fade = EngineHost.CreatePrefab("FadeTransition");
+        fade.AddComponent<MeshRenderer>();
+        GameObject loading = EngineHost.CreatePrefab("Loading");
+        loading.AddComponent<SpriteRenderer>();
+        loading.transform.SetParent(fade.transform);
+        GameObject logo = EngineHost.CreatePrefab("Logo");
+        MeshRenderer logoRenderer = logo.AddComponent<MeshRenderer>();
+        logo.transform.SetParent(fade.transform);
+        GameObject stripes = EngineHost.CreatePrefab("Stripes");
+        stripes.AddComponent<MeshRenderer>();
+        stripes.transform.SetParent(fade.transform);
+        FadeTransitionScript transition = fade.AddComponent<FadeTransitionScript>();
+        transition.logorender = logoRenderer;
+        transition.StripeQuad = stripes.transform;
+        transition.Mixer = EngineHost.CreateAsset<AudioMixer>("MainMixer");
+        transition.LoadingCop = EngineHost.CreateAsset<Texture2D>("LoadingCop");
+        transition.LoadingRioter = EngineHost.CreateAsset<Texture2D>("LoadingRioter");
+        EngineHost.AddResource("Prefabs/Divers/FadeTransition", fade);
+
+        // The first scene.
+        new GameObject("HudCamera").AddComponent<Camera>();
+        new GameObject("GameInitialization").AddComponent<GameInitialization>();
+
+        int run = EngineHost.Run(frames);
+        Console.WriteLine("Frames run: " + run);
+        Console.WriteLine("Level loaded: " + Application.loadedLevelName);
+        string documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+        string save = Directory.GetDirectories(documents).Select(d => Path.Combine(d, SaveLoad.savename)).FirstOrDefault(File.Exists);
+        Console.WriteLine("Save file: " + save);
+    }
+}
