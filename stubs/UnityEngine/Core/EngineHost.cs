@@ -224,11 +224,11 @@ namespace UnityEngine
             catch (TargetInvocationException ex) { LogException(ex.InnerException); }
         }
 
-        /// Sends a message with arguments (OnTriggerEnter and the like) to every behaviour on the object.
+        /// Sends a message with arguments (OnTriggerEnter and the like) to every behaviour on the object, disabled ones too.
         internal static void SendToObject(GameObject go, string message, params object[] args)
         {
             foreach (Component c in go.components.ToArray())
-                if (c is MonoBehaviour mb && !mb.destroyed && mb.isActiveAndEnabled) Send(c, message, args);
+                if (c is MonoBehaviour mb && !mb.destroyed && mb.awoken && go.activeInHierarchy) Send(c, message, args);
         }
 
         static MethodInfo FindMessage(Type type, string message)

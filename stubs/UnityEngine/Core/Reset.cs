@@ -6,6 +6,7 @@ namespace UnityEngine
         static partial void ResetModules()
         {
             ResetRendering();
+            ResetPhysics();
             Shader.globalFloats.Clear();
             AudioListener.volume = 1f;
             GUI.skin = new GUISkin();

@@ -53,10 +53,13 @@ namespace UnityEngine
             Touch[] staying = now.Values.Except(begun).ToArray();
             touching.Clear();
             foreach (var p in now) touching.Add(p.Key, p.Value);
-            foreach (Touch t in ended) Notify(t, "Exit");
+            // As Unity, a collider that was disabled or destroyed sends no Exit.
+            foreach (Touch t in ended) if (Live(t.a) && Live(t.b)) Notify(t, "Exit");
             foreach (Touch t in begun) Notify(t, "Enter");
             foreach (Touch t in staying) Notify(t, "Stay");
         }
+
+        static bool Live(Collider c) { return c != null && c.enabled && c.gameObject.activeInHierarchy; }
 
         static void Notify(Touch t, string phase)
         {
