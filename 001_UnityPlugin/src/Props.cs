@@ -23,8 +23,8 @@ public class Props : MonoBehaviour {
 
 	#region MainParameters
 
-	[Header("Main Parameters")]
     public enum PropsType { conductor = 2 }
+	[Header("Main Parameters")]
     public int propsType;
     public bool oneTimeThrowable;
 	public bool carried;
