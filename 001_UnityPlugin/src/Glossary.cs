@@ -329,6 +329,7 @@ public static class Glossary
       }
       Debug.Log(test);
     }
+    Initialized = true;
   }
 
   /// <summary>
