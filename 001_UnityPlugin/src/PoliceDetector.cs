@@ -79,7 +79,7 @@ public class PoliceDetector : MonoBehaviour {
 				// A protect point is attacked outright, and only by unarmed cops.
 				if (other.GetComponent<ProtectPoint>())
 				{
-					if (cuteCop.typeCops == CuteCop.CopType.Unarmed)
+					if (cuteCop.typeCops == CuteCop.CopType.Classic)
 					{
 						cuteCop.Attack(other.gameObject);
 					}

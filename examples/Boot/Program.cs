@@ -7,12 +7,21 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
 
-static class Program
+public static class Boot
 {
     static void Main(string[] args)
     {
-        int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
+        OpenFirstScene();
+        int run = EngineHost.Run(args.Length > 0 ? int.Parse(args[0]) : 600);
+        Console.WriteLine("Frames run: " + run);
+        Console.WriteLine("Level loaded: " + Application.loadedLevelName);
+        string documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+        string save = Directory.GetDirectories(documents).Select(d => Path.Combine(d, SaveLoad.savename)).FirstOrDefault(File.Exists);
+        Console.WriteLine("Save file: " + save);
+    }
 
+    public static void OpenFirstScene()
+    {
         // Prefabs/Divers/FadeTransition: the black overlay with the loading sprite as first child, the logo and the stripes.
         GameObject fade = EngineHost.CreatePrefab("FadeTransition");
         fade.AddComponent<MeshRenderer>();
@@ -36,12 +45,5 @@ static class Program
         // The first scene.
         new GameObject("HudCamera").AddComponent<Camera>();
         new GameObject("GameInitialization").AddComponent<GameInitialization>();
-
-        int run = EngineHost.Run(frames);
-        Console.WriteLine("Frames run: " + run);
-        Console.WriteLine("Level loaded: " + Application.loadedLevelName);
-        string documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-        string save = Directory.GetDirectories(documents).Select(d => Path.Combine(d, SaveLoad.savename)).FirstOrDefault(File.Exists);
-        Console.WriteLine("Save file: " + save);
     }
 }
