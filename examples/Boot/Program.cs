@@ -11,6 +11,8 @@ public static class Boot
 {
     static void Main(string[] args)
     {
+        // The game saves in the user's Documents folder, which a desktop always has.
+        Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents"));
         OpenFirstScene();
         int run = EngineHost.Run(args.Length > 0 ? int.Parse(args[0]) : 600);
         Console.WriteLine("Frames run: " + run);

@@ -13,7 +13,7 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Environment.SetEnvironmentVariable("HOME", Home);
-		Directory.CreateDirectory(Home);
+		Directory.CreateDirectory(Path.Combine(Home, "Documents"));
 		EngineHost.Reset();
 	}
 

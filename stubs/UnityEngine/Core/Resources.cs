@@ -14,7 +14,7 @@ namespace UnityEngine
 
     public static class Resources
     {
-        public static Object Load(string path) { return Load(path, typeof(GameObject)); }
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
 
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -25,7 +25,7 @@ namespace UnityEngine
                 : null;
             if (file != null)
                 asset = new TextAsset { name = Path.GetFileNameWithoutExtension(file), content = File.ReadAllText(file) };
-            else if (systemTypeInstance == typeof(GameObject))
+            else if (systemTypeInstance == typeof(GameObject) || systemTypeInstance == typeof(Object))
                 asset = new GameObject(Path.GetFileName(path), true);
             else
                 asset = (Object)Activator.CreateInstance(systemTypeInstance, true);
