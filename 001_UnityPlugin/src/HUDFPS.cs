@@ -18,8 +18,8 @@ public class HUDFPS : MonoBehaviour
     /// Keeps a single FPS HUD across scene loads; a later copy finds the existing "HudFPS" object.
     /// </summary>
     void Awake(){
-        if(GameObject.Find ("HudFPS")){
-            Destroy(GameObject.Find("HudFPS"));
+        if(GameObject.Find ("HudFPS") != gameObject){
+            Destroy(gameObject);
         }else{
             DontDestroyOnLoad (gameObject);
         }

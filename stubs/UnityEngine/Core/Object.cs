@@ -66,7 +66,10 @@ namespace UnityEngine
                 foreach (Component c in go.components)
                     if (type.IsInstanceOfType(c)) found.Add(c);
             }
-            return found.ToArray();
+            // As Unity's, the array is of the type asked for, so callers may cast it to that type's array.
+            var result = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(result);
+            return result;
         }
 
         public static Object Instantiate(Object original) { return EngineHost.Clone(original, null, null); }

@@ -1,6 +1,7 @@
 // Part of the plain stand-in of the Unity engine: 3D text keeps its text and style (nothing is drawn).
 namespace UnityEngine
 {
+    [RequireComponent(typeof(MeshRenderer))]
     public sealed class TextMesh : Component
     {
         public string text { get; set; } = "";
