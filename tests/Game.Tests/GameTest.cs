@@ -8,7 +8,7 @@ using Xunit;
 
 public abstract class GameTest : IDisposable
 {
-	protected static readonly string Home = Path.Combine(Path.GetTempPath(), "game-tests-home");
+	protected static readonly string Home = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 
 	protected GameTest()
 	{
