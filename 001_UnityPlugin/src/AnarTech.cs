@@ -111,6 +111,11 @@ public class AnarTech : MonoBehaviour {
 		{
 			RenderSettings.fog=fog;
 		}
+
+		foreach (ATParticles item in particles) {
+			item.particlesInGame=Instantiate(item.particles);
+			item.particlesSystemInGame=item.particlesInGame.GetComponent<ParticleSystem>();
+		}
 	}
 	
 	private float prevAlarmOverride = -1;

@@ -24,10 +24,10 @@ public class BasketTrigger : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		if (!rdy) {
+		if (rdy) {
 			actTimeResetRdy += Time.deltaTime;
 			if (actTimeResetRdy > timeResetRdy) {
-				rdy = true;
+				rdy = false;
 			}
 		}
 	}

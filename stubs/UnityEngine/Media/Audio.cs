@@ -17,7 +17,8 @@ namespace UnityEngine
         public bool playOnAwake { get; set; } = true;
         public int priority { get; set; } = 128;
         public float spatialBlend { get; set; }
-        public float volume { get; set; } = 1f;
+        float m_Volume = 1f;
+        public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         [field: NonSerialized] public float time { get; set; }
 
         public bool isPlaying { get { return m_PlayedAt >= 0 && isActiveAndEnabled; } }
