@@ -119,9 +119,9 @@ public class SkinnedMeshCombiner : MonoBehaviour {
           atlasUVs[i].x = Mathf.Lerp(rects[TextAct].xMin, rects[TextAct].xMax, uvs[i].x);
           atlasUVs[i].y = Mathf.Lerp(rects[TextAct].yMin, rects[TextAct].yMax, uvs[i].y);
         
-          // Moves to the next mesh's rect once i passes that mesh's end. With counts 100 and 50,
-          // vertices 0-100 use rect 0 and 101 onward use rect 1.
-          if (i >= TempVert[TextAct] + Move)
+          // Moves to the next mesh's rect after that mesh's last vertex. With counts 100 and 50,
+          // vertices 0-99 use rect 0 and 100 onward use rect 1.
+          if (i + 1 >= TempVert[TextAct] + Move)
           {
               Move += TempVert[TextAct];
               TextAct++;
@@ -150,7 +150,7 @@ public class SkinnedMeshCombiner : MonoBehaviour {
    {
       if ( !combined )
       {
-         
+         Combine();
          combined = true;
       }
    }

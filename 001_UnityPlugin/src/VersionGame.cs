@@ -29,6 +29,7 @@ public class VersionGame : MonoBehaviour {
         //If the instance already exists and is not this, then this is a duplicate. Destroy it!
         if(instance!=this && instance!=null) {
             Destroy (gameObject);
+            return;
         }
         instance = this;
 

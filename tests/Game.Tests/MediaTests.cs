@@ -247,4 +247,27 @@ public class MediaTests : GameTest
 		Assert.False(tech.particles[0].particlesSystemInGame.isPlaying);
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void ChildSkinnedMeshesAreCombinedIntoOneRendererWithAllTheirBones()
+	{
+		SkinnedMeshCombiner combiner = Stage.Held<SkinnedMeshCombiner>("Crowd");
+		combiner.transform.position = Vector3.one * 5;
+		for (int i = 0; i < 2; i++)
+		{
+			SkinnedMeshRenderer part = new GameObject("Part" + i).AddComponent<SkinnedMeshRenderer>();
+			part.transform.SetParent(combiner.transform);
+			part.sharedMesh = new Mesh();
+			part.bones = new[] { new GameObject("Bone" + i).transform, new GameObject("Tip" + i).transform };
+		}
+		combiner.gameObject.SetActive(true);
+		EngineHost.Step(2);
+		SkinnedMeshRenderer whole = combiner.GetComponent<SkinnedMeshRenderer>();
+		Assert.Equal(Vector3.zero, combiner.transform.position);
+		Assert.Equal(new[] { "Bone0", "Tip0", "Bone1", "Tip1" }, whole.bones.Select(b => b.name));
+		Assert.Equal(4, whole.sharedMesh.bindposes.Length);
+		Assert.Equal(2, whole.materials.Length);
+		Assert.Equal(0, combiner.transform.childCount);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }

@@ -87,16 +87,22 @@ public class PlatformTests : GameTest
 			GameObject label = new GameObject("TextVersion"), mark = new GameObject("Watermark");
 			label.AddComponent<Text>();
 			mark.AddComponent<Text>();
-			GameObject holder = new GameObject("Version");
-			holder.SetActive(false);
-			VersionGame version = holder.AddComponent<VersionGame>();
+			VersionGame version = Stage.Held<VersionGame>("Version");
 			version.version = 42;
 			version.steamWatermark = true;
-			holder.SetActive(true);
+			version.gameObject.SetActive(true);
 			Assert.Equal(SteamFriends.GetPersonaName() + " r42", label.GetComponent<Text>().text);
 			Assert.Equal(label.GetComponent<Text>().text, mark.GetComponent<Text>().text);
 			Assert.Equal(SteamFriends.GetPersonaName() + SteamUser.GetSteamID().m_SteamID, version.waterMark);
+
+			// The menu scene loaded again brings a second copy, which goes.
+			VersionGame copy = Stage.Held<VersionGame>("Version");
+			copy.version = 43;
+			copy.gameObject.SetActive(true);
+			EngineHost.Step();
+			Assert.True(copy == null);
 			Assert.Same(version, VersionGame.instance);
+			Assert.Equal(SteamFriends.GetPersonaName() + " r42", label.GetComponent<Text>().text);
 		}
 		finally { Glossary.Language = Glossary.LanguageGlossary.English; }
 	}
