@@ -72,6 +72,7 @@ public class ButtonWeight : MonoBehaviour {
 		if(mySwitch != null)
 			mySwitch.TurnedOn = false;
 		Destroy (gameObject);
+		enabled = false; // Update must not hold the switch again before the object is gone
 
 		if(CamPointOnDestruction != null)
 			AnarCam.instance.PlayMiniCutscene(new Transform[]{CamPointOnDestruction}, CutSceneTrigger.CutsceneSkippableMode.Skippable, true, false);
