@@ -198,6 +198,57 @@ public class Flag : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Draws the links, reads the completion every timeCheckFlag seconds, and takes the flag when the
+	/// countdown armed by the last snapped link runs out, or, with no link, when every bound unit is
+	/// down. Taking it turns its switch off and completes its objective.
+	/// </summary>
+	private void Update()
+	{
+		if (!Application.isPlaying)
+		{
+			return;
+		}
+		foreach (FlagLink link in this.links)
+		{
+			link.UpdateLink();
+		}
+		if (this.taken)
+		{
+			return;
+		}
+		this.actTimeCheckFlag += Time.deltaTime;
+		if (this.actTimeCheckFlag > this.timeCheckFlag)
+		{
+			this.actTimeCheckFlag = 0f;
+			this.CheckFlag();
+		}
+		bool take;
+		if (this.aboutToExplode > 0f)
+		{
+			this.aboutToExplode = Mathf.Max(0f, this.aboutToExplode - Time.deltaTime);
+			take = this.aboutToExplode == 0f;
+		}
+		else
+		{
+			// Copters get no link, so a flag held by copters alone is taken on its completion.
+			take = this.totalcop == 0 && this.nbCops > 0 && this.flagCompletion >= 1f;
+		}
+		if (take)
+		{
+			this.TakeFlag();
+			this.partTaken.Play();
+			if (this.hasDevice)
+			{
+				this.myDevice.TurnedOn = false;
+			}
+			if (this.objectif)
+			{
+				this.objectif.Completed();
+			}
+		}
+	}
+
 	private void TakeFlag()
 	{
 		this.taken = true;

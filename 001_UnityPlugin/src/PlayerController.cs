@@ -184,6 +184,10 @@ public class PlayerController : MonoBehaviour {
 		instance = this;
 		riotersActive.Clear();
 		copsActive.Clear();
+		// The level's cops are known before any Start: flags bind theirs in their Start.
+		foreach (CuteCop cop in FindObjectsOfType<CuteCop>())
+			if (cop.alive)
+				copsActive.Add(cop);
 		nbActiveRioters = 0;
 		meanPointRioters = transform.position;
 		maxDistanceFromMeanPoint = 0;

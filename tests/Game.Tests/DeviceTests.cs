@@ -170,6 +170,30 @@ public class DeviceTests : GameTest
 		return r;
 	}
 
+	// A cop as its prefab holds it: body on a bone, animator, agent and body physics.
+	static CuteCop Cop(Vector3 position)
+	{
+		GameObject sign = EngineHost.CreatePrefab("WarningSign");
+		sign.AddComponent<MeshRenderer>();
+		EngineHost.AddResource("Prefabs/Signs&Feedbacks/WarningSign", sign);
+		var go = new GameObject("Cop") { tag = "Character" };
+		go.SetActive(false);
+		go.transform.position = position;
+		Child(Child(go, "Armature"), "Spine").AddComponent<SkinnedMeshRenderer>();
+		go.transform.GetChild(0).gameObject.AddComponent<Animator>();
+		Child(go, "Graph");
+		Child(go, "Particles");
+		GameObject cone = Child(go, "Cone");
+		cone.AddComponent<MeshRenderer>();
+		cone.AddComponent<PoliceDetector>();
+		go.AddComponent<CapsuleCollider>();
+		CuteCop cop = go.AddComponent<CuteCop>();
+		cop.rigidCop = go.AddComponent<Rigidbody>();
+		cop.navMeshAgent = go.AddComponent<NavMeshAgent>();
+		go.SetActive(true);
+		return cop;
+	}
+
 	// --- J20 ---------------------------------------------------------------------------------------------
 
 	[Fact]
@@ -187,6 +211,51 @@ public class DeviceTests : GameTest
 		rioter.transform.position = trap.transform.position;
 		EngineHost.Step(3);
 		Assert.Equal(70, rioter.life);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void IceFreezesARioterOnItAndLetsItGoOffIt()
+	{
+		OpenLevel();
+		Make<FrozenFloor>("Ice", f =>
+		{
+			f.gameObject.layer = 17;
+			BoxCollider ice = f.gameObject.AddComponent<BoxCollider>();
+			ice.isTrigger = true;
+			ice.size = new Vector3(10, 1, 10);
+		});
+		CuteRioter rioter = Rioter(new Vector3(20, 0, 0));
+		EngineHost.Step(3);
+		rioter.transform.position = Vector3.zero;
+		EngineHost.Step(60);
+		Assert.True(rioter.frozen);
+
+		rioter.transform.position = new Vector3(20, 0, 0);
+		EngineHost.Step(60);
+		Assert.False(rioter.frozen);
+		Assert.Null(rioter.GetComponent<Frozen>());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void SleepingSmokePutsAnActiveRioterToSleepAndOutOfTheCrowd()
+	{
+		OpenLevel();
+		Make<SleepingSmoke>("Smoke", s =>
+		{
+			s.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+			s.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+			s.chanceToMakeSleep = 0;
+		});
+		CuteRioter rioter = Rioter(new Vector3(20, 0, 0));
+		Rioter(new Vector3(20, 0, 5));
+		EngineHost.Step(3);
+		Assert.Contains(rioter, PlayerController.riotersActive);
+		rioter.transform.position = Vector3.zero;
+		EngineHost.Step(3);
+		Assert.True(rioter.sleepMode.isSleeping);
+		Assert.DoesNotContain(rioter, PlayerController.riotersActive);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -235,6 +304,37 @@ public class DeviceTests : GameTest
 		Assert.True(antenna.collapsed);
 		Assert.True(antenna.GetComponent<Objectif>().completed);
 		Assert.DoesNotContain(rioter, PlayerController.riotersActive);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void DowningTheCopsBoundToAFlagTakesItAndCompletesTheObjective()
+	{
+		CuteCop near = Cop(new Vector3(3, 0, 0)), far = Cop(new Vector3(30, 0, 0));
+		OpenLevel();
+		Flag flag = Make<Flag>("Flag", f =>
+		{
+			f.gameObject.AddComponent<Objectif>();
+			GameObject root = Child(f.gameObject, "root_flag");
+			Child(root, "m_gameplayElement_flagRioters");
+			Child(root, "m_gameplayElement_flagCops");
+			Child(root, "PE - flagVictory").AddComponent<ParticleSystem>();
+			Child(root, "PE - flagSparkles").AddComponent<ParticleSystem>();
+			f.LinkMaterial = f.LinkMaterialBloom = EngineHost.CreateAsset<Material>("Link");
+		});
+		Add<Objectif>("OtherObjective");
+		CuteRioter rioter = Rioter(new Vector3(-15, 0, 0));
+		EngineHost.Step();
+		AnarCam.instance.InitTasks();
+		EngineHost.Step(60);
+		Assert.False(flag.taken);
+
+		far.DamagesReceived(far.lifeMax, rioter.gameObject);
+		EngineHost.Step(90);
+		Assert.False(flag.taken);
+		near.DamagesReceived(near.lifeMax, rioter.gameObject);
+		Assert.True(RunUntil(() => flag.GetComponent<Objectif>().completed, 60));
+		Assert.True(flag.taken);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
