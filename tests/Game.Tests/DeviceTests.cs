@@ -215,6 +215,38 @@ public class DeviceTests : GameTest
 	}
 
 	[Fact]
+	public void AnArrowTrapSteppedOnShootsTheRioterInFrontOfIt()
+	{
+		OpenLevel();
+		ArrowTrap trap = Make<ArrowTrap>("ArrowTrap", t =>
+		{
+			t.gameObject.AddComponent<Props>();
+			t.gameObject.AddComponent<LineRenderer>();
+			t.TriggerLength = 4;
+			t.Part_ArrowShoot = t.gameObject.AddComponent<ParticleSystem>();
+			t.ArrowPlace = Child(t.gameObject, "ArrowPlace").transform;
+			GameObject arrow = Child(t.ArrowPlace.gameObject, "Arrow");
+			arrow.AddComponent<BoxCollider>().enabled = false;
+			arrow.AddComponent<TrailRenderer>().enabled = false;
+			Rigidbody body = arrow.AddComponent<Rigidbody>();
+			body.isKinematic = true;
+			t.myArrow = Child(arrow, "Spear").AddComponent<ArrowSpear>();
+			t.myArrow.myBody = body;
+			SphereCollider tip = t.myArrow.gameObject.AddComponent<SphereCollider>();
+			tip.isTrigger = true;
+			tip.enabled = false;
+		});
+		CuteRioter rioter = Rioter(new Vector3(0, 0, -10));
+		EngineHost.Step(3);
+		Assert.Equal(100, rioter.life);
+		rioter.transform.position = new Vector3(0, 0, 3);
+		Assert.True(RunUntil(() => rioter.life < 100, 60));
+		Assert.Equal(50, rioter.life);
+		Assert.True(trap.myArrow.myBody.velocity.z > 10);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
 	public void IceFreezesARioterOnItAndLetsItGoOffIt()
 	{
 		OpenLevel();
