@@ -33,14 +33,7 @@ public class DeviceTests : GameTest
 		return c;
 	}
 
-	static GameObject ParticlePrefab(string name)
-	{
-		GameObject p = EngineHost.CreatePrefab(name);
-		p.AddComponent<ParticleSystem>();
-		return p;
-	}
-
-	static PlayerController OpenLevel()
+	static void OpenLevel()
 	{
 		var clip = EngineHost.CreateAsset<AudioClip>("Blank");
 		var group = EngineHost.CreateAsset<AudioMixerGroup>("Sfx");
@@ -58,7 +51,8 @@ public class DeviceTests : GameTest
 				if (f.GetValue(s) is SoundEffect_Melody m) { m.MySounds = new[] { clip }; m.PitchOrder = new[] { 1f }; m.SoundOrder = new[] { 0 }; m.Output = group; }
 			}
 		});
-		GameObject fx = ParticlePrefab("Fx");
+		GameObject fx = EngineHost.CreatePrefab("Fx");
+		fx.AddComponent<ParticleSystem>();
 		foreach (string p in new[] { "DashRioter", "DoubleDashRioter", "PickupProp", "ChargeComplete", "RiotChargeLoad", "animalSleep", "animaWaken" })
 			EngineHost.AddResource("Prefabs/Particles/PE - " + p, fx);
 		Make<Particle>("Particle", p =>
@@ -84,7 +78,7 @@ public class DeviceTests : GameTest
 		var perks = new GameObject("BoulonTech");
 		perks.SetActive(false); // the perk gauge's HUD is not in this level: its skills are read, all locked
 		BoulonTech.Instance = perks.AddComponent<BoulonTech>();
-		return Make<PlayerController>("PlayerController", p => { });
+		Make<PlayerController>("PlayerController", p => { });
 	}
 
 	static GameObject Ui(GameObject parent, string name)
@@ -94,7 +88,8 @@ public class DeviceTests : GameTest
 		return go;
 	}
 
-	// The level camera as it wakes; its frame loop (camera moves and HUD) is off, but for the HUD's task list.
+	// The level camera as it wakes; its frame loop (camera moves, HUD) is off: a test builds the task list
+	// (InitTasks) as its first HUD frame does.
 	static AnarCam Camera()
 	{
 		return Make<AnarCam>("MainCamera", c =>
@@ -192,6 +187,95 @@ public class DeviceTests : GameTest
 		cop.navMeshAgent = go.AddComponent<NavMeshAgent>();
 		go.SetActive(true);
 		return cop;
+	}
+
+	// --- J19 ---------------------------------------------------------------------------------------------
+
+	static CopSwitch Switch(Vector3 position, params Device[] devices)
+	{
+		return Make<CopSwitch>("CopSwitch", s =>
+		{
+			s.transform.position = position;
+			s.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			Child(Child(s.gameObject, "Base"), "Button").AddComponent<MeshRenderer>();
+			s.ring = s.gameObject.AddComponent<ParticleSystem>();
+			s.Halo = Child(s.gameObject, "Halo").AddComponent<MeshRenderer>();
+			s.WavePrefab = EngineHost.CreatePrefab("Wave").transform;
+			s.Devices = Array.ConvertAll(devices, d => new SwitchDeviceLink { LinkedDevice = d, IntermediatePoint = new Vector3[0] });
+		});
+	}
+
+	[Fact]
+	public void StandingOnASwitchLightsItsDeviceWhichSlides()
+	{
+		OpenLevel();
+		SliderDevice slider = Make<SliderDevice>("Slider", s =>
+		{
+			s.gameObject.AddComponent<Device>();
+			s.ContainerSlide = Child(s.gameObject, "Container").transform;
+			s.PositionX = new AnimationCurve(new Keyframe(0, 0, 10, 10), new Keyframe(1, 10, 10, 10));
+		});
+		CopSwitch sw = Switch(new Vector3(10, 0, 0), slider.GetComponent<Device>());
+		CuteRioter rioter = Rioter(Vector3.zero);
+		EngineHost.Step(5);
+		Assert.Equal(0, slider.ContainerSlide.localPosition.x);
+
+		rioter.transform.position = sw.transform.position;
+		Assert.True(RunUntil(() => slider.ContainerSlide.localPosition.x > 1, 120));
+		Assert.True(sw.TurnedOn);
+		rioter.transform.position = Vector3.zero;
+		EngineHost.Step(3);
+		float x = slider.ContainerSlide.localPosition.x;
+		EngineHost.Step(10);
+		Assert.False(slider.GetComponent<Device>().Lit);
+		Assert.Equal(x, slider.ContainerSlide.localPosition.x);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ADeviceStaysLitWhileAnyOfItsSwitchesIsOnAndTheBlockerOpensWhenAllAreOff()
+	{
+		OpenLevel();
+		ButtonBlocker blocker = Make<ButtonBlocker>("Blocker", b =>
+		{
+			b.myDevice = b.gameObject.AddComponent<Device>();
+			b.obstacle = b.gameObject.AddComponent<NavMeshObstacle>();
+			b.Glass = Child(b.gameObject, "Glass").transform;
+			b.OpenCurve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
+		});
+		CopSwitch held = Switch(new Vector3(10, 0, 0), blocker.myDevice);
+		CopSwitch free = Switch(new Vector3(-10, 0, 0), blocker.myDevice);
+		RioterBox weight = Make<RioterBox>("ButtonWeight", w =>
+		{
+			w.transform.position = held.transform.position;
+			w.ImActuallyAButtonWeight = true;
+			w.gameObject.AddComponent<ButtonWeight>();
+			w.gameObject.AddComponent<AutoAimSpec>();
+			Child(w.gameObject, "Graph");
+			GameObject dust = Child(w.gameObject, "Dust");
+			dust.AddComponent<ParticleSystem>();
+			dust.AddComponent<ParticleDestroyAfterPlay>().enabled = false;
+		});
+		CuteRioter rioter = Rioter(free.transform.position);
+		EngineHost.Step(60);
+		Assert.True(held.TurnedOn && free.TurnedOn && blocker.myDevice.Lit);
+
+		rioter.transform.position = Vector3.zero;
+		EngineHost.Step(120);
+		Assert.False(free.TurnedOn);
+		Assert.True(blocker.myDevice.Lit);
+		Assert.Equal(Quaternion.identity, blocker.Glass.localRotation);
+
+		for (int i = 0; i < 3; i++)
+		{
+			weight.Damage(weight.transform.position);
+			EngineHost.Step(30);
+		}
+		Assert.True(weight == null);
+		Assert.False(held.TurnedOn || blocker.myDevice.Lit);
+		EngineHost.Step(180);
+		Assert.Equal(90, blocker.Glass.localRotation.eulerAngles.y, 1);
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	// --- J20 ---------------------------------------------------------------------------------------------
@@ -367,95 +451,6 @@ public class DeviceTests : GameTest
 		near.DamagesReceived(near.lifeMax, rioter.gameObject);
 		Assert.True(RunUntil(() => flag.GetComponent<Objectif>().completed, 60));
 		Assert.True(flag.taken);
-		Assert.Empty(EngineHost.Exceptions);
-	}
-
-	// --- J19 ---------------------------------------------------------------------------------------------
-
-	static CopSwitch Switch(Vector3 position, params Device[] devices)
-	{
-		return Make<CopSwitch>("CopSwitch", s =>
-		{
-			s.transform.position = position;
-			s.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-			Child(Child(s.gameObject, "Base"), "Button").AddComponent<MeshRenderer>();
-			s.ring = s.gameObject.AddComponent<ParticleSystem>();
-			s.Halo = Child(s.gameObject, "Halo").AddComponent<MeshRenderer>();
-			s.WavePrefab = EngineHost.CreatePrefab("Wave").transform;
-			s.Devices = Array.ConvertAll(devices, d => new SwitchDeviceLink { LinkedDevice = d, IntermediatePoint = new Vector3[0] });
-		});
-	}
-
-	[Fact]
-	public void StandingOnASwitchLightsItsDeviceWhichSlides()
-	{
-		OpenLevel();
-		SliderDevice slider = Make<SliderDevice>("Slider", s =>
-		{
-			s.gameObject.AddComponent<Device>();
-			s.ContainerSlide = Child(s.gameObject, "Container").transform;
-			s.PositionX = new AnimationCurve(new Keyframe(0, 0, 10, 10), new Keyframe(1, 10, 10, 10));
-		});
-		CopSwitch sw = Switch(new Vector3(10, 0, 0), slider.GetComponent<Device>());
-		CuteRioter rioter = Rioter(Vector3.zero);
-		EngineHost.Step(5);
-		Assert.Equal(0, slider.ContainerSlide.localPosition.x);
-
-		rioter.transform.position = sw.transform.position;
-		Assert.True(RunUntil(() => slider.ContainerSlide.localPosition.x > 1, 120));
-		Assert.True(sw.TurnedOn);
-		rioter.transform.position = Vector3.zero;
-		EngineHost.Step(3);
-		float x = slider.ContainerSlide.localPosition.x;
-		EngineHost.Step(10);
-		Assert.False(slider.GetComponent<Device>().Lit);
-		Assert.Equal(x, slider.ContainerSlide.localPosition.x);
-		Assert.Empty(EngineHost.Exceptions);
-	}
-
-	[Fact]
-	public void ADeviceStaysLitWhileAnyOfItsSwitchesIsOnAndTheBlockerOpensWhenAllAreOff()
-	{
-		OpenLevel();
-		ButtonBlocker blocker = Make<ButtonBlocker>("Blocker", b =>
-		{
-			b.myDevice = b.gameObject.AddComponent<Device>();
-			b.obstacle = b.gameObject.AddComponent<NavMeshObstacle>();
-			b.Glass = Child(b.gameObject, "Glass").transform;
-			b.OpenCurve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
-		});
-		CopSwitch held = Switch(new Vector3(10, 0, 0), blocker.myDevice);
-		CopSwitch free = Switch(new Vector3(-10, 0, 0), blocker.myDevice);
-		RioterBox weight = Make<RioterBox>("ButtonWeight", w =>
-		{
-			w.transform.position = held.transform.position;
-			w.ImActuallyAButtonWeight = true;
-			w.gameObject.AddComponent<ButtonWeight>();
-			w.gameObject.AddComponent<AutoAimSpec>();
-			Child(w.gameObject, "Graph");
-			GameObject dust = Child(w.gameObject, "Dust");
-			dust.AddComponent<ParticleSystem>();
-			dust.AddComponent<ParticleDestroyAfterPlay>().enabled = false;
-		});
-		CuteRioter rioter = Rioter(free.transform.position);
-		EngineHost.Step(60);
-		Assert.True(held.TurnedOn && free.TurnedOn && blocker.myDevice.Lit);
-
-		rioter.transform.position = Vector3.zero;
-		EngineHost.Step(120);
-		Assert.False(free.TurnedOn);
-		Assert.True(blocker.myDevice.Lit);
-		Assert.Equal(Quaternion.identity, blocker.Glass.localRotation);
-
-		for (int i = 0; i < 3; i++)
-		{
-			weight.Damage(weight.transform.position);
-			EngineHost.Step(30);
-		}
-		Assert.True(weight == null);
-		Assert.False(held.TurnedOn || blocker.myDevice.Lit);
-		EngineHost.Step(180);
-		Assert.Equal(90, blocker.Glass.localRotation.eulerAngles.y, 1);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
