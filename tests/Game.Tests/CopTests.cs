@@ -1,0 +1,241 @@
+// J13 (cops on the ground), J14 (drones, snipers, helicopters, wall climbers).
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Audio;
+using Xunit;
+
+public class CopTests : GameTest
+{
+	// --- a level scene, with only what the cops' and the crowd's paths read -------------------------
+
+	static GameObject Prefab(string name, params System.Type[] components)
+	{
+		GameObject p = EngineHost.CreatePrefab(name);
+		foreach (System.Type t in components) p.AddComponent(t);
+		return p;
+	}
+
+	// Every sound and effect a manager lists gets a blank asset, as the level's managers hold them.
+	static void Blank(object o, GameObject effect)
+	{
+		foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			object v = f.GetValue(o);
+			if (f.FieldType == typeof(AudioClip)) f.SetValue(o, EngineHost.CreateAsset<AudioClip>("clip"));
+			else if (f.FieldType == typeof(AudioClip[])) f.SetValue(o, new[] { EngineHost.CreateAsset<AudioClip>("clip") });
+			else if (f.FieldType == typeof(float[])) f.SetValue(o, new[] { 1f });
+			else if (f.FieldType == typeof(int[])) f.SetValue(o, new[] { 0 });
+			else if (f.FieldType == typeof(AudioMixerGroup)) f.SetValue(o, EngineHost.CreateAsset<AudioMixerGroup>("Sfx"));
+			else if (f.FieldType == typeof(GameObject) && o is MagicParticle) f.SetValue(o, effect);
+			else if (v != null && f.FieldType.IsClass && f.FieldType.Assembly == typeof(Sound).Assembly) Blank(v, effect);
+		}
+	}
+
+	static GameObject Inactive(string name)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
+	protected static void Level()
+	{
+		GameObject effect = Prefab("Effect", typeof(ParticleSystem));
+		foreach (string p in new[] { "PE - DashRioter", "PE - DoubleDashRioter", "PE - PickupProp", "PE - ChargeComplete", "PE - RiotChargeLoad", "PE - animaWaken" })
+			EngineHost.AddResource("Prefabs/Particles/" + p, effect);
+		EngineHost.AddResource("Prefabs/Signs&Feedbacks/WarningSign", Prefab("WarningSign", typeof(MeshRenderer)));
+		new GameObject("CanvasMainUI");
+
+		GameObject master = Inactive("GameMaster");
+		ManagerGame game = master.AddComponent<ManagerGame>();
+		game.pointLightExplosion = game.pointLightExplosionHuge = Prefab("Light", typeof(Light), typeof(LightFlash));
+		game.decalsImpact = new[] { Prefab("Decal", typeof(MeshRenderer)) };
+		game.prefabSettings = Prefab("Settings");
+		GameObject canvas = Prefab("Canvas", typeof(RectTransform), typeof(Canvas));
+		canvas.transform.parent = game.prefabSettings.transform;
+		Prefab("BasicScreen").transform.parent = canvas.transform;
+		Sound sound = master.AddComponent<Sound>();
+		sound.mixer = EngineHost.CreateAsset<AudioMixer>("Mixer");
+		sound.SoundPrefab = Prefab("Sfx", typeof(AudioSource), typeof(Script_SoundEffect)).transform;
+		Blank(sound, effect);
+		Blank(master.AddComponent<Particle>(), effect);
+		master.SetActive(true);
+
+		// The camera and the perk gauge run the HUD, which no cop path touches: they stand in the
+		// scene unstarted, registered as their Awake registers them, the intro cinematic over.
+		GameObject hud = Inactive("HUD");
+		AnarCam.instance = hud.AddComponent<AnarCam>();
+		AnarCam.instance.CutscenePos = 1;
+		BoulonTech.Instance = hud.AddComponent<BoulonTech>();
+		Add<PlayerController>("PlayerController");
+	}
+
+	static GameObject Part(GameObject parent, string name, params System.Type[] components)
+	{
+		GameObject p = Prefab(name, components);
+		p.transform.parent = parent.transform;
+		return p;
+	}
+
+	protected static T Spawn<T>(T prefab, Vector3 at) where T : Component
+	{
+		return ((GameObject)Object.Instantiate(prefab.gameObject, at, Quaternion.identity)).GetComponent<T>();
+	}
+
+	// A character prefab with the parts the characters look up: the skinned body and its animator
+	// under "Graph", and "Particles".
+	static GameObject Character(string name)
+	{
+		GameObject go = Prefab(name, typeof(Rigidbody), typeof(CapsuleCollider));
+		go.tag = "Character";
+		Part(go, "Graph", typeof(SkinnedMeshRenderer), typeof(Animator));
+		Part(go, "Particles");
+		return go;
+	}
+
+	protected static CuteRioter RioterPrefab()
+	{
+		GameObject go = Character("Rioter");
+		GameObject heads = Part(go, "Heads");
+		for (int i = 0; i < 18; i++) Part(heads, "Head" + i, typeof(MeshRenderer), typeof(MeshFilter));
+		SkinTexAdapt skin = go.AddComponent<SkinTexAdapt>();
+		skin.MeshTex = new int[18];
+		skin.RioterTex = new[] { EngineHost.CreateAsset<Texture>("Skin") };
+		go.AddComponent<SleepMode>();
+		CuteRioter r = go.AddComponent<CuteRioter>();
+		r.navMeshAgent = go.AddComponent<NavMeshAgent>();
+		r.headContainer = heads.transform;
+		r.SkinAdapter = skin;
+		r.skincolors = new[] { Color.white };
+		r.MoumoutePart = go.transform.GetChild(0).GetComponent<Renderer>();
+		r.headAnchor = Part(go, "HeadAnchor");
+		r.headAnchor.transform.localPosition = new Vector3(0, 2, 0);
+		r.characterActive = true;
+		return r;
+	}
+
+	protected static CuteRioter Rioter(Vector3 at) { return Spawn(RioterPrefab(), at); }
+
+	// A cop of the given kind, facing +z, its vision cone (a trigger) 3 units ahead.
+	protected static T CopPrefab<T>() where T : CuteCop
+	{
+		GameObject go = Character("Cop");
+		GameObject cone = Part(go, "Cone", typeof(MeshRenderer), typeof(MeshCollider), typeof(PoliceDetector));
+		cone.GetComponent<Collider>().isTrigger = true;
+		cone.transform.localPosition = new Vector3(0, 0, 3);
+		cone.transform.localScale = new Vector3(4, 2, 5);
+		T cop = go.AddComponent<T>();
+		cop.navMeshAgent = go.AddComponent<NavMeshAgent>();
+		cop.idleMove = false;
+		cop.characterActive = true;
+		return cop;
+	}
+
+	protected static T Cop<T>(Vector3 at) where T : CuteCop { return Spawn(CopPrefab<T>(), at); }
+
+	// --- J13 ----------------------------------------------------------------------------------------
+
+	[Fact]
+	public void CopSeesTheCrowdChasesAndHitsItThenFallsToItsBlows()
+	{
+		Level();
+		CuteRioter rioter = Rioter(new Vector3(0, 0, 4));
+		rioter.damages = 60;
+		CuteCop cop = Cop<CuteCop>(Vector3.zero);
+
+		Assert.True(RunUntil(() => cop.attackTarget == rioter.gameObject, 60));
+		Assert.True(cop.alerted);
+		Assert.True(RunUntil(() => rioter.life < rioter.lifeMax, 300));
+		Assert.True(Vector3.Distance(cop.transform.position, rioter.transform.position) <= 1.5f);
+
+		bool press = false;
+		Assert.True(RunUntil(() => { EngineHost.SetButton("Attack", press = !press); return !cop.alive; }, 600));
+		Assert.DoesNotContain(cop, PlayerController.copsActive);
+		Assert.Equal(0, PlayerController.alertedCops);
+		Assert.True(PlayerController.instance.actFrenzy > 0);
+		Assert.True(rioter.alive);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void BarrackSendsItsWaveAndCollapsesOnceTheWaveIsBeaten()
+	{
+		Level();
+		CuteRioter rioter = Rioter(new Vector3(10, 0, 0));
+		GameObject go = Inactive("Barrack");
+		Barrack barrack = go.AddComponent<Barrack>();
+		go.AddComponent<AudioSource>();
+		go.AddComponent<NavMeshObstacle>();
+		var mesh = new GameObject("Mesh", typeof(Animation));
+		mesh.transform.parent = new GameObject("Building").transform;
+		mesh.transform.parent.parent = go.transform;
+		new GameObject("Wall", typeof(MeshRenderer)).transform.parent = mesh.transform;
+		barrack.Gyrophare = new GameObject("Gyrophare", typeof(MeshRenderer)).transform;
+		new GameObject("Light", typeof(MeshRenderer)).transform.parent = barrack.Gyrophare;
+		barrack.Gyrophare.parent = go.transform;
+		barrack.Flare1 = barrack.Flare2 = go.AddComponent<LensFlare>();
+		barrack.GyroParts = go.AddComponent<ParticleSystem>();
+		barrack.BarrackDestroyed = Inactive("Ruins");
+		new GameObject("Rubble", typeof(MeshRenderer)).transform.parent = barrack.BarrackDestroyed.transform;
+		barrack.Waves = new[] { new BarrackWave { waveNumber = 1, waveCops = new[] { new BarrackWaveCops { prefabCop = CopPrefab<CuteCop>().gameObject, nbToSpawn = 2, waitBetweenSpawns = 0.2f } } } };
+		go.SetActive(true);
+		EngineHost.Step();
+
+		Assert.False(barrack.StartWave(2));
+		Assert.True(barrack.StartWave(1));
+		Assert.True(RunUntil(() => PlayerController.copsActive.Count == 2, 200));
+		CuteCop first = (CuteCop)PlayerController.copsActive[0];
+		Assert.True(first.characterActive && first.crowdChase && !first.canFlee);
+		EngineHost.Step(30);
+		Assert.True(Vector3.Distance(first.transform.position, rioter.transform.position) < 9);
+
+		foreach (CuteCharacters cop in PlayerController.copsActive.ToArray()) cop.DamagesReceived(500, rioter.gameObject);
+		Assert.True(RunUntil(() => barrack.BarrackDestroyed.activeSelf, 200));
+		Assert.True(barrack.Gyrophare == null);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void NinjaDodgesAHitInSmokeThenIsOpenForAWhile()
+	{
+		Level();
+		CuteRioter rioter = Rioter(new Vector3(10, 0, 0));
+		CuteCopNinja ninja = Cop<CuteCopNinja>(Vector3.zero);
+		EngineHost.Step();
+
+		ninja.DamagesReceived(30, rioter.gameObject);
+		Assert.Equal(100, ninja.life);
+		Assert.Equal(4f, ninja.transform.position.magnitude, 3);
+		Assert.True(ninja.vulnerable);
+		ninja.DamagesReceived(30, rioter.gameObject);
+		Assert.Equal(70, ninja.life);
+		Assert.True(RunUntil(() => !ninja.vulnerable, 100));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void GrenadeerLobsAtTheCrowdOnceAlertedAndDropsItsMortarOnDeath()
+	{
+		Level();
+		CuteCopGrenadeer prefab = CopPrefab<CuteCopGrenadeer>();
+		prefab.typeCops = CuteCop.CopType.Grenadeer;
+		GameObject mortar = Part(prefab.gameObject, "Mortar", typeof(Rigidbody), typeof(BoxCollider), typeof(Props), typeof(MortarWeapon));
+		GameObject grenade = Prefab("Grenade", typeof(MeshRenderer), typeof(TrailRenderer), typeof(Grenade));
+		grenade.GetComponent<Grenade>().DangerZone = Part(grenade, "Danger", typeof(MeshRenderer)).transform;
+		mortar.GetComponent<MortarWeapon>().GrenadePrefab = grenade.transform;
+		CuteCopGrenadeer cop = Spawn(prefab, Vector3.zero);
+		CuteRioter rioter = Rioter(new Vector3(0, 0, 30));
+		EngineHost.Step(60);
+		Assert.Equal(-1, cop.grenadeerMode);
+
+		rioter.transform.position = new Vector3(0, 0, 4);
+		Assert.True(RunUntil(() => cop.grenadeerMode == 0, 10));
+		Grenade[] pool = Object.FindObjectsOfType<Grenade>();
+		Assert.True(RunUntil(() => System.Array.Exists(pool, g => g.transform.position.y > -20), 200));
+
+		cop.DamagesReceived(500, rioter.gameObject);
+		MortarWeapon weapon = Object.FindObjectOfType<MortarWeapon>();
+		Assert.Null(weapon.transform.parent);
+		Assert.False(weapon.Attached);
+	}
+}
