@@ -238,4 +238,152 @@ public class CopTests : GameTest
 		Assert.Null(weapon.transform.parent);
 		Assert.False(weapon.Attached);
 	}
+
+	[Fact]
+	public void ShieldCatchesAThrownPropCallsTheAlliesOnTheThrowerAndFallsWithItsCop()
+	{
+		Level();
+		CuteCopShield prefab = CopPrefab<CuteCopShield>();
+		prefab.typeCops = CuteCop.CopType.Shield;
+		GameObject bubble = Part(prefab.gameObject, "Shield", typeof(SphereCollider), typeof(Rigidbody), typeof(SpringJoint), typeof(MeshRenderer), typeof(ParticleSystem), typeof(PropsShield));
+		bubble.transform.localPosition = Vector3.up;
+		bubble.GetComponent<SphereCollider>().isTrigger = true;
+		bubble.GetComponent<SphereCollider>().radius = 1.5f;
+		bubble.GetComponent<SpringJoint>().connectedBody = prefab.GetComponent<Rigidbody>();
+		PropsShield shield = bubble.GetComponent<PropsShield>();
+		shield.meshSphere = shield.shieldMaterial = bubble.GetComponent<MeshRenderer>();
+		shield.meshesShield = new[] { shield.meshSphere };
+		shield.partReject = shield.partWave = bubble.GetComponent<ParticleSystem>();
+		shield.baseScale = 1;
+		shield.animBumpEject = new AnimationCurve(new Keyframe(0, 1));
+		CuteCopShield cop = Spawn(prefab, Vector3.zero);
+		CuteCop ally = Cop<CuteCop>(new Vector3(0, 0, -3));
+		CuteRioter rioter = Rioter(new Vector3(5, 0, 0));
+		GameObject crate = Prefab("Crate", typeof(Rigidbody), typeof(BoxCollider), typeof(Props));
+		crate.tag = "Props";
+		crate.GetComponent<BoxCollider>().size = Vector3.one * 0.5f;
+		EngineHost.Step();
+		rioter.Carry(Spawn(crate.transform, rioter.transform.position).gameObject);
+		Rigidbody prop = rioter.carryObject.GetComponent<Rigidbody>();
+
+		rioter.ThrowProps(cop.transform.position, 10);
+		Assert.True(RunUntil(() => ally.attackTarget == rioter.gameObject, 30));
+		Assert.True(prop.velocity.x > 0);
+		Assert.True(cop.alerted);
+
+		shield = Object.FindObjectOfType<PropsShield>();
+		cop.DamagesReceived(500, rioter.gameObject);
+		Assert.True(RunUntil(() => shield == null, 60));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void PatrolWalksToItsPointsAndBackToWhereItStarted()
+	{
+		Level();
+		Rioter(new Vector3(30, 0, 0));
+		CuteCop prefab = CopPrefab<CuteCop>();
+		var point = new GameObject("Point", typeof(PatrolPoint));
+		point.transform.position = new Vector3(0, 0, -8);
+		prefab.gameObject.AddComponent<PatrolMode>().patrolGameObjectsPositions = new[] { point };
+		CuteCop cop = Spawn(prefab, new Vector3(0, 0, 2));
+
+		Assert.True(RunUntil(() => cop.transform.position == point.transform.position, 500));
+		Assert.True(RunUntil(() => cop.transform.position == new Vector3(0, 0, 2), 500));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ACopFleeingTheCrowdBringsOutTheCopsItsFleeTriggerHides()
+	{
+		Level();
+		CuteRioter rioter = Rioter(new Vector3(0, 0, 4));
+		CuteCop coward = Cop<CuteCop>(Vector3.zero);
+		coward.fleeOnSight = true;
+		CuteCop hidden = Cop<CuteCop>(new Vector3(0, 0, -20));
+		FleeTrigger trigger = Add<FleeTrigger>();
+		trigger.copTrigger = coward;
+		trigger.copsToActivate = new[] { hidden };
+		EngineHost.Step();
+		Assert.False(hidden.gameObject.activeSelf);
+
+		Assert.True(RunUntil(() => coward.flee, 60));
+		EngineHost.Step(60);
+		Assert.True(Vector3.Distance(coward.transform.position, rioter.transform.position) > 5);
+		Assert.Equal(rioter.lifeMax, rioter.life);
+		Assert.True(hidden.gameObject.activeSelf && hidden.crowdChase);
+		Assert.True(RunUntil(() => Vector3.Distance(hidden.transform.position, rioter.transform.position) < 2, 400));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void AnAwakeRioterEnteringTheRevealZoneBringsTheHiddenCopOutOfItsProp()
+	{
+		Level();
+		CuteRioter rioter = Rioter(Vector3.zero);
+		CuteCop cop = Cop<CuteCop>(new Vector3(10, 0, 10));
+		var crate = new GameObject("Crate", typeof(Rigidbody), typeof(SphereCollider), typeof(HideInProp));
+		crate.transform.position = new Vector3(10, 0, 8);
+		crate.GetComponent<HideInProp>().copHidden = cop.gameObject;
+		var zone = new GameObject("Zone", typeof(BoxCollider), typeof(HideReveal));
+		zone.GetComponent<Collider>().isTrigger = true;
+		zone.transform.position = new Vector3(6, 0, 0);
+		zone.GetComponent<HideReveal>().hiddenInProps = new[] { crate.GetComponent<HideInProp>() };
+		EngineHost.Step(30);
+		Assert.False(cop.gameObject.activeSelf);
+
+		EngineHost.SetAxis("Horizontal", 1);
+		Assert.True(RunUntil(() => cop.gameObject.activeSelf, 120));
+		Assert.Equal(new Vector3(10, 0, 10), cop.transform.position);
+		Assert.True(crate.GetComponent<Rigidbody>().velocity.y > 0);
+		EngineHost.SetAxis("Horizontal", 0);
+		Assert.True(RunUntil(() => cop.crowdChase && Vector3.Distance(cop.transform.position, rioter.transform.position) < 2, 300));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void SpawnerSendsOneEnemyAtTheRioterWhoEntersWhileItLives()
+	{
+		Level();
+		CuteRioter rioter = Rioter(Vector3.zero);
+		EnemySpawner spawner = Add<EnemySpawner>();
+		spawner.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		spawner.checkZeroLaser = false;
+		spawner.prefabEnemyToSpawn = CopPrefab<CuteCop>().gameObject;
+		spawner.spawnPosition = new GameObject("Door");
+		spawner.spawnPosition.transform.position = new Vector3(0, 0, -10);
+		EngineHost.Step(2);
+
+		CuteCop cop = Assert.Single(Object.FindObjectsOfType<CuteCop>());
+		Assert.Contains(cop, PlayerController.copsActive);
+		Assert.Same(rioter.gameObject, cop.attackTarget);
+		spawner.OnTriggerEnter(rioter.GetComponent<Collider>());
+		Assert.Single(Object.FindObjectsOfType<CuteCop>());
+		Assert.True(RunUntil(() => rioter.life < rioter.lifeMax, 300));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ADroppedEggLandsAndHatchesACopThatChasesTheCrowd()
+	{
+		Level();
+		CuteRioter rioter = Rioter(new Vector3(0, 0, 8));
+		var egg = new GameObject("Egg", typeof(CopEgg));
+		egg.transform.position = new Vector3(0, 6, 0);
+		var shell = new GameObject("Shell", typeof(Rigidbody), typeof(MeshCollider), typeof(DestructibleStructPart));
+		shell.transform.parent = egg.transform;
+		egg.GetComponent<CopEgg>().CopPrefab = CopPrefab<CuteCop>().transform;
+		EngineHost.Step();
+		CuteCop cop = Object.FindObjectOfType<CuteCop>();
+		Assert.Null(cop);
+
+		egg.GetComponent<CopEgg>().Drop(Vector3.right);
+		Assert.True(RunUntil(() => Object.FindObjectOfType<CuteCop>() != null, 70));
+		cop = Object.FindObjectOfType<CuteCop>();
+		Assert.Equal(0, cop.transform.position.y);
+		Assert.Contains(cop, PlayerController.copsActive);
+		Assert.False(shell.GetComponent<Rigidbody>().isKinematic);
+		Assert.True(RunUntil(() => Vector3.Distance(cop.transform.position, rioter.transform.position) < 2, 300));
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
