@@ -116,6 +116,32 @@ public class CopTests : GameTest
 
 	protected static CuteRioter Rioter(Vector3 at) { return Spawn(RioterPrefab(), at); }
 
+	// A gatling of the cops: its barrel first, three muzzles below it, pooled slow bullets.
+	protected static Transform GatlingPrefab()
+	{
+		GameObject go = Prefab("Gatling", typeof(Rigidbody), typeof(BoxCollider), typeof(Props), typeof(Animator), typeof(MeshRenderer), typeof(ParticleSystem), typeof(Gatling));
+		Gatling gun = go.GetComponent<Gatling>();
+		Part(go, "Barrel");
+		gun.ShootRoots = new Transform[3];
+		for (int i = 0; i < 3; i++) (gun.ShootRoots[i] = Part(go, "Muzzle").transform).localPosition = new Vector3(0, -1.5f, 1);
+		gun.FlareCanon = Part(go, "Flare").transform;
+		Part(gun.FlareCanon.gameObject, "Fire", typeof(ParticleSystem));
+		gun.OverheatRender = go.GetComponent<MeshRenderer>();
+		gun.myAnim = go.GetComponent<Animator>();
+		gun.BulletShells = go.GetComponent<ParticleSystem>();
+		gun.ShootingCadency = 0.05f;
+		GameObject bullet = Prefab("Bullet", typeof(Rigidbody), typeof(SphereCollider), typeof(MeshRenderer), typeof(ParticleSystem), typeof(AudioSource), typeof(SlowBullet));
+		bullet.GetComponent<Rigidbody>().isKinematic = true;
+		bullet.GetComponent<Collider>().isTrigger = true;
+		SlowBullet b = bullet.GetComponent<SlowBullet>();
+		b.MoveSpeed = 20;
+		b.myRender = bullet.GetComponent<MeshRenderer>();
+		b.PartImpact = Part(bullet, "Impact", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		b.ImpactSound = bullet.GetComponent<AudioSource>();
+		gun.BulletPrefab = bullet.transform;
+		return go.transform;
+	}
+
 	// A cop of the given kind, facing +z, its vision cone (a trigger) 3 units ahead.
 	protected static T CopPrefab<T>() where T : CuteCop
 	{
@@ -384,6 +410,129 @@ public class CopTests : GameTest
 		Assert.Contains(cop, PlayerController.copsActive);
 		Assert.False(shell.GetComponent<Rigidbody>().isKinematic);
 		Assert.True(RunUntil(() => Vector3.Distance(cop.transform.position, rioter.transform.position) < 2, 300));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// --- J14 ----------------------------------------------------------------------------------------
+
+	[Fact]
+	public void SniperLocksItsLaserOnARioterShootsAndFallsWhenItsLadderGoes()
+	{
+		Level();
+		CuteRioter target = Rioter(new Vector3(2, 0, 0));
+		Rioter(new Vector3(-8, 0, 0));
+		var ladder = new GameObject("top", typeof(BoxCollider));
+		ladder.transform.position = new Vector3(0, 10, 0);
+		GameObject go = Inactive("Sniper");
+		go.transform.position = new Vector3(0, 10, 0);
+		go.AddComponent<Rigidbody>().isKinematic = true;
+		go.AddComponent<CapsuleCollider>();
+		new GameObject("Graph", typeof(Animator)).transform.parent = go.transform;
+		var laser = new GameObject("Cop_Sniper_Laser", typeof(SphereCollider), typeof(LaserPoint));
+		laser.GetComponent<Collider>().isTrigger = true;
+		laser.GetComponent<LaserPoint>().damagesShot = 30;
+		laser.transform.parent = go.transform;
+		laser.transform.position = new Vector3(2, 0.5f, 0);
+		CharacterSniper sniper = go.AddComponent<CharacterSniper>();
+		sniper.lineRenderer = go.AddComponent<LineRenderer>();
+		sniper.laserOrigin = go;
+		go.SetActive(true);
+
+		LaserPoint point = laser.GetComponent<LaserPoint>();
+		Assert.True(RunUntil(() => point.attackTarget == target.gameObject, 10));
+		Assert.True(RunUntil(() => target.life < target.lifeMax, 200));
+		Assert.Equal(70, target.life);
+
+		ladder.transform.localRotation = Quaternion.Euler(0, 0, 30);
+		EngineHost.Step();
+		Assert.False(sniper.alive);
+		Assert.False(sniper.GetComponent<Rigidbody>().isKinematic);
+		Assert.False(sniper.lineRenderer.enabled);
+		Assert.True(laser == null);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void DroneSpotsTheCrowdSendsTheCopsBelowAndDropsAfterThreeHits()
+	{
+		Level();
+		CuteRioter rioter = Rioter(new Vector3(0, 0, -20));
+		CuteCop cop = Cop<CuteCop>(new Vector3(0, 0, 2));
+		GameObject go = Inactive("Drone");
+		go.tag = "AutoAimable";
+		go.transform.position = new Vector3(0, 3, 0);
+		go.AddComponent<Rigidbody>();
+		go.AddComponent<AudioSource>();
+		go.AddComponent<Props>().canBeCarried = false;
+		new GameObject("Graph", typeof(MeshRenderer)).transform.parent = go.transform;
+		var cone = new GameObject("ConeDetector", typeof(MeshRenderer), typeof(Light), typeof(BoxCollider), typeof(DroneDetector));
+		cone.GetComponent<Collider>().isTrigger = true;
+		cone.transform.parent = go.transform;
+		cone.transform.localPosition = new Vector3(0, -3, 0);
+		cone.transform.localScale = new Vector3(4, 2, 4);
+		CharacterDrone drone = go.AddComponent<CharacterDrone>();
+		go.SetActive(true);
+		EngineHost.Step(10);
+		Assert.Null(cop.attackTarget);
+
+		rioter.transform.position = new Vector3(0, 0, -1);
+		Assert.True(RunUntil(() => cop.attackTarget == rioter.gameObject, 5));
+		Assert.True(drone.followCrowd);
+		drone.Damages(1, null);
+		drone.Damages(1, null);
+		Assert.True(drone.alive);
+		drone.Damages(1, null);
+		Assert.False(drone.alive);
+		Assert.True(go.GetComponent<Rigidbody>().useGravity && go.GetComponent<Props>().canBeCarried);
+		Assert.Equal("Untagged", go.tag);
+		EngineHost.Step();
+		Assert.True(cone == null);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void CopterOnTheGroundSeesTheCrowdTakesOffFiresAndFallsWhenItsLifeIsGone()
+	{
+		Level();
+		CuteRioter prefab = RioterPrefab();
+		prefab.lifeMax = 1000;
+		CuteRioter rioter = Spawn(prefab, new Vector3(0, 0, 15));
+		var ground = new GameObject("Ground", typeof(BoxCollider));
+		ground.tag = "Terrain";
+		ground.transform.position = new Vector3(0, -0.5f, 0);
+		GameObject go = Inactive("Copter");
+		go.transform.position = new Vector3(0, 0.4f, 0);
+		go.AddComponent<Rigidbody>();
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<AudioSource>();
+		go.AddComponent<AutoAimSpec>();
+		Copter copter = go.AddComponent<Copter>();
+		copter.Graph = new GameObject("Graph", typeof(MeshRenderer), typeof(AudioSource)).transform;
+		copter.VisionCone = new GameObject("Cone", typeof(MeshRenderer), typeof(MeshCollider), typeof(PoliceDetector)).transform;
+		copter.VisionCone.GetComponent<Collider>().isTrigger = true;
+		copter.VisionCone.GetComponent<PoliceDetector>().CopterDetector = true;
+		copter.VisionCone.localPosition = new Vector3(0, 0, 10);
+		copter.VisionCone.localScale = new Vector3(4, 2, 20);
+		copter.DangerZone = new GameObject("Danger", typeof(MeshRenderer)).transform;
+		copter.GotoSphere = new GameObject("Goto").transform;
+		copter.LookatSphere = new GameObject("Lookat").transform;
+		copter.LookatSphere.localPosition = new Vector3(0, 0, 15);
+		copter.myGatling = new GameObject("GatlingPlace").transform;
+		copter.GatlingPrefab = GatlingPrefab();
+		copter.OverheatParticles = go.AddComponent<ParticleSystem>();
+		foreach (Transform t in new[] { copter.Graph, copter.VisionCone, copter.DangerZone, copter.GotoSphere, copter.LookatSphere, copter.myGatling })
+			t.SetParent(go.transform, false);
+		go.SetActive(true);
+
+		Assert.True(RunUntil(() => go.tag == "AutoAimable", 5));
+		Assert.True(RunUntil(() => rioter.life < rioter.lifeMax, 400));
+		Assert.True(copter.transform.position.y > 3);
+		Assert.Equal(0, (rioter.lifeMax - rioter.life) % 15);
+
+		copter.Damage(copter.Life);
+		EngineHost.Step();
+		Assert.True(go.GetComponent<Rigidbody>().useGravity);
+		Assert.Equal("Untagged", go.tag);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
