@@ -159,6 +159,38 @@ public class CopTests : GameTest
 
 	protected static T Cop<T>(Vector3 at) where T : CuteCop { return Spawn(CopPrefab<T>(), at); }
 
+	// A gatling copter waiting on the ground at the origin, its vision cone reaching 20 units ahead (+z).
+	protected static Copter Copter()
+{
+		var ground = new GameObject("Ground", typeof(BoxCollider));
+		ground.tag = "Terrain";
+		ground.transform.position = new Vector3(0, -0.5f, 0);
+		GameObject go = Inactive("Copter");
+		go.transform.position = new Vector3(0, 0.4f, 0);
+		go.AddComponent<Rigidbody>();
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<AudioSource>();
+		go.AddComponent<AutoAimSpec>();
+		Copter copter = go.AddComponent<Copter>();
+		copter.Graph = new GameObject("Graph", typeof(MeshRenderer), typeof(AudioSource)).transform;
+		copter.VisionCone = new GameObject("Cone", typeof(MeshRenderer), typeof(MeshCollider), typeof(PoliceDetector)).transform;
+		copter.VisionCone.GetComponent<Collider>().isTrigger = true;
+		copter.VisionCone.GetComponent<PoliceDetector>().CopterDetector = true;
+		copter.VisionCone.localPosition = new Vector3(0, 0, 10);
+		copter.VisionCone.localScale = new Vector3(4, 2, 20);
+		copter.DangerZone = new GameObject("Danger", typeof(MeshRenderer)).transform;
+		copter.GotoSphere = new GameObject("Goto").transform;
+		copter.LookatSphere = new GameObject("Lookat").transform;
+		copter.LookatSphere.localPosition = new Vector3(0, 0, 15);
+		copter.myGatling = new GameObject("GatlingPlace").transform;
+		copter.GatlingPrefab = GatlingPrefab();
+		copter.OverheatParticles = go.AddComponent<ParticleSystem>();
+		foreach (Transform t in new[] { copter.Graph, copter.VisionCone, copter.DangerZone, copter.GotoSphere, copter.LookatSphere, copter.myGatling })
+			t.SetParent(go.transform, false);
+		go.SetActive(true);
+		return copter;
+	}
+
 	// --- J13 ----------------------------------------------------------------------------------------
 
 	[Fact]
@@ -497,32 +529,8 @@ public class CopTests : GameTest
 		CuteRioter prefab = RioterPrefab();
 		prefab.lifeMax = 1000;
 		CuteRioter rioter = Spawn(prefab, new Vector3(0, 0, 15));
-		var ground = new GameObject("Ground", typeof(BoxCollider));
-		ground.tag = "Terrain";
-		ground.transform.position = new Vector3(0, -0.5f, 0);
-		GameObject go = Inactive("Copter");
-		go.transform.position = new Vector3(0, 0.4f, 0);
-		go.AddComponent<Rigidbody>();
-		go.AddComponent<BoxCollider>();
-		go.AddComponent<AudioSource>();
-		go.AddComponent<AutoAimSpec>();
-		Copter copter = go.AddComponent<Copter>();
-		copter.Graph = new GameObject("Graph", typeof(MeshRenderer), typeof(AudioSource)).transform;
-		copter.VisionCone = new GameObject("Cone", typeof(MeshRenderer), typeof(MeshCollider), typeof(PoliceDetector)).transform;
-		copter.VisionCone.GetComponent<Collider>().isTrigger = true;
-		copter.VisionCone.GetComponent<PoliceDetector>().CopterDetector = true;
-		copter.VisionCone.localPosition = new Vector3(0, 0, 10);
-		copter.VisionCone.localScale = new Vector3(4, 2, 20);
-		copter.DangerZone = new GameObject("Danger", typeof(MeshRenderer)).transform;
-		copter.GotoSphere = new GameObject("Goto").transform;
-		copter.LookatSphere = new GameObject("Lookat").transform;
-		copter.LookatSphere.localPosition = new Vector3(0, 0, 15);
-		copter.myGatling = new GameObject("GatlingPlace").transform;
-		copter.GatlingPrefab = GatlingPrefab();
-		copter.OverheatParticles = go.AddComponent<ParticleSystem>();
-		foreach (Transform t in new[] { copter.Graph, copter.VisionCone, copter.DangerZone, copter.GotoSphere, copter.LookatSphere, copter.myGatling })
-			t.SetParent(go.transform, false);
-		go.SetActive(true);
+		Copter copter = Copter();
+		GameObject go = copter.gameObject;
 
 		Assert.True(RunUntil(() => go.tag == "AutoAimable", 5));
 		Assert.True(RunUntil(() => rioter.life < rioter.lifeMax, 400));
@@ -533,6 +541,31 @@ public class CopTests : GameTest
 		EngineHost.Step();
 		Assert.True(go.GetComponent<Rigidbody>().useGravity);
 		Assert.Equal("Untagged", go.tag);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void CopterTriggerWakesItsCoptersForAnAwakeRioterOnly()
+	{
+		EngineHost.AddResource("Prefabs/Particles/PE - animalSleep", Prefab("Zzz", typeof(ParticleSystem)));
+		Level();
+		CuteRioter prefab = RioterPrefab();
+		prefab.GetComponent<SleepMode>().isSleeping = true;
+		prefab.GetComponent<SleepMode>().distanceCheckAwoke = 0;
+		Spawn(prefab, new Vector3(0, 0, -10));
+		Rioter(new Vector3(-10, 0, -10));
+		Copter copter = Copter();
+		var zone = new GameObject("Zone", typeof(BoxCollider), typeof(CopterTrigger));
+		zone.transform.position = new Vector3(0, 0, -10);
+		zone.transform.localScale = new Vector3(4, 2, 4);
+		zone.GetComponent<Collider>().isTrigger = true;
+		zone.GetComponent<CopterTrigger>().copters = new[] { copter };
+		EngineHost.Step(10);
+		Assert.NotEqual("AutoAimable", copter.tag);
+
+		EngineHost.SetAxis("Horizontal", 1);
+		Assert.True(RunUntil(() => copter.tag == "AutoAimable", 120));
+		Assert.True(RunUntil(() => copter.transform.position.y > 1, 120));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
