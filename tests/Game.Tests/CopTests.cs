@@ -568,4 +568,60 @@ public class CopTests : GameTest
 		Assert.True(RunUntil(() => copter.transform.position.y > 1, 120));
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void WallClimberSpotsTheCrowdShootsAndIsKnockedOffItsWallThenBroken()
+	{
+		Level();
+		CuteRioter prefab = RioterPrefab();
+		prefab.lifeMax = 1000;
+		CuteRioter rioter = Spawn(prefab, new Vector3(8, 0, 0));
+		var block = new GameObject("Block", typeof(Building));
+		block.GetComponent<Building>().RDC_MeshKey = "Block";
+		var storey = new GameObject("Level", typeof(Rigidbody), typeof(BoxCollider), typeof(MeshRenderer), typeof(BuildingLevel));
+		storey.transform.parent = block.transform;
+		storey.transform.localPosition = new Vector3(0, 5, 0);
+		storey.transform.localScale = new Vector3(6, 10, 6);
+		Add<BuildingSurfaceFinder>().Shapes = new[] { new BuildingShape { MeshKey = "Block", RightSize = new Vector3(3, 2, 2) } };
+
+		GameObject go = Inactive("Climber");
+		go.transform.position = new Vector3(3.5f, 5, 0);
+		go.AddComponent<NavMeshObstacle>();
+		go.AddComponent<AutoAimSpec>();
+		go.AddComponent<MeshRenderer>();
+		go.AddComponent<ParticleSystem>();
+		WallClimber climber = go.AddComponent<WallClimber>();
+		climber.MyHitBox = go.AddComponent<MeleeHitBox>();
+		climber.GatlingPrefab = GatlingPrefab();
+		climber.GlassRender = go.GetComponent<MeshRenderer>();
+		climber.StunParts = climber.ImpactOnWall = go.GetComponent<ParticleSystem>();
+		climber.FallHeightCurve = climber.FallProgCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		foreach (string part in new[] { "Gatling", "Wheels", "WheelsGraph", "VisionCone", "BallPivot" })
+			new GameObject(part).transform.SetParent(go.transform, false);
+		climber.myPrevGatling = go.transform.GetChild(0);
+		climber.myPrevGatling.localPosition = new Vector3(0, 3, 0);
+		climber.Wheels = go.transform.GetChild(1);
+		climber.WheelsGraph = go.transform.GetChild(2);
+		climber.VisionCone = go.transform.GetChild(3);
+		climber.BallPivot = go.transform.GetChild(4);
+		go.SetActive(true);
+
+		Assert.True(RunUntil(() => climber.myMode == WallClimber.ClimberMode.SeenRioters, 120));
+		Assert.True(Vector3.Distance(Vector3.right, climber.transform.up) < 1e-4f);
+		Assert.True(RunUntil(() => rioter.life < rioter.lifeMax, 200));
+
+		climber.PropDamage();
+		climber.PropDamage();
+		Assert.Equal(WallClimber.ClimberMode.SeenRioters, climber.myMode);
+		climber.PropDamage();
+		Assert.Equal(WallClimber.ClimberMode.Falling, climber.myMode);
+		Assert.True(RunUntil(() => climber.myMode == WallClimber.ClimberMode.OnGround, 120));
+		Assert.Equal(0, climber.transform.position.y, 3);
+		climber.PropDamage();
+		Assert.True(climber != null);
+		climber.PropDamage();
+		EngineHost.Step();
+		Assert.True(climber == null);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
