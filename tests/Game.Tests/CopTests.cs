@@ -38,10 +38,10 @@ public class CopTests : GameTest
 		return go;
 	}
 
-	protected static void Level()
+	static void Level()
 	{
 		GameObject effect = Prefab("Effect", typeof(ParticleSystem));
-		foreach (string p in new[] { "PE - DashRioter", "PE - DoubleDashRioter", "PE - PickupProp", "PE - ChargeComplete", "PE - RiotChargeLoad", "PE - animaWaken" })
+		foreach (string p in new[] { "PE - DashRioter", "PE - DoubleDashRioter", "PE - PickupProp", "PE - ChargeComplete", "PE - RiotChargeLoad" })
 			EngineHost.AddResource("Prefabs/Particles/" + p, effect);
 		EngineHost.AddResource("Prefabs/Signs&Feedbacks/WarningSign", Prefab("WarningSign", typeof(MeshRenderer)));
 		new GameObject("CanvasMainUI");
@@ -77,7 +77,7 @@ public class CopTests : GameTest
 		return p;
 	}
 
-	protected static T Spawn<T>(T prefab, Vector3 at) where T : Component
+	static T Spawn<T>(T prefab, Vector3 at) where T : Component
 	{
 		return ((GameObject)Object.Instantiate(prefab.gameObject, at, Quaternion.identity)).GetComponent<T>();
 	}
@@ -93,7 +93,7 @@ public class CopTests : GameTest
 		return go;
 	}
 
-	protected static CuteRioter RioterPrefab()
+	static CuteRioter RioterPrefab()
 	{
 		GameObject go = Character("Rioter");
 		GameObject heads = Part(go, "Heads");
@@ -114,10 +114,10 @@ public class CopTests : GameTest
 		return r;
 	}
 
-	protected static CuteRioter Rioter(Vector3 at) { return Spawn(RioterPrefab(), at); }
+	static CuteRioter Rioter(Vector3 at) { return Spawn(RioterPrefab(), at); }
 
 	// A gatling of the cops: its barrel first, three muzzles below it, pooled slow bullets.
-	protected static Transform GatlingPrefab()
+	static Transform GatlingPrefab()
 	{
 		GameObject go = Prefab("Gatling", typeof(Rigidbody), typeof(BoxCollider), typeof(Props), typeof(Animator), typeof(MeshRenderer), typeof(ParticleSystem), typeof(Gatling));
 		Gatling gun = go.GetComponent<Gatling>();
@@ -143,7 +143,7 @@ public class CopTests : GameTest
 	}
 
 	// A cop of the given kind, facing +z, its vision cone (a trigger) 3 units ahead.
-	protected static T CopPrefab<T>() where T : CuteCop
+	static T CopPrefab<T>() where T : CuteCop
 	{
 		GameObject go = Character("Cop");
 		GameObject cone = Part(go, "Cone", typeof(MeshRenderer), typeof(MeshCollider), typeof(PoliceDetector));
@@ -157,11 +157,11 @@ public class CopTests : GameTest
 		return cop;
 	}
 
-	protected static T Cop<T>(Vector3 at) where T : CuteCop { return Spawn(CopPrefab<T>(), at); }
+	static T Cop<T>(Vector3 at) where T : CuteCop { return Spawn(CopPrefab<T>(), at); }
 
 	// A gatling copter waiting on the ground at the origin, its vision cone reaching 20 units ahead (+z).
-	protected static Copter Copter()
-{
+	static Copter Copter()
+	{
 		var ground = new GameObject("Ground", typeof(BoxCollider));
 		ground.tag = "Terrain";
 		ground.transform.position = new Vector3(0, -0.5f, 0);
@@ -250,6 +250,48 @@ public class CopTests : GameTest
 		foreach (CuteCharacters cop in PlayerController.copsActive.ToArray()) cop.DamagesReceived(500, rioter.gameObject);
 		Assert.True(RunUntil(() => barrack.BarrackDestroyed.activeSelf, 200));
 		Assert.True(barrack.Gyrophare == null);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ABumpFromBehindMakesACopInvestigateAndADashHurtsIt()
+	{
+		Level();
+		CuteRioter rioter = Rioter(new Vector3(0, 0, -3));
+		CuteCop bumped = Cop<CuteCop>(Vector3.zero);
+		CuteCop dashed = Cop<CuteCop>(new Vector3(0, 0, 20));
+		EngineHost.SetAxis("Vertical", 1);
+		Assert.True(RunUntil(() => bumped.investigating, 60));
+		Assert.False(bumped.alerted);
+
+		rioter.transform.position = new Vector3(0, 0, 14);
+		EngineHost.SetButton("Dash", true);
+		Assert.True(RunUntil(() => dashed.life < dashed.lifeMax, 30));
+		Assert.Equal(dashed.lifeMax - PlayerController.instance.dashDamages, dashed.life);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void SpiderTankFollowsTheCrowdThenMarksItsSpotAndStrikesItWithItsCoil()
+	{
+		Level();
+		CuteRioter prefab = RioterPrefab();
+		prefab.lifeMax = 1000;
+		CuteRioter rioter = Spawn(prefab, new Vector3(0, 0, 4));
+		CuteCopSpiderTank tank = CopPrefab<CuteCopSpiderTank>();
+		tank.typeCops = CuteCop.CopType.SpiderTank;
+		tank.spiderTankTimeFollow = 1;
+		tank.DangerArea = Part(tank.gameObject, "DangerArea", typeof(MeshRenderer)).transform;
+		GameObject coil = Part(Part(tank.transform.GetChild(0).gameObject, "bone_weapon"), "Coil", typeof(Rigidbody), typeof(BoxCollider), typeof(ParticleSystem), typeof(Props), typeof(TeslaCoilEditor), typeof(TeslaCoil));
+		coil.GetComponent<TeslaCoil>().partImpact = coil.GetComponent<TeslaCoil>().ShinePart = coil.GetComponent<ParticleSystem>();
+		tank = Spawn(tank, Vector3.zero);
+
+		Assert.True(RunUntil(() => tank.spiderTankMode == 0, 10));
+		Assert.True(RunUntil(() => tank.spiderTankMode == 1, 120));
+		Assert.True(RunUntil(() => tank.DangerArea.localScale.x > 0, 120));
+		Assert.True(RunUntil(() => tank.spiderTankMode == 0, 200));
+		Assert.Equal(Vector3.zero, tank.DangerArea.localScale);
+		Assert.True(rioter.life <= rioter.lifeMax - 100);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
