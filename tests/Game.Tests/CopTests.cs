@@ -296,6 +296,38 @@ public class CopTests : GameTest
 	}
 
 	[Fact]
+	public void WreckerSwingsAimsAndLaunchesItsBallThenLeavesItToTheCrowd()
+	{
+		Level();
+		CuteRioter rioter = Rioter(new Vector3(0, 0, 4));
+		GameObject ball = Prefab("WreckBall", typeof(LineRenderer), typeof(Rigidbody), typeof(BoxCollider), typeof(Props), typeof(WreckBallProp));
+		WreckBallProp wreck = ball.GetComponent<WreckBallProp>();
+		wreck.myBody = ball.GetComponent<Rigidbody>();
+		wreck.myBall = Part(ball, "Ball", typeof(SphereCollider), typeof(WreckingBall)).transform;
+		wreck.myBall.GetComponent<WreckingBall>().ChainBox = ball.GetComponent<BoxCollider>();
+		wreck.myHandle = Part(ball, "Handle").transform;
+		CuteCopWrecker prefab = CopPrefab<CuteCopWrecker>();
+		prefab.typeCops = CuteCop.CopType.Wrecker;
+		prefab.WreckingBall = ball.transform;
+		prefab.DangerLine = Part(prefab.gameObject, "DangerLine", typeof(MeshRenderer)).transform;
+		prefab.DangerRing = Part(prefab.gameObject, "DangerRing", typeof(MeshRenderer)).transform;
+		prefab.BallRef = Part(prefab.gameObject, "BallRef", typeof(MeshRenderer)).transform;
+		Part(prefab.BallRef.gameObject, "BallPlace");
+		prefab.HandleRef = Part(prefab.gameObject, "HandleRef").transform;
+		prefab.ScaleElementCurve = new AnimationCurve(new Keyframe(0, 1));
+		CuteCopWrecker wrecker = Spawn(prefab, Vector3.zero);
+
+		Assert.True(RunUntil(() => wrecker.DangerLine.localScale.x > 0, 400));
+		Assert.True(RunUntil(() => wrecker.DangerLine.localScale.x == 0, 200));
+		wrecker.DamagesReceived(500, rioter.gameObject);
+		EngineHost.Step();
+		wreck = Object.FindObjectOfType<WreckBallProp>();
+		Assert.Equal(WreckBallProp.WreckBallCarryMode.NotCarried, wreck.CarryMode);
+		Assert.True(wreck.GetComponent<Props>().canBeCarried);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
 	public void NinjaDodgesAHitInSmokeThenIsOpenForAWhile()
 	{
 		Level();
