@@ -24,7 +24,7 @@ namespace UnityEngine
 	{
 		Keyframe[] m_Keys;
 
-		public AnimationCurve() : this(null) { }
+		public AnimationCurve() : this(new Keyframe[0]) { }
 
 		public AnimationCurve(params Keyframe[] keys)
 		{
