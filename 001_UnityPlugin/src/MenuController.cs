@@ -182,7 +182,7 @@ public class MenuController : MonoBehaviour
       horizontalLeftJoystick = Input.GetAxis("Horizontal Left Joystick");
 
       // Launching only works with the camera settled on the normal view and a poster focused. The
-      // fade prefab carries the level name.
+      // fade prefab plays the transition to the level.
       if (Input.GetButtonDown("Attack") && ModeTrailer == 0 && Vector3.Distance(transform.position, CamPosNormal) < 0.1f && levelSelected != string.Empty)
       {
          if (menutarget == MenuTarget.PosterTokyo || menutarget == MenuTarget.PosterParis)
@@ -192,7 +192,7 @@ public class MenuController : MonoBehaviour
             if (FadeTransitionScript.Instance == null)
             {
                GameObject fadeTransition = Instantiate(Resources.Load("Prefabs/Divers/FadeTransition", typeof(GameObject))) as GameObject;
-               fadeTransition.GetComponent<FadeTransitionScript>().leveltarget = levelSelected;
+               fadeTransition.GetComponent<FadeTransitionScript>().PlayTransition(levelSelected);
             }
          }
       }

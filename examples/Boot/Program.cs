@@ -24,6 +24,15 @@ public static class Boot
 
     public static void OpenFirstScene()
     {
+        AddFadeTransitionPrefab();
+
+        // The first scene.
+        new GameObject("HudCamera").AddComponent<Camera>();
+        new GameObject("GameInitialization").AddComponent<GameInitialization>();
+    }
+
+    public static void AddFadeTransitionPrefab()
+    {
         // Prefabs/Divers/FadeTransition: the black overlay with the loading sprite as first child, the logo and the stripes.
         GameObject fade = EngineHost.CreatePrefab("FadeTransition");
         fade.AddComponent<MeshRenderer>();
@@ -43,9 +52,5 @@ public static class Boot
         transition.LoadingCop = EngineHost.CreateAsset<Texture2D>("LoadingCop");
         transition.LoadingRioter = EngineHost.CreateAsset<Texture2D>("LoadingRioter");
         EngineHost.AddResource("Prefabs/Divers/FadeTransition", fade);
-
-        // The first scene.
-        new GameObject("HudCamera").AddComponent<Camera>();
-        new GameObject("GameInitialization").AddComponent<GameInitialization>();
     }
 }

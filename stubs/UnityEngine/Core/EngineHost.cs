@@ -459,7 +459,7 @@ namespace UnityEngine
                 Type t = f.FieldType;
                 if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
                 object v = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0)
-                    : t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : null;
+                    : t == typeof(AnimationCurve) ? new AnimationCurve() : t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : null;
                 if (v == null) continue;
                 f.SetValue(target, v);
                 if (!t.IsArray && !(v is IList) && v.GetType().Assembly != typeof(Object).Assembly) FillSerialized(v, depth + 1);

@@ -66,7 +66,9 @@ namespace UnityEngine
                 foreach (Component c in go.components)
                     if (type.IsInstanceOfType(c)) found.Add(c);
             }
-            return found.ToArray();
+            Array typed = Array.CreateInstance(type, found.Count);
+            Array.Copy(found.ToArray(), typed, found.Count);
+            return (Object[])typed;
         }
 
         public static Object Instantiate(Object original) { return EngineHost.Clone(original, null, null); }

@@ -1,0 +1,377 @@
+// J6 (main menu), J7 (perk shop), J8 (city map), J4 (settings), J27 (score of a finished level), J28 (heads).
+using System;
+using System.IO;
+using System.Reflection;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using Xunit;
+
+public class MenuTests : GameTest
+{
+	// --- the scene: the menu level as its objects and prefabs hold it ---------------------------------
+
+	static readonly Font font = EngineHost.CreateAsset<Font>("Arial");
+
+	static Transform Obj(string name, Transform parent, params Type[] types)
+	{
+		var go = new GameObject(name, types);
+		if (parent != null) go.transform.SetParent(parent, false);
+		return go.transform;
+	}
+
+	static T Obj<T>(string name, Transform parent, params Type[] types) where T : Component
+	{
+		Transform t = Obj(name, parent, types);
+		if (typeof(T) != typeof(TextMesh)) return t.GetComponent<T>() ?? t.gameObject.AddComponent<T>();
+		t.gameObject.AddComponent<MeshRenderer>();
+		TextMesh text = t.gameObject.AddComponent<TextMesh>();
+		text.font = font;
+		return text as T;
+	}
+
+	// A fresh save in memory and none on disk; the level asked loaded; the sound manager, the fade prefab and the HUD camera.
+	static Transform Level(string level)
+	{
+		foreach (string f in Directory.GetFiles(Home, "*", SearchOption.AllDirectories)) File.Delete(f);
+		MainMenu.EventMode = false; PromoScreen.SeenByPlayer = false; PromoScreen.MustQuit = false;
+		MainMenu.MenuComeBackScreen = MainMenu.MenuScreen.IntroTitle; MainMenu.levelstoplay.Clear(); MainMenu.TownPlayed = MainMenu.DistrictSelect = 0;
+		SaveLoad.CurrentSave = new Save();
+		SaveLoad.ResetEverything();
+		Application.LoadLevel(level);
+		EngineHost.Step();
+		Boot.AddFadeTransitionPrefab();
+		Obj("HudCamera", null, typeof(Camera));
+		Transform root = Obj("Scene", null);
+		root.gameObject.SetActive(false);
+		Sound sound = Obj<Sound>("Sound", root);
+		sound.mixer = EngineHost.CreateAsset<AudioMixer>("Mixer");
+		GameObject snd = EngineHost.CreatePrefab("Snd");
+		snd.AddComponent<AudioSource>(); snd.AddComponent<Script_SoundEffect>();
+		sound.SoundPrefab = snd.transform;
+		AudioClip clip = EngineHost.CreateAsset<AudioClip>("Clip");
+		foreach (FieldInfo f in typeof(Sound).GetFields())
+		{
+			if (f.GetValue(sound) is SoundEffect_Cluster c) c.mysound = new[] { clip };
+			if (f.GetValue(sound) is SoundEffect_Simple s) s.mysound = clip;
+		}
+		return root;
+	}
+
+	static Transform Points(Transform parent, int n, params Type[] types)
+	{
+		for (int i = 0; i < n; i++) Obj("P" + i, parent, types).localPosition = new Vector3(-i, 0, 0);
+		return parent;
+	}
+
+	// One town of the city map: districts in a row, each leading to the next.
+	static LevelSelector Map(Transform preview, string name, int town, int districts)
+	{
+		Obj(name + "Cont", preview.Find("LinkContainers"));
+		LevelSelector map = Obj<LevelSelector>(name, preview);
+		Points(map.transform, districts, typeof(SpriteRenderer));
+		map.TownID = town; map.KeyPrefs = name + "_";
+		map.Selector = Obj("Selector", preview, typeof(MeshRenderer)).gameObject;
+		map.RingSelector = Obj("Ring", preview, typeof(MeshRenderer)).gameObject;
+		map.LevelName = Obj<TextMesh>("LevelName", preview);
+		Obj("Cadre", Obj("Frame", map.LevelName.transform), typeof(MeshRenderer));
+		map.bestrank = Obj<TextMesh>("BestRank", preview);
+		map.bestrankframe = Obj<SpriteRenderer>("BestRankFrame", preview);
+		map.sparklesref = Obj("Sparkles", preview, typeof(ParticleSystem));
+		map.Color1_Rank = map.Color2_Rank = new Color[7];
+		map.RankNames = new[] { "S", "A", "B", "C", "D", "E", "SSS" };
+		map.links = new List<LevelMapLink>();
+		for (int i = 0; i < districts; i++)
+			map.links.Add(new LevelMapLink { Name = name + (i + 1), SceneName = "Level" + name + "0" + (i + 1), Point = map.transform.GetChild(i).gameObject,
+				LinkedPoints = i + 1 < districts ? new[] { map.transform.GetChild(i + 1).gameObject } : new GameObject[0],
+				ThumbNail = EngineHost.CreateAsset<Sprite>(name + i), AnimalsInside = new List<int> { 7 + i, 20 + i } });
+		return map;
+	}
+
+	static MainMenu Menu()
+	{
+		Transform root = Level("MenuFinal");
+		GameObject flag = EngineHost.CreatePrefab("MiniFlag");
+		Points(flag.transform, 5, typeof(Animation));
+		PreviewDistricts preview = Obj<PreviewDistricts>("Map", root);
+		preview.MiniFlagPrefab = flag.transform;
+		preview.Preview = Obj("Preview", root, typeof(SpriteRenderer));
+		preview.RankAndHeads = Obj<TextMesh>("RankAndHeads", root);
+		preview.Sign = Obj("Sign", root);
+		preview.SignText = Obj<TextMesh>("SignText", root);
+		Obj("LinkContainers", preview.transform);
+		Obj("Cylinder", preview.transform, typeof(MeshRenderer));
+		Obj("Cube", preview.transform, typeof(MeshRenderer));
+
+		Transform cam = Obj("MainMenuCam", root, typeof(Camera), typeof(AudioSource), typeof(SSAOEffect), typeof(Bloom), typeof(AntialiasingAsPostEffect), typeof(MainMenu_Editor));
+		cam.gameObject.tag = "MainCamera";
+		Obj("Music", cam, typeof(AudioSource), typeof(ParticleSystem));
+		Obj("Music2", cam, typeof(AudioSource));
+		MainMenu menu = cam.gameObject.AddComponent<MainMenu>();
+		menu.myCam = cam.GetComponent<Camera>();
+		menu.maps = new[] { Map(preview.transform, "Tokyo", 0, 2), Map(preview.transform, "Paris", 1, 2), Map(preview.transform, "Miami", 2, 2),
+			Map(preview.transform, "Reykjavik", 3, 2), Map(preview.transform, "Anarland", 4, 8), Map(preview.transform, "Event", 5, 2) };
+		menu.SelectorEvent = menu.maps[5];
+		menu.CamPoints = new Transform[10];
+		for (int i = 0; i < 10; i++) (menu.CamPoints[i] = Obj("CamPoint" + i, root)).position = new Vector3(0, 0, 10 * i);
+		menu.Posters = new Transform[7];
+		for (int i = 0; i < 7; i++) menu.Posters[i] = Points(Obj("Poster" + i, root, typeof(SpriteRenderer)), 2);
+		menu.sprays = new Spray_SelfAppear[2];
+		for (int i = 0; i < 2; i++)
+		{
+			menu.sprays[i] = Obj<Spray_SelfAppear>("Spray" + i, root, typeof(MeshRenderer), typeof(AudioSource));
+			Obj("Particles", Obj("Particles", menu.sprays[i].transform, typeof(ParticleSystem)), typeof(ParticleSystem));
+		}
+		menu.HoverQuad = Obj("HoverQuad", root);
+		menu.DistrictName = Obj<TextMesh>("DistrictName", root);
+		Obj<TextMesh>("Shadow", menu.DistrictName.transform);
+		menu.RioterContainer = Obj("Rioters", root);
+		menu.myCredits = Obj<MenuCredits>("Credits", root);
+		menu.TokyoPoster = menu.Posters[1].GetComponent<SpriteRenderer>();
+		menu.TitleMenu = Obj<MenuOptions>("TitleMenu", root);
+		menu.TitleMenu.texts = new TextMesh[4];
+		for (int i = 0; i < 4; i++) menu.TitleMenu.texts[i] = Obj<TextMesh>("Text" + i, menu.TitleMenu.transform);
+		menu.Spray = Obj<ParticleSystem>("Spray", root);
+		Obj("Drops", menu.Spray.transform, typeof(ParticleSystem));
+		menu.PressStartText = Obj<Text>("PressStart", root);
+		menu.StainPressStart = Obj("Stain", root, typeof(ParticleSystem));
+		menu.BackgroundBuildings = new GameObject[5];
+		for (int i = 0; i < 5; i++) menu.BackgroundBuildings[i] = Obj("City" + i, root).gameObject;
+		menu.LandMarksPerCity = new GameObject[5];
+		menu.DestroyedLandMarksPerCity = new GameObject[5];
+		menu.DirectionalLight = Obj<Light>("Directional Light", root);
+		menu.TitleRender = Obj<MeshRenderer>("Title", root, typeof(AudioSource));
+		Obj("Glow", menu.TitleRender.transform, typeof(MeshRenderer));
+		menu.ScreenshotPromo = Obj<PromoScreen>("Promo", root);
+		menu.ScreenshotPromo.background = Obj<Image>("Back", root);
+		menu.ScreenshotPromo.screens = new[] { Obj("Screen", root).gameObject };
+		menu.PreviewSprite = Obj<SpriteRenderer>("PreviewSprite", root);
+		menu.SettingsScr = Settings(root, cam);
+		Obj("Indic_PosterDispenser", root);
+		Obj("Table", root);
+		return menu;
+	}
+
+	// The settings screen with its panel and option prefabs: music volume, camera speed, quality, resolution, a key.
+	static SettingScreen Settings(Transform root, Transform cam)
+	{
+		SettingScreen s = Obj<SettingScreen>("Settings", root);
+		Obj<TextMesh>("ScreenName", s.transform);
+		s.optionsMainParent = Obj("Options", s.transform).gameObject;
+		s.MixerForLowPass = EngineHost.CreateAsset<AudioMixer>("LowPass");
+		s.prefabPanel = EngineHost.CreatePrefab("Panel");
+		Obj("Content", s.prefabPanel.transform, typeof(RectTransform));
+		Obj("Scroller", s.prefabPanel.transform, typeof(ScrollRect));
+		s.prefabOptions = EngineHost.CreatePrefab("Option");
+		s.prefabOptions.AddComponent<RectTransform>(); s.prefabOptions.AddComponent<SettingScreenOption>();
+		foreach (string n in new[] { "Icon", "Back", "Switch", "GaugeBack", "GaugeFill" }) Obj(n, s.prefabOptions.transform, typeof(Image));
+		Obj("Title", s.prefabOptions.transform, typeof(Text));
+		Obj("SwitchText", s.prefabOptions.transform, typeof(Text), typeof(SettingScreenOptionSwitch));
+		s.optionsBaton = EngineHost.CreatePrefab("Baton");
+		s.optionsBaton.AddComponent<Image>(); s.optionsBaton.AddComponent<SettingScreenOption>();
+		s.screenResolutions = new[] { new Vector2(0, 0), new Vector2(1280, 720), new Vector2(1920, 1080), new Vector2(3840, 2160) };
+		s.settingPanels = new[] { new SettingPanel { settingElements = new[] {
+			new SettingElement { keyId = "Settings_MusicVol", type = SettingScreen.SettingType.Bar },
+			new SettingElement { keyId = "Settings_CamRotation_Speed", type = SettingScreen.SettingType.Bar },
+			new SettingElement { keyId = "ShadowQuality", type = SettingScreen.SettingType.SwitchText, switches = new[] { "Low", "Medium", "High" } },
+			new SettingElement { keyId = "Resolution", type = SettingScreen.SettingType.SwitchText },
+			new SettingElement { keyId = "Input_Attack", type = SettingScreen.SettingType.Input, keyCode = KeyCode.Space } } } };
+		return s;
+	}
+
+	static object F(object o, string n) { return o.GetType().GetField(n, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o); }
+
+	// A pad button pressed for one frame, then the frames after it.
+	static void Press(string button, int frames = 1)
+	{
+		EngineHost.SetButton(button, true);
+		EngineHost.Step();
+		EngineHost.SetButton(button, false);
+		EngineHost.Step(frames);
+	}
+
+	// The left stick pushed for one frame (Horizontal/Vertical Left Joystick), then the frames after it.
+	static void Stick(string axis, float value, int frames = 1)
+	{
+		EngineHost.SetAxis(axis + " Left Joystick", value);
+		EngineHost.Step();
+		EngineHost.SetAxis(axis + " Left Joystick", 0);
+		EngineHost.Step(frames);
+	}
+
+	// --- J6: the main menu ------------------------------------------------------------------------------
+
+	// Runs the menu scene from its start, the intro skipped, to the given screen.
+	static MainMenu OpenMenu(MainMenu menu, MainMenu.MenuScreen screen)
+	{
+		menu.transform.root.gameObject.SetActive(true);
+		Press("Attack");
+		Assert.True(RunUntil(() => menu.currentScreen == MainMenu.MenuScreen.PressStart || menu.currentScreen == screen, 300));
+		if (screen == MainMenu.MenuScreen.Title) Press("Attack");
+		Assert.True(RunUntil(() => menu.currentScreen == screen, 300));
+		return menu;
+	}
+
+	[Fact]
+	public void TitleMenuReachesOptionsCreditsAndQuit()
+	{
+		MainMenu menu = Menu();
+		SaveLoad.SetInt("Progress_IntroLevel", 1);
+		OpenMenu(menu, MainMenu.MenuScreen.Title);
+		Stick("Vertical", -1);
+		Press("Attack");
+		Assert.True(RunUntil(() => menu.currentScreen == MainMenu.MenuScreen.Options));
+		Assert.True(menu.SettingsScr.Active);
+		Press("Cancel");
+		Assert.True(RunUntil(() => menu.currentScreen == MainMenu.MenuScreen.Title));
+		Assert.False(menu.SettingsScr.Active);
+
+		Stick("Vertical", -1);
+		Press("Attack", 60);
+		Assert.Equal(MainMenu.MenuScreen.Credits, menu.currentScreen);
+		Assert.True(menu.myCredits.transform.localPosition.y > 0);
+		Press("Cancel", 40);
+		Assert.Equal(Vector3.zero, menu.myCredits.transform.localPosition);
+
+		Stick("Vertical", -1);
+		Press("Attack");
+		Assert.True(EngineHost.QuitRequested);
+		Assert.Equal("MenuFinal", Application.loadedLevelName);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void FirstStartOnAFreshSaveLoadsTheTutorialLevel()
+	{
+		OpenMenu(Menu(), MainMenu.MenuScreen.PressStart);
+		Press("Attack");
+		Assert.True(RunUntil(() => Application.loadedLevelName != "MenuFinal"));
+		Assert.Equal("LevelTokyoIntroLevel", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void EventModeQuitShowsThePromoScreenFirst()
+	{
+		try
+		{
+			MainMenu menu = Menu();
+			MainMenu.EventMode = true;
+			SaveLoad.SetInt("Progress_IntroLevel", 1);
+			OpenMenu(menu, MainMenu.MenuScreen.Title);
+			Assert.Equal("Quit", menu.TitleMenu.texts[1].text);
+			Stick("Vertical", -1);
+			Stick("Vertical", -1);
+			Press("Attack", 90);
+			Assert.False(menu.enabled);
+			Assert.False(EngineHost.QuitRequested);
+			Assert.Equal(1, SaveLoad.GetInt("HasSeenDemoCompletion", -1));
+			Press("Attack");
+			Assert.True(EngineHost.QuitRequested);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+		finally { MainMenu.EventMode = false; SaveLoad.FixSaveName(); }
+	}
+
+	[Fact]
+	public void PosterMenuLoadsTheLevelOfThePosterChosenWithTheStick()
+	{
+		Transform root = Level("Menu");
+		MenuController menu = Obj<MenuController>("Main Camera", root);
+		menu.TVTex = EngineHost.CreateAsset<MovieTexture>("Trailer");
+		menu.TV = Obj("TV", root, typeof(MeshRenderer), typeof(AudioSource));
+		menu.ShutDown = Obj("ShutDown", root);
+		menu.tokyoPoster = Obj("Tokyo", root, typeof(MeshRenderer), typeof(Animation)).gameObject;
+		menu.parisPoster = Obj("Paris", root, typeof(MeshRenderer), typeof(Animation)).gameObject;
+		root.gameObject.SetActive(true);
+		Stick("Horizontal", -1);
+		Press("Attack");
+		Assert.True(RunUntil(() => Application.loadedLevelName != "Menu"));
+		Assert.Equal("NiveauTokyoTest", Application.loadedLevelName);
+	}
+
+	static void Click(Camera cam, Transform button)
+	{
+		EngineHost.SetMousePosition(cam.WorldToScreenPoint(button.position));
+		EngineHost.Step();
+		EngineHost.SetKey(KeyCode.Mouse0, true);
+		EngineHost.Step();
+		EngineHost.SetKey(KeyCode.Mouse0, false);
+		EngineHost.Step();
+	}
+
+	[Fact]
+	public void MenuButtonsAnswerTheMouse()
+	{
+		Transform root = Level("Menu");
+		Camera cam = Obj<Camera>("Main Camera", root);
+		cam.tag = "MainCamera";
+		btnLoadScene play = Obj<btnLoadScene>("Play", root, typeof(BoxCollider), typeof(btnAnimHover));
+		play.transform.position = new Vector3(-2, 0, 10);
+		play.sceneToLoad = "LevelTokyo01";
+		Animation text = Obj<Animation>("PlayText", root);
+		play.GetComponent<btnAnimHover>().btnGameobject = text.gameObject;
+		btnCredits credits = Obj<btnCredits>("Credits", root, typeof(BoxCollider));
+		credits.transform.position = new Vector3(2, 0, 10);
+		credits.posToGo = Obj("CreditsView", root).gameObject;
+		credits.posToGo.transform.position = new Vector3(0, 1, -5);
+		root.gameObject.SetActive(true);
+
+		EngineHost.SetMousePosition(cam.WorldToScreenPoint(play.transform.position));
+		EngineHost.Step();
+		Assert.True(text.isPlaying);
+		Click(cam, credits.transform);
+		Assert.Equal(-1, text["newAnimScaleUp"].speed);
+		EngineHost.Step(150);
+		Assert.Equal(new Vector3(0, 1, -5), cam.transform.position);
+		Click(cam, play.transform);
+		Assert.Equal("LevelTokyo01", Application.loadedLevelName);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// --- J8: the city map -------------------------------------------------------------------------------
+
+	// The menu back from a level, on the map of Tokyo, with the first district done (rank A, one of its two heads found).
+	static MainMenu TokyoMap(int secondDistrict)
+	{
+		MainMenu menu = Menu();
+		MainMenu.MenuComeBackScreen = MainMenu.MenuScreen.DistrictSelect;
+		SaveLoad.SetInt("Tokyo_0", 1);
+		SaveLoad.SetInt("Tokyo_0_Rank", 1);
+		SaveLoad.SetInt("Tokyo_1", secondDistrict);
+		SaveLoad.SetInt("Head_7", 0);
+		menu.transform.root.gameObject.SetActive(true);
+		EngineHost.Step(130);
+		return menu;
+	}
+
+	[Fact]
+	public void MapShowsRankAndHeadsOfEachDistrictAndStartsTheChosenOne()
+	{
+		TokyoMap(0);
+		TextMesh shown = PreviewDistricts.instance.RankAndHeads;
+		Assert.Equal("A  1/2", shown.text);
+		Stick("Horizontal", 1);
+		Assert.Equal("0/2", shown.text);
+		Press("Attack", 30);
+		Assert.True(PreviewDistricts.instance.ShowSign);
+		Press("Attack");
+		Assert.True(RunUntil(() => Application.loadedLevelName != "MenuFinal"));
+		Assert.Equal("LevelTokyo02", Application.loadedLevelName);
+		Assert.Equal("Tokyo_1", MainMenu.LevelPlayingKey);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void LockedDistrictShowsNothingAndIsNotStarted()
+	{
+		MainMenu menu = TokyoMap(-1);
+		Stick("Horizontal", 1);
+		Assert.Equal("", PreviewDistricts.instance.RankAndHeads.text);
+		EngineHost.Step(10);
+		Assert.Equal("?????", menu.maps[0].LevelName.text);
+		Press("Attack", 30);
+		Assert.False(PreviewDistricts.instance.ShowSign);
+		Assert.Equal("MenuFinal", Application.loadedLevelName);
+	}
+}
