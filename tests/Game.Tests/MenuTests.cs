@@ -32,13 +32,16 @@ public class MenuTests : GameTest
 	}
 
 	// A fresh save in memory and none on disk; the level asked loaded; the sound manager, the fade prefab and the HUD camera.
-	static Transform Level(string level)
+	static Transform Level(string level, bool freshSave = true)
 	{
-		foreach (string f in Directory.GetFiles(Home, "*", SearchOption.AllDirectories)) File.Delete(f);
-		MainMenu.EventMode = false; PromoScreen.SeenByPlayer = false; PromoScreen.MustQuit = false;
-		MainMenu.MenuComeBackScreen = MainMenu.MenuScreen.IntroTitle; MainMenu.levelstoplay.Clear(); MainMenu.TownPlayed = MainMenu.DistrictSelect = 0;
-		SaveLoad.CurrentSave = new Save();
-		SaveLoad.ResetEverything();
+		if (freshSave)
+		{
+			foreach (string f in Directory.GetFiles(Home, "*", SearchOption.AllDirectories)) File.Delete(f);
+			MainMenu.EventMode = false; PromoScreen.SeenByPlayer = false; PromoScreen.MustQuit = false;
+			MainMenu.MenuComeBackScreen = MainMenu.MenuScreen.IntroTitle; MainMenu.levelstoplay.Clear(); MainMenu.TownPlayed = MainMenu.DistrictSelect = 0;
+			SaveLoad.CurrentSave = new Save();
+			SaveLoad.ResetEverything();
+		}
 		Application.LoadLevel(level);
 		EngineHost.Step();
 		Boot.AddFadeTransitionPrefab();
@@ -148,6 +151,7 @@ public class MenuTests : GameTest
 		menu.ScreenshotPromo.screens = new[] { Obj("Screen", root).gameObject };
 		menu.PreviewSprite = Obj<SpriteRenderer>("PreviewSprite", root);
 		menu.SettingsScr = Settings(root, cam);
+		Obj<PlayerController>("PlayerController", root);
 		Obj("Indic_PosterDispenser", root);
 		Obj("Table", root);
 		return menu;
@@ -176,11 +180,13 @@ public class MenuTests : GameTest
 			new SettingElement { keyId = "Settings_CamRotation_Speed", type = SettingScreen.SettingType.Bar },
 			new SettingElement { keyId = "ShadowQuality", type = SettingScreen.SettingType.SwitchText, switches = new[] { "Low", "Medium", "High" } },
 			new SettingElement { keyId = "Resolution", type = SettingScreen.SettingType.SwitchText },
-			new SettingElement { keyId = "Input_Attack", type = SettingScreen.SettingType.Input, keyCode = KeyCode.Space } } } };
+			new SettingElement { keyId = "Input_Attack", type = SettingScreen.SettingType.Input, keyCode = KeyCode.Space },
+			new SettingElement { keyId = "Input_Dash", type = SettingScreen.SettingType.Input, keyCode = KeyCode.LeftShift },
+			new SettingElement { keyId = "Input_Stomp", type = SettingScreen.SettingType.Input, keyCode = KeyCode.E },
+			new SettingElement { keyId = "Input_Info", type = SettingScreen.SettingType.Input, keyCode = KeyCode.Tab },
+			new SettingElement { keyId = "Input_Pause", type = SettingScreen.SettingType.Input, keyCode = KeyCode.Escape } } } };
 		return s;
 	}
-
-	static object F(object o, string n) { return o.GetType().GetField(n, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o); }
 
 	// A pad button pressed for one frame, then the frames after it.
 	static void Press(string button, int frames = 1)
@@ -373,5 +379,162 @@ public class MenuTests : GameTest
 		Press("Attack", 30);
 		Assert.False(PreviewDistricts.instance.ShowSign);
 		Assert.Equal("MenuFinal", Application.loadedLevelName);
+	}
+
+	// --- J4: settings -----------------------------------------------------------------------------------
+
+	// A level with the crowd's controller and its settings screen, which the level's camera holds (the camera itself stays off).
+	static SettingScreen LevelSettings(bool freshSave)
+	{
+		Transform root = Level("LevelTokyo0" + (freshSave ? 1 : 2), freshSave);
+		Obj<PlayerController>("PlayerController", root);
+		Transform off = Obj("Off", root);
+		off.gameObject.SetActive(false);
+		AnarCam.instance = Obj<AnarCam>("Main Camera", off);
+		SettingScreen settings = Settings(root, null);
+		root.gameObject.SetActive(true);
+		EngineHost.Step();
+		return settings;
+	}
+
+	[Fact]
+	public void SettingsChangeVolumeCameraQualityResolutionAndKeyAndKeepThem()
+	{
+		SettingScreen settings = LevelSettings(true);
+		Assert.False(settings.gameObject.activeSelf);
+		Assert.Equal(KeyCode.Space, ControllerInterface.Instance.gameInputs["Input_Attack"]);
+		settings.gameObject.SetActive(true);
+		settings.Active = true;
+		EngineHost.Step(15);
+		Stick("Horizontal", -1, 15);
+		Assert.Equal(Mathf.Lerp(-52f, 0f, 0.9f), EngineHost.MixerValue(Sound.Manager.mixer, "Volume_Music"));
+		Stick("Vertical", -1, 15);
+		Stick("Horizontal", -1, 15);
+		Assert.Equal(0.4f, PlayerController.instance.camRotationSpeedFactor);
+		Stick("Vertical", -1, 15);
+		Stick("Horizontal", -1, 15);
+		Assert.Equal(3, EngineHost.QualityLevel);
+		Stick("Vertical", -1, 15);
+		Stick("Horizontal", -1, 15);
+		Assert.Equal(1280, Screen.width);
+		Stick("Vertical", -1, 15);
+		Press("Attack");
+		EngineHost.SetKey(KeyCode.F, true);
+		EngineHost.Step();
+		EngineHost.SetKey(KeyCode.F, false);
+		Assert.Equal(KeyCode.F, ControllerInterface.Instance.gameInputs["Input_Attack"]);
+		Assert.Empty(EngineHost.Exceptions);
+
+		SaveLoad.Save();
+		SaveLoad.CleanCurrentKeys();
+		Screen.SetResolution(1920, 1080, true);
+		QualitySettings.SetQualityLevel(5);
+		LevelSettings(false);
+		Assert.Equal(0.4f, PlayerController.instance.camRotationSpeedFactor);
+		Assert.Equal(Mathf.Lerp(-52f, 0f, 0.9f), EngineHost.MixerValue(Sound.Manager.mixer, "Volume_Music"));
+		Assert.Equal(3, EngineHost.QualityLevel);
+		Assert.Equal(1280, Screen.width);
+		Assert.Equal(KeyCode.F, ControllerInterface.Instance.gameInputs["Input_Attack"]);
+	}
+
+	// --- J7: the perk shop ------------------------------------------------------------------------------
+
+	// A rioter as its prefab holds it: the graph with its animator and body, and the 55 heads.
+	static CuteRioter Rioter(string name, Transform parent)
+	{
+		Transform r = Obj(name, parent, typeof(SleepMode));
+		Transform graph = Obj("Graph", r, typeof(Animator));
+		Obj("Body", graph, typeof(SkinnedMeshRenderer));
+		Transform heads = Points(Obj("Heads", graph), 55, typeof(MeshRenderer), typeof(MeshFilter));
+		CuteRioter rioter = r.gameObject.AddComponent<CuteRioter>();
+		rioter.headContainer = heads;
+		rioter.SkinAdapter = Obj<SkinTexAdapt>("Skin", r);
+		rioter.SkinAdapter.HeadContainer = heads;
+		rioter.SkinAdapter.MeshTex = new int[55];
+		rioter.SkinAdapter.RioterTex = new[] { EngineHost.CreateAsset<Texture>("Skin") };
+		rioter.skincolors = new[] { Color.white };
+		rioter.MoumoutePart = Obj<MeshRenderer>("Moumoute", graph);
+		return rioter;
+	}
+
+	static Anargauge_Editor PerkShop(MainMenu menu)
+	{
+		Transform root = menu.transform.parent;
+		Rioter("DispenserRioter", root);
+		Anargauge_Editor shop = Obj<Anargauge_Editor>("Dispenser", root);
+		shop.gameObject.AddComponent<BoulonTech>();
+		shop.Price_Low = 1; shop.Price_Mid = 2; shop.Price_High = 3;
+		foreach (FieldInfo f in typeof(Anargauge_Editor).GetFields())
+			if (f.FieldType == typeof(Transform)) f.SetValue(shop, Obj(f.Name, Obj(f.Name + "Parent", root)));
+		foreach (Transform free in new[] { shop.Free1, shop.Free2, shop.Free3 }) Obj("Icon", free, typeof(SpriteRenderer));
+		Obj("Lid", shop.CanPreview, typeof(MeshRenderer)).parent.gameObject.AddComponent<MeshRenderer>();
+		Obj("Lid", shop.OptionRef, typeof(MeshRenderer)).parent.gameObject.AddComponent<MeshRenderer>();
+		Obj("Equipped", shop.OptionRef, typeof(SpriteRenderer));
+		shop.RootsCan = new Transform[12];
+		for (int i = 0; i < 12; i++) shop.RootsCan[i] = Obj("Root" + i, root);
+		shop.TexIcon = new int[12];
+		shop.Disp_Lines = new[] { Obj("D0", root), Obj("D1", root), Obj("D2", root) };
+		shop.Wall_Lines = new[] { Obj("W0", root), Obj("W1", root), Obj("W2", root) };
+		shop.Perk_Name = Obj<Text>("PerkName", Obj("Texts", root));
+		shop.Perk_Desc = Obj<Text>("PerkDesc", shop.Perk_Name.transform.parent);
+		shop.Price = Obj<Text>("Price", root);
+		shop.Buy = Obj<Text>("Buy", root);
+		shop.GaugeCount = Obj<Text>("GaugeCount", root);
+		shop.ButtonAction = Obj<Image>("ButtonAction", root);
+		shop.GaugeFiller = Obj<SpriteRenderer>("GaugeFiller", root);
+		shop.dispenserAnim = Obj<Animator>("DispenserAnim", root);
+		shop.MoneySpark = Obj<ParticleSystem>("MoneySpark", root);
+		shop.CoinCountText = Obj<TextMesh>("CoinCountText", root);
+		menu.gaugeEditor = shop;
+		MainMenu.MenuComeBackScreen = MainMenu.MenuScreen.GaugeCusto;
+		return shop;
+	}
+
+	[Fact]
+	public void BuyingAPerkSpendsCoinsAndEquipsItTooFewCoinsRefuses()
+	{
+		Anargauge_Editor shop = PerkShop(Menu());
+		SaveLoad.SetInt("Progress_Coins", 2);
+		shop.transform.root.gameObject.SetActive(true);
+		EngineHost.Step(5);
+		Press("Attack");
+		Assert.True(RunUntil(() => SaveLoad.GetInt("Skill_3", -1) == 1, 300));
+		Assert.Equal(1, SaveLoad.GetInt("Progress_Coins", 0));
+		Assert.True(RunUntil(() => shop.Buy.enabled, 300));
+
+		Stick("Vertical", 1);
+		Assert.Equal("2", shop.Price.text);
+		Assert.False(shop.Buy.enabled);
+		Press("Attack", 60);
+		Assert.Equal(1, SaveLoad.GetInt("Progress_Coins", 0));
+		Assert.Equal(-1, SaveLoad.GetInt("Skill_7", -1));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void AnOwnedPerkIsEquippedAloneInItsTierAndTheSelectedPerkShowsItsButton()
+	{
+		Anargauge_Editor shop = PerkShop(Menu());
+		SaveLoad.SetInt("Skill_3", 1);
+		SaveLoad.SetInt("Skill_4", 0);
+		SaveLoad.SetInt("Skill_7", 0);
+		shop.UpdatePerkDesc = true;
+		DescInputPlacer placer = shop.DescInputPlacement = Obj<DescInputPlacer>("DescInput", shop.transform);
+		foreach (FieldInfo f in typeof(DescInputPlacer).GetFields())
+			if (f.FieldType == typeof(Transform)) f.SetValue(placer, Obj(f.Name, placer.transform));
+		placer.Placements = new[] { new DispenserDescInputPlace { Pos_Building = new Vector2(0.5f, 0.25f), Scale_Building = 1 } };
+		shop.transform.root.gameObject.SetActive(true);
+		EngineHost.Step(5);
+		Stick("Horizontal", 1);
+		Press("Attack", 5);
+		Assert.Equal(1, SaveLoad.GetInt("Skill_4", -1));
+		Assert.Equal(0, SaveLoad.GetInt("Skill_3", -1));
+
+		Stick("Vertical", 1);
+		Stick("Vertical", 1);
+		Assert.Equal("3", shop.Price.text);
+		Assert.Equal(new Vector3(0.5f, 0, 0.25f), placer.Input_Building.localPosition);
+		Assert.Equal(new Vector3(0, 0, -5), placer.Input_Dash.localPosition);
+		Assert.Empty(EngineHost.Exceptions);
 	}
 }

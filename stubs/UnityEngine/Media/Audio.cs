@@ -49,10 +49,19 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
+        internal readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 
         public bool SetFloat(string name, float value) { m_Floats[name] = value; return true; }
     }
 
     public class AudioMixerGroup : Object { }
+}
+
+namespace UnityEngine
+{
+    public static partial class EngineHost
+    {
+        /// The value last set on a mixer's exposed parameter (what the player hears), NaN if none was.
+        public static float MixerValue(Audio.AudioMixer mixer, string name) { return mixer.m_Floats.TryGetValue(name, out float v) ? v : float.NaN; }
+    }
 }

@@ -39,6 +39,9 @@ namespace UnityEngine
     {
         // Puts the screen, cursor, quality and lighting settings back as at start-up.
         internal static void ResetRendering() { Screen.Reset(); Cursor.Reset(); QualitySettings.Reset(); RenderSettings.Reset(); }
+
+        /// The quality level in use (what QualitySettings.SetQualityLevel chose).
+        public static int QualityLevel { get { return QualitySettings.level; } }
     }
 
     public enum CursorLockMode { None = 0, Locked = 1 }
