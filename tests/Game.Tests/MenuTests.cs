@@ -151,7 +151,7 @@ public class MenuTests : GameTest
 		menu.ScreenshotPromo.screens = new[] { Obj("Screen", root).gameObject };
 		menu.PreviewSprite = Obj<SpriteRenderer>("PreviewSprite", root);
 		menu.SettingsScr = Settings(root, cam);
-		Obj<PlayerController>("PlayerController", root);
+		Obj<PlayerController>("PlayerController", root).canControl = false;
 		Obj("Indic_PosterDispenser", root);
 		Obj("Table", root);
 		return menu;
@@ -448,7 +448,7 @@ public class MenuTests : GameTest
 		Transform heads = Points(Obj("Heads", graph), 55, typeof(MeshRenderer), typeof(MeshFilter));
 		CuteRioter rioter = r.gameObject.AddComponent<CuteRioter>();
 		rioter.headContainer = heads;
-		rioter.SkinAdapter = Obj<SkinTexAdapt>("Skin", r);
+		rioter.SkinAdapter = Obj<SkinTexAdapt>("Skin", Points(Obj("Model", r), 1));
 		rioter.SkinAdapter.HeadContainer = heads;
 		rioter.SkinAdapter.MeshTex = new int[55];
 		rioter.SkinAdapter.RioterTex = new[] { EngineHost.CreateAsset<Texture>("Skin") };
@@ -535,6 +535,204 @@ public class MenuTests : GameTest
 		Assert.Equal("3", shop.Price.text);
 		Assert.Equal(new Vector3(0.5f, 0, 0.25f), placer.Input_Building.localPosition);
 		Assert.Equal(new Vector3(0, 0, -5), placer.Input_Dash.localPosition);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// --- J28: heads -------------------------------------------------------------------------------------
+
+	static Script_HeadCollector HeadCollector(MainMenu menu)
+	{
+		Transform root = menu.transform.parent;
+		Obj("Particle_ChangeHead", root, typeof(ParticleSystem));
+		Rioter("Rioter", menu.RioterContainer).tag = "Character";
+		menu.RioterContainer.GetChild(0).position = new Vector3(0, 0, 5);
+		CuteRioter demo = Rioter("DemoRioter", root);
+		Script_HeadCollector heads = menu.RiotCusto = Obj<Script_HeadCollector>("HeadCollector", root);
+		heads.DemoRioter = demo;
+		heads.TexAdapter = heads.DemoRioter.SkinAdapter;
+		heads.HeadContainer = Points(Obj("Heads", root), 55, typeof(MeshRenderer));
+		GameObject sticker = EngineHost.CreatePrefab("Sticker");
+		sticker.AddComponent<MeshRenderer>();
+		Obj("Head", sticker.transform);
+		Transform star = Obj("Star", sticker.transform, typeof(SpriteRenderer));
+		Obj("Sparks", star, typeof(ParticleSystem));
+		Obj("Glow", star, typeof(SpriteRenderer));
+		heads.StickerPrefab = sticker.transform;
+		heads.StickerFrame = Points(EngineHost.CreatePrefab("Frame").transform, 2, typeof(SpriteRenderer));
+		heads.BodyRef = Obj("Body", root, typeof(MeshRenderer));
+		heads.dataTown = Obj<HeadDataTown>("HeadData", root);
+		for (int i = 0; i < 55; i++) heads.dataTown.HeadValues.Add(new HeadData("Animal_" + i) { InTokyo = i == 8 });
+		heads.LevelSelectors = menu.maps;
+		heads.EventSelector = menu.maps[5];
+		heads.Infobulle = Obj<Image>("Infobulle", root);
+		heads.NameFrame = Obj<Image>("NameFrame", root);
+		heads.NewClothesPanelImg = Obj<Image>("NewClothes", root);
+		heads.NewClothesPanel = heads.NewClothesPanelImg.transform;
+		heads.InfobulleSize = Obj<Text>("InfoSize", root);
+		heads.InfobulleDisplay = Obj<Text>("InfoDisplay", root);
+		heads.NameAnimal = Obj<Text>("Name", root);
+		heads.NameAnimalFrame = Obj<Text>("NameShadow", root);
+		heads.myLight = Obj<Light>("Light", root);
+		return heads;
+	}
+
+	static bool Wears(CuteRioter rioter, int head) { return rioter.headContainer.GetChild(head).GetComponent<Renderer>().enabled; }
+
+	[Fact]
+	public void AnUnlockedHeadIsWornByTheCrowdAndSavedALockedOneIsRefused()
+	{
+		MainMenu menu = Menu();
+		Script_HeadCollector heads = HeadCollector(menu);
+		SaveLoad.SetInt("Progress_IntroLevel", 1);
+		SaveLoad.SetInt("Head_5", 0);
+		SaveLoad.SetInt("Head_6", 0);
+		SaveLoad.SetInt("Head_7", 0);
+		OpenMenu(menu, MainMenu.MenuScreen.Title);
+		Press("Attack", 40);
+		Stick("Horizontal", -1);
+		Press("Attack");
+		Assert.True(RunUntil(() => menu.currentScreen == MainMenu.MenuScreen.RioterCusto));
+		Assert.True(Wears(heads.DemoRioter, 17));
+
+		Stick("Horizontal", -1);
+		Press("Attack");
+		Assert.Equal(-1, SaveLoad.GetInt("Head_8", 0));
+		Stick("Horizontal", -1);
+		Assert.True(Wears(heads.DemoRioter, 7));
+		Press("Attack");
+		Stick("Horizontal", 1);
+		Press("Attack");
+		Press("Cancel");
+		Assert.True(RunUntil(() => menu.currentScreen == MainMenu.MenuScreen.TownSelect));
+		SaveLoad.CleanCurrentKeys();
+		Assert.Equal(1, SaveLoad.GetInt("Head_7", 0));
+		Assert.Equal(0, SaveLoad.GetInt("Head_17", 0));
+		Assert.Equal(-1, SaveLoad.GetInt("Head_8", 0));
+		Assert.True(Wears(menu.RioterContainer.GetChild(0).GetComponent<CuteRioter>(), 7));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// --- J27: the score of a finished level -------------------------------------------------------------
+
+	// The level's score screen on the HUD camera, with the heads carousel; the level's camera holds the blur (it stays off).
+	static Script_ScoreDisplayer ScoreScreen(string playKey, bool freshSave = true)
+	{
+		Transform root = Level("LevelTokyo02", freshSave);
+		MainMenu.LevelPlayingKey = playKey;
+		MainMenu.CompletionString = "";
+		Transform off = Obj("Off", root);
+		off.gameObject.SetActive(false);
+		AnarCam.instance = Obj<AnarCam>("Main Camera", off, typeof(Blur));
+		FadeTransitionScript.Init();
+		Obj<Music>("Music", root).Tracks.Add(new TrackData { Track = EngineHost.CreateAsset<AudioClip>("Theme") });
+		Obj<PlayerController>("PlayerController", root);
+		Transform hud = GameObject.Find("HudCamera").transform;
+		hud.SetParent(root);
+		Script_ScoreDisplayer score = Obj<Script_ScoreDisplayer>("Score", hud);
+		score.HudCamera = hud.gameObject;
+		foreach (FieldInfo f in typeof(Script_ScoreDisplayer).GetFields())
+			if (f.FieldType == typeof(Transform))
+				f.SetValue(score, Points(Obj(f.Name, Obj(f.Name + "Parent", hud), typeof(MeshRenderer), typeof(ParticleSystem)), 7, typeof(SpriteRenderer), typeof(ParticleSystem)));
+		Points(score.Coin.GetChild(0), 4, typeof(MeshRenderer)).gameObject.AddComponent<MeshRenderer>();
+		score.ScoreLines = new Transform[3];
+		score.choices = new Transform[2];
+		for (int i = 0; i < 5; i++)
+		{
+			Transform line = Obj("Line" + i, hud);
+			Obj("Text", line, typeof(Text));
+			Points(line, 5, typeof(SpriteRenderer), typeof(ParticleSystem));
+			TextMesh grade = Obj<TextMesh>("Grade", line);
+			grade.gameObject.AddComponent<ParticleSystem>();
+			Obj<TextMesh>("Shadow", grade.transform);
+			Obj("Back", grade.transform, typeof(SpriteRenderer));
+			if (i < 3) score.ScoreLines[i] = line; else score.choices[i - 3] = line;
+		}
+		score.ParallaxFast = new[] { Obj("Parallax0", hud), Obj("Parallax1", hud) };
+		score.TextToTranslate = new TextMesh[5];
+		for (int i = 0; i < 5; i++) score.TextToTranslate[i] = Obj<TextMesh>("Label" + i, hud);
+		foreach (FieldInfo f in typeof(Script_ScoreDisplayer).GetFields())
+			if (f.FieldType == typeof(Text)) f.SetValue(score, Obj<Text>(f.Name, hud, typeof(Shadow)));
+		score.CuteAnimation = Obj<Animation>("Croco", hud);
+		score.coinrioter = Obj<Animator>("CoinRioter", Obj("Walker", hud));
+		score.HeadRenderer = Obj<MeshRenderer>("Head", hud, typeof(MeshFilter));
+		score.BodyRenderer = Obj<MeshRenderer>("Body", hud);
+		score.ButtonBreakExplosion = score.PartFrameAppear = Obj<ParticleSystem>("Parts", hud);
+		score.AutoSkipFill = score.CursorEndGame = Obj<Image>("AutoSkip", hud);
+		score.Button_1 = score.Button_2 = score.Button_3 = Obj<SpriteRenderer>("Button", hud);
+		score.RankNames = new[] { "UI_S", "UI_A", "UI_B", "UI_C", "UI_D", "UI_E", "UI_S#S" };
+		score.Color1_Rank = score.Color2_Rank = new Color[6];
+
+		ScoreHeadplaceTest carousel = score.headRange = Obj<ScoreHeadplaceTest>("Carousel", hud);
+		Points(carousel.transform, 2, typeof(MeshRenderer), typeof(MeshFilter));
+		Transform model = Obj("Model", off);
+		carousel.RioterRef = Rioter("RioterModel", model).transform;
+		carousel.partunlock = Obj<ParticleSystem>("Unlock", hud);
+		carousel.Text1 = (carousel.UI_Text1 = Obj<Text>("Text1", hud)).transform;
+		carousel.Text2 = (carousel.UI_Text2 = Obj<Text>("Text2", hud)).transform;
+		root.gameObject.SetActive(true);
+		EngineHost.Step();
+		return score;
+	}
+
+	static void PressUntil(Func<bool> condition, int max = 30)
+	{
+		for (int i = 0; i < max && !condition(); i++) Press("Attack", 30);
+		Assert.True(condition());
+	}
+
+	[Fact]
+	public void FinishedLevelGetsARankAndACoinSavedWithItsBestScore()
+	{
+		Script_ScoreDisplayer score = ScoreScreen("Tokyo_1");
+		SaveLoad.SetInt("Progress_Coins", 3);
+		score.Play(200f, 30, 5, 60f, 50, 10);
+		PressUntil(() => !score.choices[1].GetChild(2).GetComponent<Renderer>().enabled);
+		Assert.Equal("3:20.00", score.ScoreLines[0].GetChild(0).GetComponent<Text>().text);
+		Assert.Equal("30", score.ScoreLines[1].GetChild(0).GetComponent<Text>().text);
+		Assert.Equal("5", score.ScoreLines[2].GetChild(0).GetComponent<Text>().text);
+		PressUntil(() => Application.loadedLevelName == "MenuFinal");
+		SaveLoad.CleanCurrentKeys();
+		Assert.Equal(3, SaveLoad.GetInt("Tokyo_1_Rank", -1));
+		Assert.Equal(20000, SaveLoad.GetInt("Tokyo_1_Time", -1));
+		Assert.Equal(1, SaveLoad.GetInt("Tokyo_1", -1));
+		Assert.Equal(4, SaveLoad.GetInt("Progress_Coins", -1));
+		Assert.Equal(MainMenu.MenuScreen.DistrictSelect, MainMenu.MenuComeBackScreen);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TwoPerfectScoresGiveTheTopRankAWorseReplayKeepsItWithoutACoinAndRestartReloads()
+	{
+		ScoreScreen("Tokyo_2").Play(500f, 50, 10, 60f, 50, 10);
+		Assert.Equal(0, SaveLoad.GetInt("Tokyo_2_Rank", -1));
+		Assert.Equal(1, SaveLoad.GetInt("Progress_Coins", -1));
+
+		Script_ScoreDisplayer replay = ScoreScreen("Tokyo_2", false);
+		replay.Play(100f, 10, 1, 60f, 50, 10);
+		Assert.Equal(0, SaveLoad.GetInt("Tokyo_2_Rank", -1));
+		Assert.Equal(50000, SaveLoad.GetInt("Tokyo_2_Time", -1));
+		Assert.Equal(1, SaveLoad.GetInt("Progress_Coins", -1));
+		Assert.False(replay.UI_Reward.enabled);
+		PressUntil(() => !replay.choices[1].GetChild(2).GetComponent<Renderer>().enabled);
+		Stick("Vertical", -1, 60);
+		Press("Attack");
+		Assert.Equal(FadeTransitionScript.ToUse, FadeTransitionScript.Instance);
+		Assert.Equal("LevelTokyo02", FadeTransitionScript.ToUse.leveltarget);
+	}
+
+	// J28: a head freed during the level is unlocked when the score screen shows it.
+	[Fact]
+	public void HeadFreedInTheLevelIsUnlockedOnTheScoreScreen()
+	{
+		Script_ScoreDisplayer score = ScoreScreen("Tokyo_1");
+		// What the level's opened cage adds (RioterBox.Open), the list being internal to the game.
+		((List<int>)typeof(ScoreHeadplaceTest).GetField("headunlocks", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(score.headRange)).Add(7);
+		score.Play(200f, 30, 5, 60f, 50, 10);
+		PressUntil(() => score.headRange.heads[7].GetComponent<Renderer>().enabled);
+		Assert.Equal(1, SaveLoad.GetInt("Head_7", -1));
+		PressUntil(() => SaveLoad.GetInt("Notif_NewHead", 0) == 1);
+		Assert.Equal(Glossary.GetTradOnly("Animal_7", Glossary.GlossaryEntry.Any), score.headRange.UI_Text1.text);
+		PressUntil(() => !score.choices[1].GetChild(2).GetComponent<Renderer>().enabled);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
