@@ -150,15 +150,15 @@ public class MenuTests : GameTest
 		menu.ScreenshotPromo.background = Obj<Image>("Back", root);
 		menu.ScreenshotPromo.screens = new[] { Obj("Screen", root).gameObject };
 		menu.PreviewSprite = Obj<SpriteRenderer>("PreviewSprite", root);
-		menu.SettingsScr = Settings(root, cam);
+		menu.SettingsScr = Settings(root);
 		Obj<PlayerController>("PlayerController", root).canControl = false;
 		Obj("Indic_PosterDispenser", root);
 		Obj("Table", root);
 		return menu;
 	}
 
-	// The settings screen with its panel and option prefabs: music volume, camera speed, quality, resolution, a key.
-	static SettingScreen Settings(Transform root, Transform cam)
+	// The settings screen with its panel and option prefabs: music volume, camera speed, quality, resolution, the keys.
+	static SettingScreen Settings(Transform root)
 	{
 		SettingScreen s = Obj<SettingScreen>("Settings", root);
 		Obj<TextMesh>("ScreenName", s.transform);
@@ -391,7 +391,7 @@ public class MenuTests : GameTest
 		Transform off = Obj("Off", root);
 		off.gameObject.SetActive(false);
 		AnarCam.instance = Obj<AnarCam>("Main Camera", off);
-		SettingScreen settings = Settings(root, null);
+		SettingScreen settings = Settings(root);
 		root.gameObject.SetActive(true);
 		EngineHost.Step();
 		return settings;
@@ -435,6 +435,36 @@ public class MenuTests : GameTest
 		Assert.Equal(3, EngineHost.QualityLevel);
 		Assert.Equal(1280, Screen.width);
 		Assert.Equal(KeyCode.F, ControllerInterface.Instance.gameInputs["Input_Attack"]);
+	}
+
+	[Fact]
+	public void AttackOnTheVolumeBarMutesItThenFillsIt()
+	{
+		SettingScreen settings = LevelSettings(true);
+		settings.gameObject.SetActive(true);
+		settings.Active = true;
+		EngineHost.Step(15);
+		Press("Attack");
+		Assert.Equal(-80f, EngineHost.MixerValue(Sound.Manager.mixer, "Volume_Music"));
+		Press("Attack");
+		Assert.Equal(0f, EngineHost.MixerValue(Sound.Manager.mixer, "Volume_Music"));
+		Assert.Equal(9, SaveLoad.GetInt("Settings_MusicVol", -1));
+	}
+
+	[Fact]
+	public void SelectingADropdownClosesItsListOnlyWhilePaused()
+	{
+		Transform dropdown = Obj("Dropdown", null);
+		Transform list = Obj("Dropdown List", dropdown);
+		dropdown.gameObject.AddComponent(typeof(SettingScreen).Assembly.GetType("DropdownPausedFixer"));
+		UnityEngine.EventSystems.EventTrigger.TriggerEvent select = dropdown.GetComponent<UnityEngine.EventSystems.EventTrigger>().triggers[0].callback;
+		select.Invoke(new UnityEngine.EventSystems.BaseEventData());
+		EngineHost.Step();
+		Assert.NotNull(dropdown.Find("Dropdown List"));
+		Time.timeScale = 0;
+		select.Invoke(new UnityEngine.EventSystems.BaseEventData());
+		EngineHost.Step();
+		Assert.Null(dropdown.Find("Dropdown List"));
 	}
 
 	// --- J7: the perk shop ------------------------------------------------------------------------------
@@ -523,6 +553,7 @@ public class MenuTests : GameTest
 		foreach (FieldInfo f in typeof(DescInputPlacer).GetFields())
 			if (f.FieldType == typeof(Transform)) f.SetValue(placer, Obj(f.Name, placer.transform));
 		placer.Placements = new[] { new DispenserDescInputPlace { Pos_Building = new Vector2(0.5f, 0.25f), Scale_Building = 1 } };
+		shop.GetComponent<BoulonTech>().skill_BuildingHolder.Key = "BuildingPickup";
 		shop.transform.root.gameObject.SetActive(true);
 		EngineHost.Step(5);
 		Stick("Horizontal", 1);
@@ -533,6 +564,8 @@ public class MenuTests : GameTest
 		Stick("Vertical", 1);
 		Stick("Vertical", 1);
 		Assert.Equal("3", shop.Price.text);
+		Assert.Equal(0.01f, shop.PerkDescs[9].transform.localScale.x);
+		Assert.StartsWith("<color=", shop.PerkDescs[9].text);
 		Assert.Equal(new Vector3(0.5f, 0, 0.25f), placer.Input_Building.localPosition);
 		Assert.Equal(new Vector3(0, 0, -5), placer.Input_Dash.localPosition);
 		Assert.Empty(EngineHost.Exceptions);
@@ -615,9 +648,10 @@ public class MenuTests : GameTest
 	// --- J27: the score of a finished level -------------------------------------------------------------
 
 	// The level's score screen on the HUD camera, with the heads carousel; the level's camera holds the blur (it stays off).
-	static Script_ScoreDisplayer ScoreScreen(string playKey, bool freshSave = true)
+	static Script_ScoreDisplayer ScoreScreen(string playKey, bool freshSave = true, int coins = 0)
 	{
 		Transform root = Level("LevelTokyo02", freshSave);
+		if (freshSave) SaveLoad.SetInt("Progress_Coins", coins);
 		MainMenu.LevelPlayingKey = playKey;
 		MainMenu.CompletionString = "";
 		Transform off = Obj("Off", root);
@@ -683,8 +717,7 @@ public class MenuTests : GameTest
 	[Fact]
 	public void FinishedLevelGetsARankAndACoinSavedWithItsBestScore()
 	{
-		Script_ScoreDisplayer score = ScoreScreen("Tokyo_1");
-		SaveLoad.SetInt("Progress_Coins", 3);
+		Script_ScoreDisplayer score = ScoreScreen("Tokyo_1", true, 3);
 		score.Play(200f, 30, 5, 60f, 50, 10);
 		PressUntil(() => !score.choices[1].GetChild(2).GetComponent<Renderer>().enabled);
 		Assert.Equal("3:20.00", score.ScoreLines[0].GetChild(0).GetComponent<Text>().text);
