@@ -73,6 +73,7 @@ public class StoryTests : GameTest
 	[Fact]
 	public void TheLastSlideEndsTheShowWithoutALevelWhenNoneIsAsked()
 	{
+		MainMenu.leveltarget = "";
 		Transform container = Slides(0.5f, 0.5f);
 		Assert.True(RunUntil(() => Shown(container) == 1, 90));
 		Assert.True(RunUntil(() => Shown(container) == -1, 60));
