@@ -1585,6 +1585,7 @@ public class AnarCam : MonoBehaviour {
             RaycastHit[] hits = Physics.SphereCastAll(origin, 2, (PlayerController.meanPointRioters - origin).normalized, 15, buildingLayer.value);
             List<Transform> newroof = new List<Transform>();
 			List<Transform> newbg = new List<Transform>();
+			List<Transform> newtrees = new List<Transform>();
             foreach (RaycastHit hit in hits)
             {
                 BuildingLevel bl = hit.collider.GetComponent<BuildingLevel>();
@@ -1596,6 +1597,12 @@ public class AnarCam : MonoBehaviour {
 					bl.building.Hide();
 					newroof.Add(bl.building.transform);
                 }
+				ViewCastInfo tree = hit.collider.GetComponent<ViewCastInfo>();
+				if (tree != null)
+				{
+					tree.Hide();
+					newtrees.Add(tree.transform);
+				}
 				if (hit.collider.transform.tag == "BackgroundBuilding")
 				{
 					Transform bg = hit.collider.transform;
@@ -1626,6 +1633,9 @@ public class AnarCam : MonoBehaviour {
                     break;
                 }
             }
+			foreach (Transform tree in prevhiddentrees.ToArray())
+				if (!newtrees.Contains(tree))
+					tree.GetComponent<ViewCastInfo>().Reveal();
 			for (int s = 0; s < prevhiddenbg.Count; s++)
             {
 				// A background building that is no longer hit gets its uncut mesh back, one per

@@ -15,7 +15,8 @@ public class PlayerController : MonoBehaviour {
 	//Crowd
 	public static List<CuteCharacters> riotersActive = new List<CuteCharacters>();
 	public static List<CuteCharacters> copsActive = new List<CuteCharacters>();
-	public static int nbActiveRioters;
+	// Counted on each read, so a rioter that joins or dies is counted by the callers of that same frame.
+	public static int nbActiveRioters { get { return riotersActive.Count; } }
 	public static Vector3 meanPointRioters;
 	public static float maxDistanceFromMeanPoint;
 	public static GameObject goToPoint;
@@ -184,7 +185,6 @@ public class PlayerController : MonoBehaviour {
 		instance = this;
 		riotersActive.Clear();
 		copsActive.Clear();
-		nbActiveRioters = 0;
 		meanPointRioters = transform.position;
 		maxDistanceFromMeanPoint = 0;
 		isDashing = false;
@@ -292,7 +292,6 @@ public class PlayerController : MonoBehaviour {
 	}
 
 	void UpdateCrowdInfos () {
-		nbActiveRioters = riotersActive.Count;
 		if (nbActiveRioters == 0)
 			return;
 		// With no rioter left the last centre is kept, so the camera stays where the crowd died.

@@ -391,10 +391,10 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             GameObject root = CloneTree(source, map);
             root.name = source.name + "(Clone)";
-            if (position.HasValue) root.transform.localPosition = position.Value;
-            if (rotation.HasValue) root.transform.localRotation = rotation.Value;
             foreach (var pair in map)
                 if (pair.Key is Component) { CopyFields(pair.Key, pair.Value, map); FillSerialized(pair.Value, 0); }
+            if (position.HasValue) root.transform.localPosition = position.Value;
+            if (rotation.HasValue) root.transform.localRotation = rotation.Value;
             if (root.activeInHierarchy)
                 foreach (GameObject g in root.transform.Walk(false).ToArray())
                     foreach (Component c in g.components.ToArray())
