@@ -276,8 +276,8 @@ public static class Level
 		anar.LockTargetCurve = anar.YangleVectorCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
 		anar.YangleCurve = AnimationCurve.EaseInOut(0, 0.5f, 1, 1.5f);
 		anar.CameraCrowdVector = new Vector3(0, 10, -8);
-		anar.buildingLayer = new LayerMask { value = 1 << 9 };
 		anar.LowCameraCrowdVector = new Vector3(0, 3, -8);
+		anar.buildingLayer = new LayerMask { value = 1 << 9 };
 		anar.taskcolors = new[] { new TaskColor { type = Task.TaskType.Friend, col = Color.green } };
 		At<Transform>(r, "CartLife");
 	}
@@ -389,6 +389,33 @@ public class CrowdTests : GameTest
 		Assert.Equal(0, player.actFrenzy);
 		player.ChangeFrenzy(-5);
 		Assert.Equal(0, player.actFrenzy);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void APickedUpPropAimsAtTheClosestTargetItMayHitAndAttackThrowsItThere()
+	{
+		Level.Open();
+		Props prop = Level.At<Props>(Level.Root.transform, "Crate");
+		prop.tag = "Props";
+		prop.canBeCarried = true;
+		prop.gameObject.AddComponent<BoxCollider>();
+		prop.gameObject.AddComponent<Rigidbody>();
+		prop.transform.position = new Vector3(1, 0, 0.5f);
+		AutoAimSpec boss = Level.At<AutoAimSpec>(Level.Root.transform, "Boss"), cop = Level.At<AutoAimSpec>(Level.Root.transform, "Target");
+		boss.myKind = AutoAimSpec.KindsOfAutoAimable.BossParis;
+		cop.myKind = AutoAimSpec.KindsOfAutoAimable.Character;
+		boss.tag = cop.tag = "AutoAimable";
+		boss.transform.position = new Vector3(1, 0, 4);
+		cop.transform.position = new Vector3(1, 0, 8);
+		Level.Play();
+		EngineHost.Step();
+		CuteRioter carrier = PlayerController.riotersActive.Cast<CuteRioter>().Single(r => r.carryObject == prop.gameObject);
+		Assert.Equal(cop.transform.position, PlayerController.instance.aimPoint.transform.position);
+		Press("Attack");
+		Assert.Null(carrier.carryObject);
+		Assert.True(Vector3.Dot(prop.GetComponent<Rigidbody>().velocity, Vector3.forward) > 0);
+		Assert.Equal(new Vector3(-999, -999, -999), PlayerController.instance.aimPoint.transform.position);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -634,6 +661,17 @@ public class CrowdTests : GameTest
 		Assert.True(second.GetComponent<Objectif>().completed);
 		Assert.Equal(5, AnarCam.instance.ForScore_RiotersAlive);
 		Assert.True(PlayerController.instance.idleActive);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void AMainObjectiveWinsOnItsOwn()
+	{
+		Level.Open();
+		Level.Rioter(new Vector3(2, 0, 1.5f), true).gameObject.AddComponent<Objectif>().OverrideMissionCompletion = true;
+		Level.Rioter(new Vector3(30, 0, 0), true).gameObject.AddComponent<Objectif>();
+		Level.Play();
+		Assert.True(RunUntil(() => AnarCam.instance.WinAnimationPlayed, 200));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
