@@ -24,6 +24,8 @@ namespace UnityEngine
 	{
 		Keyframe[] m_Keys;
 
+		public AnimationCurve() : this(new Keyframe[0]) { }
+
 		public AnimationCurve(params Keyframe[] keys)
 		{
 			m_Keys = (Keyframe[])(keys ?? new Keyframe[0]).Clone();
