@@ -35,6 +35,13 @@ public class BossTests : GameTest
 		return go;
 	}
 
+	static GameObject Part(GameObject prefab, string name, params Type[] components)
+	{
+		GameObject go = Prefab(name, components);
+		go.transform.SetParent(prefab.transform, false);
+		return go;
+	}
+
 	// Every clip and mixer group of a sound effect, as the level's Sound object has them.
 	static void Blank(object effect, AudioMixerGroup group)
 	{
@@ -44,6 +51,23 @@ public class BossTests : GameTest
 			else if (f.FieldType == typeof(AudioMixerGroup)) f.SetValue(effect, group);
 			else if (f.FieldType == typeof(int[])) f.SetValue(effect, new[] { 0 });
 			else if (f.FieldType == typeof(float[])) f.SetValue(effect, new[] { 1f });
+	}
+
+	// A serialized class as the inspector gives it: arrays empty, nested classes, curves and gradients made.
+	static object Inspected(Type t)
+	{
+		object o = Activator.CreateInstance(t);
+		foreach (FieldInfo f in t.GetFields())
+			if (f.GetValue(o) == null && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
+				f.SetValue(o, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : f.FieldType == typeof(string) ? "" : Inspected(f.FieldType));
+		return o;
+	}
+
+	static T Inspected<T>(Action<T> inspector)
+	{
+		T o = (T)Inspected(typeof(T));
+		inspector(o);
+		return o;
 	}
 
 	// The level's singletons, with blank art: sounds, particles, music, the game manager, the player's controller, the
@@ -96,7 +120,8 @@ public class BossTests : GameTest
 		{
 			m.pointLightExplosion = m.pointLightExplosionHuge = light;
 			m.prefabSettings = settings;
-			m.decalsImpact = new[] { Prefab("Decal", typeof(MeshRenderer)) };
+			m.decalsImpact = m.decalsDeepImpact = m.decalsDeepImpactDust = new[] { Prefab("Decal", typeof(MeshRenderer)) };
+			m.deathSlowTime = AnimationCurve.EaseInOut(0, 0.2f, 1, 1);
 		});
 
 		GameObject aside = new GameObject("HUD");
@@ -267,6 +292,176 @@ public class BossTests : GameTest
 		}
 		Assert.True(tank.vitreBroken.activeSelf);
 		Assert.True(RunUntil(() => Won, 600));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void DonutBossFallsWhenItsHoldingHandsAreBrokenAndLosesAShieldPerHeadKillTillTheLastWinsTheLevel()
+	{
+		Level("LevelAnarlandBoss_Phase2");
+		AnarCam.instance.CutscenePos = 1;
+		GameObject sky = new GameObject("Sky");
+		sky.SetActive(false);
+		GameObject world = new GameObject("World"), hold = Child(world.transform, "HoldPoint");
+		GameObject[] shields = { new GameObject("Shield"), new GameObject("Shield"), new GameObject("Shield") };
+		MeleeHitBoxBossHead head = null;
+		BossDonut boss = Scene<BossDonut>("BossDonut", b =>
+		{
+			b.gameObject.AddComponent<AudioSource>();
+			b.windUpMeshRenderer = b.windDownMeshRenderer = b.heatMeshRenderer = Child(b, "Wind", typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+			b.groundLight1Material = b.groundLight2Material = b.groundMaterial = EngineHost.CreateAsset<Material>("Ground");
+			b.anarTech = sky.AddComponent<AnarTech>();
+			b.anarTechStorm = sky.AddComponent<AnarTechStorm>();
+			b.world = world;
+			b.handsHolder = Child(b, "Hands");
+			b.handsIdleHolder = Child(b, "IdleHands");
+			b.bossHead = Child(b, "Head");
+			head = Scene<MeleeHitBoxBossHead>("Mask", m =>
+			{
+				m.gameObject.AddComponent<AutoAimSpec>();
+				m.HitLife = 1;
+				m.partDestroyed = Child(m, "Coins", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+				m.partShield = b.partShield = shields;
+			});
+			head.transform.SetParent(b.bossHead.transform, false);
+			b.hands = new BossDonutHand[3];
+			b.cutSceneHandPoints = new GameObject[3];
+			for (int i = 0; i < 3; i++)
+			{
+				b.hands[i] = Scene<BossDonutHand>("Hand", h =>
+				{
+					Child(h, "Graph", typeof(Animator));
+					h.gameObject.AddComponent<AutoAimSpec>();
+					h.gameObject.AddComponent<MeleeHitBoxBossDonutHand>().HitLife = 1;
+				});
+				b.cutSceneHandPoints[i] = Child(b, "CutScenePoint");
+			}
+			b.partSmokeCrash = b.partsMoney = b.deathEnergy = b.deathExplosion = Child(b, "Fx", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			b.spriteWhiteCloud = Child(b, "Cloud", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+			b.monkey = Child(b, "Monkey");
+			b.monkeyAnimator = b.monkey.AddComponent<Animator>();
+			b.monkeyEndPosition = Child(b, "MonkeyEnd");
+			b.doorCore = Child(b, "Door");
+			b.meshGlass = Child(b, "Glass", typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+			b.audioAmbient = Child(b, "Ambient", typeof(AudioSource)).GetComponent<AudioSource>();
+			b.camPointEnd = Child(b, "CamPointEnd");
+			b.bossDonutSteps = new BossDonutStep[4];
+			for (int i = 0; i < 4; i++)
+				b.bossDonutSteps[i] = Inspected<BossDonutStep>(step =>
+				{
+					step.skyStrate.timeToGo = 0.5f;
+					step.skyStrate.yPosition = -300;
+					step.nbHandsHold = step.nbHandsFight = 1;
+					step.positionsHandsHold = new[] { hold };
+					step.timeCheckCrush = 1;
+					step.intervalSpawnEnemies = 999;
+				});
+		});
+		BossDonutHand hand = boss.hands[0];
+
+		// Each round the hand holding the arena up in the sky is broken, the arena falls and the head comes down
+		// to be hit: a shield breaks and the next round is harder; with no shield left the boss dies.
+		for (int step = 1; step <= 4; step++)
+		{
+			Assert.True(RunUntil(() => hand.tag == "AutoAimable" && boss.phase == BossDonut.DonutPhase.OnSky, 1200));
+			hand.meleeHitBox.Damage(1);
+			Assert.Equal(BossDonutHand.HandState.Killed, hand.handState);
+			Assert.True(RunUntil(() => head.tag == "AutoAimable", 600));
+			Assert.Equal(BossDonut.DonutPhase.Stunned, boss.phase);
+			head.Damage(1);
+			if (step < 4) Assert.True(RunUntil(() => boss.actStep == step && head.alive, 600));
+		}
+		Assert.True(shields[2] == null);
+		Assert.True(RunUntil(() => Won, 3000));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void MonkeyBossIsHitAfterEachSwallowedBombAndTheFourthBombWinsTheLevel()
+	{
+		Level("LevelAnarlandBoss_Phase1");
+		Material blank = EngineHost.CreateAsset<Material>("Blank");
+		GameObject bomb = Prefab("MonkeyBomb", typeof(BoxCollider), typeof(Rigidbody), typeof(Props), typeof(MonkeyBomb));
+		bomb.GetComponent<MonkeyBomb>().myProp = bomb.GetComponent<Props>();
+		bomb.GetComponent<MonkeyBomb>().PartDestroy = Part(bomb, "Burst", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		GameObject armPart = Prefab("ArmPart", typeof(ParticleSystem));
+		Part(armPart, "Mesh", typeof(MeshRenderer)).GetComponent<Renderer>().materials = new[] { blank, blank };
+		// The arm's laser is not used here: the tweak values allow slaps only.
+		GameObject laser = Prefab("Laser", typeof(BoxCollider), typeof(Rigidbody), typeof(LaserProp), typeof(LaserDevice));
+		Part(Part(Part(laser, "Pack"), "Canon"), "Mesh", typeof(MeshRenderer));
+		laser.SetActive(false);
+		MonkeyArm arm = Scene<MonkeyArm>("Arm", a =>
+		{
+			a.NumberOfArmParts = 2;
+			a.ArmPartPrefab = armPart.transform;
+			a.LaserProp = laser.transform;
+			a.CraterRef = Prefab("Crater").transform;
+			a.PrefabHandDrop = Prefab("HandDrop").transform;
+			a.MonkeyBombPrefab = bomb.transform;
+			a.CableMat = blank;
+			a.myDmgTrigger = Child(a, "DamageTrigger", typeof(BoxCollider)).GetComponent<Collider>();
+			a.RectDanger = Child(a, "Rect", typeof(MeshRenderer)).transform;
+			a.DiskDanger = Child(a, "Disk", typeof(MeshRenderer)).transform;
+			a.Elbow1 = Child(a, "Elbow1", typeof(MeshRenderer)).transform;
+			a.Elbow2 = Child(a, "Elbow2", typeof(MeshRenderer)).transform;
+			a.Hand = Child(a, "Hand", typeof(MeshRenderer)).transform;
+			a.HandModel = a.PropRootRef = Child(a, "HandModel").transform;
+			a.HandRender = (a.RenderDangerLaser = a.Hand).GetComponent<Renderer>();
+			a.Root = a.transform;
+			a.StompParts = Child(a, "Stomp", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			a.myAnim = Child(a, "Graph", typeof(Animator)).GetComponent<Animator>();
+			a.FingerBones = new Transform[4];
+			a.DamagedFingers = new Renderer[4];
+			for (int i = 0; i < 4; i++) a.DamagedFingers[i] = (a.FingerBones[i] = Child(a, "Finger", typeof(MeshRenderer)).transform).GetComponent<Renderer>();
+			a.myHitbox = Child(a, "HitBox", typeof(BoxCollider), typeof(MeleeHitBox)).GetComponent<MeleeHitBox>();
+			a.myHitbox.MyArm = a;
+		});
+		GameObject monkey = new GameObject("Monkey");
+		Child(monkey.transform, "Squish");
+		Boss_AnarlandTennis boss = Scene<Boss_AnarlandTennis>("Boss", b =>
+		{
+			b.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			b.FastBossTest = true;
+			b.NumberOfGridsPerLevel = new[] { 0 };
+			b.NumberOfArmsPerLevel = b.MaxSimultaneousNormalSlap = new[] { 1, 1, 1, 1 };
+			b.MaxSimultaneousWindSlap = b.MaxSimultaneousLaser = new int[4];
+			b.GridRotateSpeed = new[] { 1f, 1f, 1f, 1f };
+			b.Arms = new[] { arm };
+			b.Monkey = monkey.transform;
+			b.MonkeySquish = monkey.transform.GetChild(0);
+			b.MonkeyAnim = monkey.AddComponent<Animator>();
+			b.MonkeyHitBox = monkey.AddComponent<HitMonkey>();
+			b.MonkeyHitBox.BossHitBox = true;
+			b.GridContainer = Child(b, "Grids").transform;
+			b.Grids = new[] { Child(b.GridContainer, "Grid").transform };
+			Child(Child(b.Grids[0].transform, "Gate").transform, "Sparks", typeof(ParticleSystem));
+			b.NumberOfGrids = 1;
+			b.BombPrefab = Child(b, "Bomb").transform;
+			b.TransitionPrefab = Prefab("Transition").transform;
+			b.MatShadowLeave = blank;
+			b.SweatParts = Child(b, "Sweat", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			b.Panels = new Transform[4];
+			for (int i = 0; i < 4; i++) b.Panels[i] = Child(b, "Panel").transform;
+			b.Wheel = b.WheelRotator = Child(b, "Wheel").transform;
+			b.HeadScaler = b.MouthClack = b.Nose = b.LEye = b.REye = b.Rotator = b.HeadLooker = Child(b, "Head").transform;
+			b.Graph = b.ThroneTargetPos = b.Chair = b.ChairPivot = Child(b, "Throne").transform;
+			b.CamPointToMove = b.MonkeyFallTarget = b.ArenaCenter = Child(b, "Arena").transform;
+			b.LeafContainer = b.DallesContainer = Child(b, "Leaves").transform;
+		});
+
+		// Each round the arm is hit till it has no finger left: it drops a bomb that the crowd brings into the
+		// mask's mouth; the monkey thrown out is hit till the arm takes it back to its throne.
+		for (int round = 1; round <= 4; round++)
+		{
+			Assert.True(RunUntil(() => boss.Phase == Boss_AnarlandTennis.TennisBossPhase.Intro && arm.Active && !arm.InWater && boss.Bombs.Count == 0, 1200));
+			Assert.True(RunUntil(() => { arm.myHitbox.Damage(1); return boss.Bombs.Count == 1 && boss.Bombs[0].GetComponent<Collider>().enabled; }, 300));
+			boss.Bombs[0].transform.position = boss.transform.position;
+			Assert.True(RunUntil(() => boss.Phase == Boss_AnarlandTennis.TennisBossPhase.Explode, 3));
+			if (round == 4) break;
+			Assert.True(RunUntil(() => boss.Phase == Boss_AnarlandTennis.TennisBossPhase.Vulnerable, 600));
+			Assert.True(RunUntil(() => { boss.MonkeyHitBox.Damage(1); return boss.Phase == Boss_AnarlandTennis.TennisBossPhase.Repair; }, 600));
+		}
+		Assert.True(RunUntil(() => Won, 1200));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
