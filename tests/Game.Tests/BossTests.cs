@@ -464,4 +464,78 @@ public class BossTests : GameTest
 		Assert.True(RunUntil(() => Won, 1200));
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	[Fact]
+	public void ReykjavikBossBreaksIntoItsCopsAtEachMineHitAndItsRocketCaporalFallingWinsTheLevel()
+	{
+		Level("LevelReykjavikBoss");
+		AnarCam.instance.SkipCutscene = true;
+		new GameObject("m_bossReykArena"); new GameObject("AnarTech", typeof(AnarTech));
+		EngineHost.AddResource("Prefabs/Signs&Feedbacks/WarningSign", Prefab("WarningSign", typeof(MeshRenderer)));
+		GameObject cop = Prefab("Cop", typeof(CapsuleCollider), typeof(Rigidbody), typeof(NavMeshAgent), typeof(CuteCop));
+		cop.tag = "Character";
+		cop.GetComponent<CuteCop>().navMeshAgent = cop.GetComponent<NavMeshAgent>();
+		Part(cop, "Graph", typeof(SkinnedMeshRenderer), typeof(Animator)); Part(cop, "Particles");
+		Part(cop, "Detector", typeof(MeshRenderer), typeof(MeshCollider), typeof(PoliceDetector));
+		for (int i = 0; i < 60; i++) UnityEngine.Object.Instantiate(cop, new Vector3(i % 10, 0, i / 10), Quaternion.identity);
+		GameObject laser = Prefab("Laser", typeof(BoxCollider), typeof(Rigidbody), typeof(LaserProp), typeof(LaserDevice));
+		laser.GetComponent<LaserProp>().CanonGraph = Part(Part(laser, "Canon"), "Mesh", typeof(MeshRenderer)).transform.parent;
+		laser.SetActive(false);
+		GameObject swarm = Prefab("Swarm", typeof(Props), typeof(SwarmRocketLauncher));
+		swarm.GetComponent<SwarmRocketLauncher>().MaxNumberOfMissiles = 0;
+		MineWeakPoint weakPoint = null;
+		ReykjavikBoss boss = Scene<ReykjavikBoss>("MegaCop", b =>
+		{
+			b.transform.position = Vector3.forward * 20;
+			b.gameObject.AddComponent<NavMeshAgent>(); b.gameObject.AddComponent<CapsuleCollider>();
+			b.Caporal = ((GameObject)UnityEngine.Object.Instantiate(cop)).GetComponent<CuteCop>();
+			b.RatioLimitPerLevel = new[] { 0.8f, 0.6f, 0.4f };
+			b.laserPrefab = laser.transform;
+			b.Lasers = new[] { Child(b, "Laser1").transform, Child(b, "Laser2").transform };
+			b.Graph = Child(b, "Graph").transform;
+			Child(b.Graph, "Part_Reception", typeof(ParticleSystem));
+			b.Torso = Child(b.Graph, "Torso").transform;
+			b.Legs = b.HeadDrop = Child(b.Graph, "Legs").transform;
+			b.AnimatorLegs = b.AnimatorTorso = b.Legs.gameObject.AddComponent<Animator>();
+			b.myRenderers = new[] { b.Torso.gameObject.AddComponent<MeshRenderer>(), b.Legs.gameObject.AddComponent<MeshRenderer>() };
+			b.DangerLine = Child(b, "DangerLine", typeof(MeshRenderer)).transform;
+			b.DangerZone = Child(b, "DangerZone", typeof(MeshRenderer)).transform;
+			b.Shields = new[] { Child(b, "Shield1", typeof(MeshRenderer)).transform, Child(b, "Shield2", typeof(MeshRenderer)).transform };
+			b.ShieldBreaks = new[] { Child(b, "Break1", typeof(ParticleSystem)).GetComponent<ParticleSystem>(), Child(b, "Break2", typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
+			b.ParticleFusion = b.ParticleFusionSpark = b.Part_LaunchMines = Child(b, "Fusion", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			b.RocketCaporal = Child(b, "RocketCaporal", typeof(MeshRenderer)).transform;
+			b.CaporalRender = b.RocketCaporal.GetComponent<Renderer>();
+			b.CaporalMelee = b.RocketCaporal.gameObject.AddComponent<MeleeHitBox>();
+			b.PropsCaporal = new[] { Prefab("Debris").transform };
+			b.RocketSwarm = b.SecondRocketSwarm = ((GameObject)UnityEngine.Object.Instantiate(swarm)).GetComponent<SwarmRocketLauncher>();
+			weakPoint = b.myWeakPoint = Child(b, "WeakPoint", typeof(BoxCollider), typeof(MineWeakPoint)).GetComponent<MineWeakPoint>();
+			weakPoint.BossReykjavik = b;
+		});
+		boss.CaporalMelee.HitLife = 4;
+		EngineHost.Step();
+		boss.StartleBoss();
+
+		// Each mine stuck on the weak point blows, as Mine does on it, and breaks a shield; with none left the robot
+		// breaks into its cops, and once the crowd has beaten enough of them it forms again one level up, with a
+		// shield more. At the third level it forms the rocket caporal.
+		for (int level = 1; level <= 3; level++)
+		{
+			Assert.True(RunUntil(() => !boss.BeingDestroyed && weakPoint.tag == "AutoAimable", 1800));
+			for (int hit = 1; hit <= level; hit++)
+			{
+				weakPoint.Damage(null);
+				Assert.Equal(hit == level, boss.BeingDestroyed);
+			}
+			Assert.True(RunUntil(() =>
+			{
+				CuteCop beaten = Array.Find(UnityEngine.Object.FindObjectsOfType<CuteCop>(), c => c.alive && c.transform.localScale == Vector3.one);
+				if (beaten != null) beaten.DamagesReceived(1000, null);
+				return !boss.BeingDestroyed;
+			}, 1200));
+		}
+		Assert.True(RunUntil(() => boss.RocketCaporal.tag == "AutoAimable", 1200));
+		Assert.True(RunUntil(() => { boss.CaporalMelee.Damage(1); return !boss.RocketCaporal.gameObject.activeSelf; }, 1200));
+		Assert.True(RunUntil(() => Won, 1200));
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
