@@ -133,24 +133,33 @@ public class BossTests : GameTest
 
 	static bool Won { get { return AnarCam.instance.WinAnimationPlayed; } }
 
-	[Fact]
-	public void ParisBossLosesALifeAtATwoThirdsOfItsHpAndItsDeathWinsTheLevel()
+	// The Paris boss in its crater, with its three cannons (the same for each life) firing explosive missiles.
+	static BossParis ParisBoss()
 	{
 		Level("LevelParisBoss");
-		BossParis boss = null;
 		GameObject crater = new GameObject("BossTokyoCratere");
-		Child(crater.transform, "m_bossTokyoCarcasse"); Child(crater.transform, "Decals", typeof(ParticleSystem));
+		Child(crater.transform, "m_bossTokyoCarcasse"); Child(crater.transform, "Decals"); Child(crater.transform, "Dust", typeof(ParticleSystem));
 		new GameObject("FloorBeforeCrater");
-		boss = Scene<BossParis>("BossParis", b =>
+		GameObject missile = Prefab("Missile", typeof(BoxCollider), typeof(Rigidbody), typeof(AudioSource), typeof(ParticleSystem), typeof(Props), typeof(Missile));
+		missile.GetComponent<Props>().explosive = true;
+		missile.GetComponent<Missile>().missileSignPrefab = Prefab("MissileSign");
+		missile.GetComponent<Missile>().missileExplosionPrefab = Prefab("MissileExplosion");
+		return Scene<BossParis>("BossParis", b =>
 		{
+			b.transform.position = Vector3.forward * 20;
 			b.gameObject.AddComponent<SphereCollider>();
 			b.gameObject.AddComponent<AudioSource>();
 			b.gameObject.AddComponent<AudioMultiSound>().Sounds = new[] { Clip, Clip, Clip, Clip, Clip };
 			Child(b, "Graph", typeof(Animation)); Child(b, "Part", typeof(ParticleSystem));
 			b.BossMat = EngineHost.CreateAsset<Material>("Blank");
 			b.BossCore = Child(Child(b, "Core").transform, "BossCore", typeof(MeshRenderer), typeof(BossParisCore));
-			b.cannonsPosition1Lives = new GameObject[3];
-			for (int i = 0; i < 3; i++) b.cannonsPosition1Lives[i] = Child(b, "Cannon", typeof(Animation));
+			b.cannonsPosition1Lives = b.cannonsPosition2Lives = b.cannonsPosition3Lives = new GameObject[3];
+			for (int i = 0; i < 3; i++)
+			{
+				b.cannonsPosition1Lives[i] = Child(b, "Cannon", typeof(Animation));
+				Child(Child(Child(b.cannonsPosition1Lives[i].transform, "m_boss_sentry", typeof(Animation)).transform, "Barrel").transform, "Smoke", typeof(ParticleSystem));
+			}
+			b.missileExplosive = b.missileCops = missile;
 			b.Panels = new Transform[3];
 			for (int i = 0; i < 3; i++) { b.Panels[i] = Child(b, "Panel", typeof(MeshRenderer)).transform; Child(b.Panels[i], "Gear"); }
 			b.BodyToShake = Child(b, "Body").transform;
@@ -158,8 +167,19 @@ public class BossTests : GameTest
 			b.stunStars = Child(b, "Stars", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 			b.lightFlash = Child(b, "Flash", typeof(Light), typeof(LightFlash)).GetComponent<LightFlash>();
 			b.cutSceneDead = Child(b, "CutScene").transform;
-			b.rotationSpeed = b.timeShoot = new float[4];
+			b.timeWaitEntry = 0.5f;
+			b.rotationSpeed = b.timeShoot = b.timeBetweenWave = b.timeWaitAfterShoot = b.missileTimeToTarget = new[] { 0.5f, 0.5f, 0.5f, 0.5f };
+			b.missilePrecisionRandomness = b.missilePrecisionPrediction = new float[4];
+			b.missilesPerWave = new[] { 1, 1, 1, 1 };
+			b.missileBrokenEveryXMissiles = new[] { 2, 2, 2, 2 };
+			b.missileCopsChance = new int[4];
 		});
+	}
+
+	[Fact]
+	public void ParisBossLosesALifeAtATwoThirdsOfItsHpAndItsDeathWinsTheLevel()
+	{
+		BossParis boss = ParisBoss();
 		BossParisCore core = boss.BossCore.GetComponent<BossParisCore>();
 		EngineHost.Step();
 
@@ -171,6 +191,19 @@ public class BossTests : GameTest
 		Assert.Equal(0, boss.hp);
 		Assert.False(Won);
 		Assert.True(RunUntil(() => Won, 1200));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ParisBossFiresAVolleyFromEachCannonOfItsLifeAndEveryThirdMissileLandsBrokenForTheCrowd()
+	{
+		BossParis boss = ParisBoss();
+		Missile[] volley = null;
+		Assert.True(RunUntil(() => (volley = UnityEngine.Object.FindObjectsOfType<Missile>()).Length == 3, 600));
+		Assert.Equal(new[] { false, false, true }, Array.ConvertAll(volley, m => m.broken));
+		EngineHost.Step(60);
+		Assert.Equal(new[] { true, true, false }, Array.ConvertAll(volley, m => m.GetComponent<Props>().exploded));
+		Assert.True(volley[2].GetComponent<Props>().enabled && !volley[2].GetComponent<Rigidbody>().isKinematic);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -239,6 +272,12 @@ public class BossTests : GameTest
 		AnarCam.instance.CutscenePos = 1;
 		GameObject island = new GameObject("Island");
 		GameObject wave = Prefab("Tsunami", typeof(AudioSource), typeof(BossSharkTsunami)), shockwave = Prefab("Shockwave", typeof(BossSharkChocwave));
+		GameObject mine = Prefab("Mine", typeof(SphereCollider), typeof(BoxCollider), typeof(Rigidbody), typeof(Props), typeof(Mine));
+		Mine m = mine.GetComponent<Mine>();
+		m.myProp = mine.GetComponent<Props>();
+		m.DisabledSign = m.DisabledSign2 = Part(mine, "Mesh", typeof(MeshRenderer)).GetComponent<Renderer>();
+		Part(Part(mine, "Ring", typeof(MeshRenderer)), "Sign", typeof(MeshRenderer));
+		m.MineSparks = m.EngageParts = Part(mine, "Flare", typeof(LensFlare), typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		Func<string, bool, BossSharkPillar> pillar = (name, aquarium) => Scene<BossSharkPillar>(name, p =>
 		{
 			p.gameObject.AddComponent<AudioSource>();
@@ -256,7 +295,8 @@ public class BossTests : GameTest
 		{
 			b.baseLegs = new[] { leg };
 			b.baseLegsRotation = new float[1];
-			b.steps = new[] { new StepShots { indexesLegs = new[] { 0 } }, new StepShots { indexesLegs = new[] { 0 } }, new StepShots { indexesLegs = new[] { 0 } } };
+			b.steps = new StepShots[3];
+			for (int i = 0; i < 3; i++) b.steps[i] = Inspected<StepShots>(step => step.indexesLegs = new[] { 0 });
 			b.partSandDisappear = Child(b, "Sand", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		});
 		SharkBoss shark = Scene<SharkBoss>("Shark", s =>
@@ -276,10 +316,18 @@ public class BossTests : GameTest
 			s.pillarBase = Child(s, "Socle");
 			s.basePillar = socle;
 			s.moveToTime = new[] { 0.2f, 0.2f, 0.2f };
+			s.prefabMines = mine;
+			s.animDropMines = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
+			s.animCurMine = s.animCurMineY = AnimationCurve.EaseInOut(0, 0, 1, 1);
 			s.steps = new BossStep[4];
 			for (int i = 0; i < 4; i++)
-				s.steps[i] = new BossStep { tsunamies = new[] { new TsunamiLaunch { enemiesToSpawn = new GameObject[0], enemiesNb = new int[0], propsToSpawn = new GameObject[0] } },
-					objectsActivatedOnDamage = new GameObject[0], timeSpawnTsunami = 1, nbMines = 0, timeDropMines = 0, waitBeforeMines = 0.5f };
+				s.steps[i] = Inspected<BossStep>(step =>
+				{
+					step.tsunamies = new[] { Inspected<TsunamiLaunch>(wave => { }) };
+					step.timeSpawnTsunami = step.timeDropMines = 1;
+					step.nbMines = 2;
+					step.waitBeforeMines = 0.5f;
+				});
 		});
 
 		// Each round: the wave, the mines, then the pillars rise under the aquarium; the wrecking ball takes the
@@ -287,6 +335,9 @@ public class BossTests : GameTest
 		for (int step = 2; step >= 0; step--)
 		{
 			Assert.True(RunUntil(() => shark.inAquarium, 1200));
+			Mine[] dropped = UnityEngine.Object.FindObjectsOfType<Mine>();
+			Assert.NotEmpty(dropped);
+			Assert.All(dropped, d => Assert.True(d.tag == "Mine" && d.transform.position.y == -0.11f && d.GetComponent<BossSharkMineDrop>() == null));
 			stack.DestroyPillar(Vector3.zero);
 			Assert.True(RunUntil(() => { tank.DestroyPillar(Vector3.zero); return shark.actStep == step; }, 600));
 		}
