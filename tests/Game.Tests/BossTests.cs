@@ -70,9 +70,9 @@ public class BossTests : GameTest
 		return o;
 	}
 
-	// The level's singletons, with blank art: sounds, particles, music, the game manager, the player's controller, the
-	// boulon gauge and the HUD. The camera's Awake runs, then its object is put aside: its HUD, minimap and cutscene rig
-	// are not built, so only the calls the bosses make on it (shake, cutscenes, the win) run.
+	// The level's singletons, with blank art: sounds, particles, music, the game manager and the player's controller.
+	// The camera's Awake runs, then its object is put aside with the boulon gauge and the HUD: their rigs are not
+	// built, so only the calls the bosses make on them (shake, cutscenes, the win) run.
 	static void Level(string level)
 	{
 		Application.LoadLevel(level);
@@ -215,7 +215,7 @@ public class BossTests : GameTest
 		new GameObject("Point_BossDeath");
 		GameObject leg = Prefab("LegPart", typeof(BoxCollider), typeof(Rigidbody));
 		foreach (string part in new[] { "Middle", "Shoulder", "Tip", "FootClaws", "Sparks" })
-			Child(leg.transform, part, typeof(MeshRenderer), typeof(ParticleSystem)).SetActive(part != "FootClaws");
+			Part(leg, part, typeof(MeshRenderer), typeof(ParticleSystem)).SetActive(part != "FootClaws");
 		GameObject lasers = new GameObject("Lasers");
 		lasers.SetActive(false);
 		SpiderBoss boss = Scene<SpiderBoss>("SpiderBoss", b =>
@@ -510,6 +510,10 @@ public class BossTests : GameTest
 			Assert.True(RunUntil(() => boss.Phase == Boss_AnarlandTennis.TennisBossPhase.Explode, 3));
 			if (round == 4) break;
 			Assert.True(RunUntil(() => boss.Phase == Boss_AnarlandTennis.TennisBossPhase.Vulnerable, 600));
+			// A bomb brought in while the monkey is out is not swallowed.
+			GameObject late = (GameObject)UnityEngine.Object.Instantiate(bomb, boss.transform.position, Quaternion.identity);
+			EngineHost.Step(5);
+			Assert.True(late != null && boss.Phase == Boss_AnarlandTennis.TennisBossPhase.Vulnerable);
 			Assert.True(RunUntil(() => { boss.MonkeyHitBox.Damage(1); return boss.Phase == Boss_AnarlandTennis.TennisBossPhase.Repair; }, 600));
 		}
 		Assert.True(RunUntil(() => Won, 1200));
