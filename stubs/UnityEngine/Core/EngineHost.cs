@@ -391,10 +391,10 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             GameObject root = CloneTree(source, map);
             root.name = source.name + "(Clone)";
-            if (position.HasValue) root.transform.localPosition = position.Value;
-            if (rotation.HasValue) root.transform.localRotation = rotation.Value;
             foreach (var pair in map)
                 if (pair.Key is Component) { CopyFields(pair.Key, pair.Value, map); FillSerialized(pair.Value, 0); }
+            if (position.HasValue) root.transform.localPosition = position.Value;
+            if (rotation.HasValue) root.transform.localRotation = rotation.Value;
             if (root.activeInHierarchy)
                 foreach (GameObject g in root.transform.Walk(false).ToArray())
                     foreach (Component c in g.components.ToArray())
@@ -459,7 +459,7 @@ namespace UnityEngine
                 Type t = f.FieldType;
                 if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
                 object v = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0)
-                    : t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : null;
+                    : t == typeof(AnimationCurve) ? new AnimationCurve() : t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : null;
                 if (v == null) continue;
                 f.SetValue(target, v);
                 if (!t.IsArray && !(v is IList) && v.GetType().Assembly != typeof(Object).Assembly) FillSerialized(v, depth + 1);

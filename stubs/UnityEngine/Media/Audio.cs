@@ -17,7 +17,8 @@ namespace UnityEngine
         public bool playOnAwake { get; set; } = true;
         public int priority { get; set; } = 128;
         public float spatialBlend { get; set; }
-        public float volume { get; set; } = 1f;
+        float m_Volume = 1f;
+        public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         [field: NonSerialized] public float time { get; set; }
 
         public bool isPlaying { get { return m_PlayedAt >= 0 && isActiveAndEnabled; } }
@@ -49,10 +50,19 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
+        internal readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 
         public bool SetFloat(string name, float value) { m_Floats[name] = value; return true; }
     }
 
     public class AudioMixerGroup : Object { }
+}
+
+namespace UnityEngine
+{
+    public static partial class EngineHost
+    {
+        /// The value last set on a mixer's exposed parameter (what the player hears), NaN if none was.
+        public static float MixerValue(Audio.AudioMixer mixer, string name) { return mixer.m_Floats.TryGetValue(name, out float v) ? v : float.NaN; }
+    }
 }
