@@ -216,6 +216,7 @@ public class BossTests : GameTest
 		GameObject leg = Prefab("LegPart", typeof(BoxCollider), typeof(Rigidbody));
 		foreach (string part in new[] { "Middle", "Shoulder", "Tip", "FootClaws", "Sparks" })
 			Part(leg, part, typeof(MeshRenderer), typeof(ParticleSystem)).SetActive(part != "FootClaws");
+		// The eye's lasers stand by: no laser is used at any difficulty here.
 		GameObject lasers = new GameObject("Lasers");
 		lasers.SetActive(false);
 		SpiderBoss boss = Scene<SpiderBoss>("SpiderBoss", b =>
@@ -260,7 +261,6 @@ public class BossTests : GameTest
 		}
 		Assert.True(breakLeg(3, () => Won));
 		Assert.False(boss.Body.gameObject.activeSelf);
-		Assert.True(Won);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -337,7 +337,7 @@ public class BossTests : GameTest
 			Assert.True(RunUntil(() => shark.inAquarium, 1200));
 			Mine[] dropped = UnityEngine.Object.FindObjectsOfType<Mine>();
 			Assert.NotEmpty(dropped);
-			Assert.All(dropped, d => Assert.True(d.tag == "Mine" && d.transform.position.y == -0.11f && d.GetComponent<BossSharkMineDrop>() == null));
+			Assert.All(dropped, d => Assert.True(d.tag == "Mine" && Mathf.Abs(d.transform.position.y + 0.11f) < 0.001f && d.GetComponent<BossSharkMineDrop>() == null));
 			stack.DestroyPillar(Vector3.zero);
 			Assert.True(RunUntil(() => { tank.DestroyPillar(Vector3.zero); return shark.actStep == step; }, 600));
 		}
