@@ -14,8 +14,6 @@ namespace UnityEngine
 
         // Unity stops by name only the coroutines started by name, and the game starts none that way.
         public void StopCoroutine(string methodName) { }
-
-        public void StopAllCoroutines() { EngineHost.StopCoroutines(c => c.owner == this); }
     }
 
     public class YieldInstruction { }

@@ -33,25 +33,5 @@ namespace UnityEngine
 			Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
 			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
 		}
-
-		// Slab test: distance is where the ray enters the box (negative when its origin is inside).
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float near = float.NegativeInfinity, far = float.PositiveInfinity;
-			Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(d[i]) < 1E-12f)
-				{
-					if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; }
-					continue;
-				}
-				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				near = Math.Max(near, Math.Min(t1, t2));
-				far = Math.Min(far, Math.Max(t1, t2));
-			}
-			distance = near;
-			return near <= far && far >= 0f;
-		}
 	}
 }
