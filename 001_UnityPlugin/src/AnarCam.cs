@@ -1240,7 +1240,7 @@ public class AnarCam : MonoBehaviour {
         // Skipping by holding works only in SkippableHold mode. Holding starts the fill at 0.1
         // with a rate of 1 per second, and the rate climbs by 10 per second up to 1. Reaching a
         // full bar jumps straight to the return phase, mode 2.
-        if (skipmodecurrentscene == CutSceneTrigger.CutsceneSkippableMode.SkippableHold && !SkipCutscene && (isKey))
+        if (specialShortCutsceneMode != -1 && skipmodecurrentscene == CutSceneTrigger.CutsceneSkippableMode.SkippableHold && !SkipCutscene && (isKey))
         {
 			SkipBarShow = 1.0f; 
             if(FillSkip == 0)

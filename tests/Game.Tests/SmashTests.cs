@@ -1,0 +1,540 @@
+// J15 (smash buildings, doors, barriers), J16 (landmarks and set pieces), J17 (props), J18 (weapons).
+using System;
+using UnityEngine;
+using Xunit;
+
+// The pieces are built under the level's root with Level (CrowdTests.cs) and wake with it in Level.Play.
+public class SmashTests : GameTest
+{
+	static Transform Root { get { return Level.Root.transform; } }
+
+	static BoulonTech Perks { get { return Level.Root.GetComponentsInChildren<BoulonTech>(true)[0]; } }
+
+	// The object at path under parent, placed at the given position, with its T.
+	static T At<T>(Transform parent, string path, Vector3 position) where T : Component
+	{
+		T c = Level.At<T>(parent, path);
+		c.transform.position = position;
+		return c;
+	}
+
+	static T At<T>(Component parent, string path) where T : Component { return Level.At<T>(parent.transform, path); }
+
+	// Opens the level with no crowd, the explosions' damage curve, the minimap's building icon on the camera;
+	// characters have kinematic bodies (a dead cop's turns dynamic) and capsules standing on their pivot, as
+	// the prefabs hold them.
+	static void Open()
+	{
+		Level.Open(0);
+		Level.Root.GetComponentsInChildren<ManagerGame>(true)[0].explosionFactor = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		foreach (GameObject prefab in new[] { Level.RioterPrefab, Level.CopPrefab })
+		{
+			prefab.GetComponent<CapsuleCollider>().center = Vector3.up;
+			prefab.GetComponent<Rigidbody>().isKinematic = true;
+		}
+		Transform icon = Level.At<MeshRenderer>(null, "MinimapBuilding", true).transform;
+		Level.At<SpriteRenderer>(icon, "Sprite", true);
+		Level.Root.GetComponentsInChildren<AnarCam>(true)[0].MinimapIcon_Building = icon;
+	}
+
+	static void Hold(string button, int frames)
+	{
+		EngineHost.SetButton(button, true);
+		EngineHost.Step(frames);
+		EngineHost.SetButton(button, false);
+	}
+
+	static bool Mash(Func<bool> done)
+	{
+		bool press = false;
+		return RunUntil(() => { EngineHost.SetButton("Attack Building", press = !press); return done(); }, 300);
+	}
+
+	// A loose prop: a body that physics moves and the Props script (with T if it is a weapon or a special prop).
+	static T Prop<T>(Vector3 position) where T : Component
+	{
+		Props p = At<Props>(Root, "Prop", position);
+		p.name = typeof(T).Name;
+		p.tag = "Props";
+		p.gameObject.AddComponent<BoxCollider>();
+		p.gameObject.AddComponent<Rigidbody>();
+		return p.GetComponent<T>() ?? p.gameObject.AddComponent<T>();
+	}
+
+	// --- J15 ---------------------------------------------------------------------------------------------
+
+	// A building of three kinematic levels with its mash trigger on the -z face, facing into it.
+	static Building Building(Vector3 position)
+	{
+		Building b = At<Building>(Root, "Building", position);
+		b.name = "Building" + position.x;
+		b.tag = "Building";
+		b.gameObject.AddComponent<BoxCollider>().size = new Vector3(6, 12, 6);
+		for (int i = 0; i < 3; i++)
+		{
+			BuildingLevel level = At<BuildingLevel>(b, "Level" + i);
+			level.tag = "BuildingLevel";
+			level.transform.localPosition = new Vector3(0, 2 + 4 * i, 0);
+			level.gameObject.AddComponent<MeshRenderer>();
+			level.gameObject.AddComponent<BoxCollider>().size = new Vector3(6, 4, 6);
+			level.gameObject.AddComponent<Rigidbody>();
+		}
+		BuildingTrigger trigger = At<BuildingTrigger>(b, "Trigger");
+		trigger.gameObject.AddComponent<MeshRenderer>();
+		trigger.transform.localPosition = new Vector3(0, 1, -3.5f);
+		trigger.TypeOfTrigger = TriggerType.Building;
+		return b;
+	}
+
+	[Fact]
+	public void CrowdMashingAtABuildingCollapsesIt()
+	{
+		Open();
+		Building building = Building(new Vector3(0, 0, 10));
+		Level.Rioter(new Vector3(0, 0, 5));
+		// A face that another building hides gets no trigger.
+		Building hidden = Building(new Vector3(12, 0, 10));
+		At<BoxCollider>(Root, "Wall", new Vector3(12, 1, 5.5f)).tag = "BackgroundBuilding";
+		Perks.skill_TakeDownBuilding.ForceUnlockTest = true;
+		Level.Play();
+		Assert.Null(hidden.GetComponentInChildren<BuildingTrigger>());
+		Assert.True(PlayerController.instance.gaugeActive);
+
+		Assert.True(Mash(() => building.collapsed));
+		Assert.Equal(0, PlayerController.instance.mashLevel);
+		Assert.All(building.rigidLevels, r => Assert.False(r.isKinematic));
+		Assert.Equal(Vector3.forward, building.collapseDirection);
+		Assert.NotNull(building.partSmokeColumn);
+		EngineHost.Step(60);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// A crash door across z = position.z, with its three parts and a mash trigger on each face.
+	static CrashDoor Door(Vector3 position)
+	{
+		CrashDoor d = At<CrashDoor>(Root, "Door", position);
+		d.tag = "AutoAimable";
+		d.gameObject.AddComponent<BoxCollider>().size = new Vector3(8, 4, 1);
+		d.gameObject.AddComponent<DoorOpenCheck>();
+		At<ParticleSystem>(d, "Electricity");
+		d.NewCrashDoors = true;
+		d.MinHealth = d.MaxHealth = 2;
+		d.Parts = new Transform[3];
+		for (int i = 0; i < 3; i++)
+		{
+			d.Parts[i] = At<DestructibleStructPart>(d, "Part" + i).transform;
+			d.Parts[i].gameObject.AddComponent<MeshRenderer>();
+			d.Parts[i].gameObject.AddComponent<BoxCollider>();
+		}
+		d.Triggers = new Transform[2];
+		for (int i = 0; i < 2; i++)
+		{
+			BuildingTrigger t = At<BuildingTrigger>(d, "Trigger" + i);
+			t.gameObject.AddComponent<MeshRenderer>();
+			t.TypeOfTrigger = TriggerType.Door;
+			t.transform.localPosition = new Vector3(0, 1, i == 0 ? -1 : 1);
+			t.transform.localRotation = Quaternion.Euler(0, 180 * i, 0);
+			d.Triggers[i] = t.transform;
+		}
+		return d;
+	}
+
+	[Fact]
+	public void CrowdMashingAtADoorBreaksItOpen()
+	{
+		Open();
+		CrashDoor door = Door(new Vector3(0, 0, 8));
+		Level.Rioter(new Vector3(0, 0, 5));
+		Perks.skill_TakeDownBuilding.ForceUnlockTest = true;
+		Level.Play();
+		Assert.True(PlayerController.instance.gaugeActive);
+
+		Assert.True(Mash(() => door.collapsed));
+		Assert.True(door.GetComponent<DoorOpenCheck>().Open);
+		Assert.False(door.GetComponent<Collider>().enabled);
+		Assert.All(door.Parts, p => Assert.Null(p));
+		EngineHost.Step(60);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ExplosionsWearBuildingsDoorsAndObstaclesDown()
+	{
+		Open();
+		Building building = Building(new Vector3(0, 0, 10));
+		CrashDoor crashDoor = Door(new Vector3(0, 0, 3));
+		DoorDevice doorDevice = At<DoorDevice>(Root, "DoorDevice", new Vector3(3, 0, 6));
+		doorDevice.tag = "AutoAimable";
+		doorDevice.gameObject.AddComponent<BoxCollider>();
+		doorDevice.gameObject.AddComponent<Device>().Lit = true;
+		doorDevice.gameObject.AddComponent<DoorOpenCheck>();
+		BreakableObstacle obstacle = At<BreakableObstacle>(Root, "Obstacle", new Vector3(-3, 0, 6));
+		obstacle.tag = "AutoAimable";
+		obstacle.gameObject.AddComponent<BoxCollider>();
+		obstacle.gameObject.AddComponent<NavMeshObstacle>();
+		At<Transform>(obstacle, "Graph");
+		Level.Play();
+		Assert.False(doorDevice.GetComponent<DoorOpenCheck>().Open);
+
+		// The first blast shakes the building and wears the doors; a strong one takes two door points.
+		ManagerGame.instance.Explosion(new Vector3(0, 0, 6), 60);
+		Assert.Equal(1, building.LifePoints);
+		Assert.Equal(1, crashDoor.Health);
+		Assert.Equal(0, doorDevice.Health);
+		Assert.True(obstacle.broken);
+		Assert.False(obstacle.transform.GetChild(0).gameObject.activeSelf);
+
+		// The second brings the building down, away from the blast, and the door.
+		EngineHost.Step(2);
+		ManagerGame.instance.Explosion(new Vector3(0, 0, 6), 60);
+		Assert.True(building.collapsed);
+		Assert.Equal(Vector3.forward, building.collapseDirection);
+		Assert.True(crashDoor.collapsed);
+		Assert.True(RunUntil(() => doorDevice.GetComponent<DoorOpenCheck>().Open, 60));
+		Assert.False(doorDevice.GetComponent<Collider>().enabled);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void CollapseBreaksTheBuildingsCablesAndTheCrowdKnocksABarrierOver()
+	{
+		Open();
+		Level.Rioter(Vector3.zero);
+		Barriere barrier = At<Barriere>(Root, "Barrier", new Vector3(0, 0, 3));
+		barrier.gameObject.AddComponent<BoxCollider>().size = new Vector3(3, 1, 0.3f);
+		barrier.gameObject.AddComponent<Rigidbody>();
+		// A cable from the building's middle level to a pylon.
+		Building building = Building(new Vector3(20, 0, 10));
+		var ends = new BuildingCable[2];
+		for (int i = 0; i < 2; i++)
+		{
+			ends[i] = At<BuildingCable>(Root, "Cable" + i, i == 0 ? new Vector3(17.2f, 6, 10) : new Vector3(10, 3, 10));
+			ends[i].gameObject.AddComponent<MeshRenderer>();
+			At<ParticleSystem>(ends[i], "Sparks");
+		}
+		ends[0].linkcable = ends[1];
+		ends[1].linkcable = ends[0];
+		Props pylon = Prop<Props>(new Vector3(10, 3, 10));
+		pylon.electricPylone = true;
+		pylon.GetComponent<Rigidbody>().isKinematic = true;
+		At<Transform>(pylon, "Attach");
+		Level.Play();
+		Assert.Contains(ends[0], building.rigidLevels[1].GetComponent<BuildingLevel>().cables);
+		Assert.Same(ends[1], pylon.cable1);
+
+		EngineHost.SetAxis("Vertical", 1);
+		Assert.True(RunUntil(() => !barrier.GetComponent<Collider>().enabled, 120));
+		EngineHost.SetAxis("Vertical", 0);
+		Assert.Null(barrier.GetComponent<Rigidbody>());
+
+		building.Collapse(false, true);
+		EngineHost.Step(60);
+		Assert.True(ends[0] == null && ends[1] == null);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void SurfaceFinderGivesTheWallOfTheFaceANormalPointsTo()
+	{
+		Open();
+		Building building = Building(new Vector3(10, 0, 0));
+		building.transform.rotation = Quaternion.Euler(-90, 0, 0); // as the building meshes are imported
+		building.RDC_MeshKey = "Tower";
+		BuildingSurfaceFinder finder = At<BuildingSurfaceFinder>(Root, "Finder");
+		finder.Shapes = new[] { new BuildingShape { MeshKey = "Tower", RightSize = new Vector3(3, 0, 0) } };
+		Level.Play();
+		Vector3 bottomLeft, upRight, side = building.transform.right;
+		Assert.True(finder.GetWallArea(building, Vector3.zero, building.transform.up, out bottomLeft, out upRight));
+		Assert.Equal(2, bottomLeft.y, 3);
+		Assert.Equal(3 * finder.LevelHeight, upRight.y, 3);
+		Assert.False(finder.GetWallArea(building, Vector3.zero, side, out bottomLeft, out upRight)); // a face with no width
+		building.RDC_MeshKey = "Shed";
+		Assert.False(finder.GetWallArea(building, Vector3.zero, building.transform.up, out bottomLeft, out upRight));
+	}
+
+	// --- J16 ---------------------------------------------------------------------------------------------
+
+	// A landmark of two stacked kinematic pieces.
+	static LandMark Landmark(Vector3 position)
+	{
+		LandMark l = At<LandMark>(Root, "LandMark", position);
+		for (int i = 0; i < 2; i++)
+		{
+			MeshFilter piece = At<MeshFilter>(l, "Piece" + i);
+			piece.transform.localPosition = new Vector3(0, 2 + 4 * i, 0);
+			piece.gameObject.AddComponent<MeshRenderer>();
+			piece.gameObject.AddComponent<BoxCollider>();
+			piece.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		}
+		return l;
+	}
+
+	static BombSlot Slot(Vector3 position)
+	{
+		BombSlot s = At<BombSlot>(Root, "BombSlot" + position.x, position);
+		BoxCollider box = s.gameObject.AddComponent<BoxCollider>();
+		box.size = new Vector3(2, 3, 2);
+		box.center = new Vector3(0, 1.5f, 0);
+		s.BombGhost = At<Transform>(s, "BombGhost");
+		s.GraphParent = At<Transform>(s, "Graph");
+		s.Particles = At<ParticleSystem>(s, "Particles");
+		s.InsertCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		return s;
+	}
+
+	// A bomb as the dispenser's prefab holds it, with the countdown that runs once it is dropped.
+	static Transform BombPrefab()
+	{
+		GameObject bomb = EngineHost.CreatePrefab("Bomb");
+		bomb.tag = "Props";
+		foreach (Type t in new[] { typeof(MeshRenderer), typeof(BoxCollider), typeof(Rigidbody) }) bomb.AddComponent(t);
+		BombHotPotato hot = bomb.AddComponent<BombHotPotato>();
+		hot.myProp = bomb.AddComponent<Props>();
+		hot.Mesh = Level.At<TextMesh>(bomb.transform, "Timer", true);
+		return bomb.transform;
+	}
+
+	[Fact]
+	public void BombFromTheDispenserThrownIntoItsSlotBlowsUpTheLandmark()
+	{
+		Open();
+		CuteRioter rioter = Level.Rioter(Vector3.zero);
+		LandMark landmark = Landmark(new Vector3(0, 0, 12));
+		BombSlot slot = Slot(new Vector3(0, 0, 6));
+		slot.landmarkDestroy = landmark;
+		// The dispenser 4 units behind the crowd drops its bomb at the crowd's feet.
+		BombDispenser dispenser = At<BombDispenser>(Root, "BombDispenser", new Vector3(0, 0, -4));
+		dispenser.gameObject.AddComponent<Device>();
+		dispenser.trappeanim = dispenser.gameObject.AddComponent<Animation>();
+		dispenser.Graph = At<Transform>(dispenser, "Graph");
+		dispenser.Bombprefab = BombPrefab();
+		Level.Play();
+		Assert.Equal("Untagged", slot.tag);
+		dispenser.GetComponent<Device>().Lit = true;
+		Assert.True(RunUntil(() => rioter.carryObject != null, 120));
+		Assert.Equal(1, PlayerController.instance.bombsCarried);
+		Assert.Equal("AutoAimable", slot.tag);
+
+		EngineHost.SetButton("Attack", true);
+		Assert.True(RunUntil(() => rioter.carryObject == null, 10));
+		EngineHost.SetButton("Attack", false);
+		Assert.True(RunUntil(() => landmark.collapsed, 600));
+		Assert.All(landmark.GetComponentsInChildren<Rigidbody>(), r => Assert.False(r.isKinematic));
+		Assert.Equal(0, PlayerController.instance.bombsCarried);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TowerFallsOnceEveryPillarIsBlown()
+	{
+		Open();
+		LandMark tower = Landmark(new Vector3(0, 0, 12));
+		var pillars = new EiffelTowerPillar[2];
+		var slots = new BombSlot[2];
+		for (int i = 0; i < 2; i++)
+		{
+			pillars[i] = At<EiffelTowerPillar>(tower, "Pillar" + i);
+			pillars[i].gameObject.AddComponent<MeshRenderer>();
+			slots[i] = Slot(new Vector3(8 * i - 4, 0, 8));
+			slots[i].eiffelTowerPillarDestroy = pillars[i];
+		}
+		Level.Play();
+		// A bomb lands in each slot in turn (what Props does with a bomb that hits a slot).
+		slots[0].InsertBomb(((GameObject)UnityEngine.Object.Instantiate(BombPrefab().gameObject)).transform);
+		Assert.True(RunUntil(() => slots[0] == null, 400));
+		Assert.False(pillars[0].GetComponent<Renderer>().enabled);
+		Assert.False(tower.collapsed);
+
+		slots[1].InsertBomb(((GameObject)UnityEngine.Object.Instantiate(BombPrefab().gameObject)).transform);
+		Assert.True(RunUntil(() => tower.collapsed, 400));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TheCrowdWalkingThroughBurstsAPlantAndCrumblesASandCastle()
+	{
+		Open();
+		Level.Rioter(Vector3.zero);
+		PlantContactDestroy plant = At<PlantContactDestroy>(Root, "Plant", new Vector3(0, 0, 2));
+		plant.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		plant.MyDeathParticles = At<ParticleSystem>(plant, "Leaves");
+		SandCastle castle = At<SandCastle>(Root, "SandCastle", new Vector3(0, 0, 5));
+		castle.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		castle.CamPointsFinal = new[] { At<CameraIntroPoint>(castle, "Cam").transform };
+		At<Transform>(castle, "Cam/End");
+		castle.MonkeyAnim = At<Animator>(castle, "Monkey");
+		castle.CastleFull = At<MeshRenderer>(castle, "Full").transform;
+		castle.CastleTop = At<MeshRenderer>(castle, "Top").transform;
+		castle.CastleBottom = At<MeshRenderer>(castle, "Bottom").transform;
+		castle.TopTarget = At<Transform>(castle, "TopTarget");
+		castle.TopTarget.localPosition = new Vector3(2, -1, 0);
+		castle.PartCastleBreak = At<ParticleSystem>(castle, "Break");
+		castle.MonkeyTear = At<ParticleSystem>(castle, "Tear");
+		castle.SandCastleCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		Level.Play();
+
+		EngineHost.SetAxis("Vertical", 1);
+		Assert.True(RunUntil(() => plant.transform.localScale.x == 0, 120)); // shrunk; gone once its leaves end
+		Assert.False(plant.GetComponent<Collider>().enabled);
+		EngineHost.Step(30);
+		EngineHost.SetAxis("Vertical", 0);
+		Assert.True(RunUntil(() => !castle.CastleFull.GetComponent<Renderer>().enabled, 120));
+		Assert.True(RunUntil(() => Vector3.Distance(castle.CastleTop.position, castle.TopTarget.position) < 0.001f, 120));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// --- J17 ---------------------------------------------------------------------------------------------
+
+	[Fact]
+	public void RioterPicksUpAPropAndThrowsItAtACop()
+	{
+		Open();
+		CuteCop cop = Level.Cop(new Vector3(0, 0, 6));
+		CuteRioter rioter = Level.Rioter(Vector3.zero);
+		Props prop = Prop<Props>(new Vector3(0, 0.5f, 0.5f));
+		Level.Play();
+		Assert.Equal(prop.gameObject, rioter.carryObject);
+		Assert.True(prop.carried);
+
+		EngineHost.SetButton("Attack", true);
+		Assert.True(RunUntil(() => cop.life < cop.lifeMax, 120));
+		Assert.Equal(cop.lifeMax - prop.damagesOnThrow, cop.life);
+		Assert.Null(rioter.carryObject);
+		Assert.False(prop.thrown);
+		Assert.True(prop.canBeCarried);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TheCrowdBreaksCratesByTouchAndStompsACarOntoACop()
+	{
+		Open();
+		Level.Rioter(Vector3.zero);
+		CuteCop cop = Level.Cop(new Vector3(0, 0, 5.5f));
+		StompableObject car = At<StompableObject>(Root, "Car", new Vector3(0, 0.5f, 3.5f));
+		car.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 1, 3);
+		car.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		At<Transform>(car, "PartSmoke");
+		PropsDestroySwap crate = At<PropsDestroySwap>(Root, "Crate", new Vector3(0, 0.5f, -1));
+		crate.gameObject.AddComponent<BoxCollider>();
+		crate.gameObject.AddComponent<Rigidbody>();
+		crate.swapPrefab = EngineHost.CreatePrefab("Pieces");
+		Level.At<Rigidbody>(crate.swapPrefab.transform, "Piece", true).transform.localPosition = -Vector3.forward;
+		crate.forceImpulse = 3;
+		Perks.skill_CanStomp.ForceUnlockTest = true;
+		Level.Play();
+		Assert.True(crate == null);
+		Assert.True(GameObject.Find("Pieces(Clone)").transform.GetChild(0).GetComponent<Rigidbody>().velocity.z < 0); // pushed away
+
+		// The stomp charges while the key is held and goes off on release once full.
+		Hold("Cancel", 30);
+		EngineHost.Step(2);
+		Assert.True(car.GetComponent<Rigidbody>().isKinematic);
+		Hold("Cancel", 70);
+		Assert.True(RunUntil(() => !cop.alive, 10));
+		Assert.False(car.GetComponent<Rigidbody>().isKinematic);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// --- J18 ---------------------------------------------------------------------------------------------
+
+	[Fact]
+	public void PickedUpMortarFiresAtTheAimUntilItsAmmoRunsOut()
+	{
+		Open();
+		CuteRioter rioter = Level.Rioter(Vector3.zero);
+		CuteCop cop = Level.Cop(new Vector3(0, 0, 10));
+		cop.lifeMax = 1000;
+		MortarWeapon mortar = Prop<MortarWeapon>(new Vector3(0, 0.5f, 0.5f));
+		mortar.Ammo = 2;
+		Grenade grenade = Level.At<Grenade>(null, "Grenade", true);
+		grenade.gameObject.AddComponent<MeshRenderer>();
+		grenade.gameObject.AddComponent<TrailRenderer>();
+		grenade.DangerZone = Level.At<MeshRenderer>(grenade.transform, "DangerZone", true).transform;
+		grenade.GravityCurve = grenade.HeightCurve = grenade.DangerShow = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		mortar.GrenadePrefab = grenade.transform;
+		Level.Play();
+		Assert.Equal(mortar.gameObject, rioter.carryObject);
+		Assert.Equal(1, PlayerController.instance.CopDeviceNumber);
+
+		int life = cop.life;
+		for (int shot = 1; shot <= 2; shot++)
+		{
+			// Loads while the attack is held (the first time past the camera's one-second hold-to-skip), fires on release.
+			EngineHost.SetButton("Attack", true);
+			EngineHost.Step(shot == 1 ? 90 : 5);
+			Assert.True(PlayerController.instance.LoadingCopDevice);
+			EngineHost.SetButton("Attack", false);
+			Assert.True(RunUntil(() => cop.life < life, 60));
+			life = cop.life;
+		}
+		Assert.Equal(0, mortar.Ammo);
+		Assert.Equal(0, PlayerController.instance.CopDeviceNumber);
+		EngineHost.SetButton("Attack", true);
+		EngineHost.Step(2);
+		Assert.False(PlayerController.instance.LoadingCopDevice);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void WreckingBallSpunByStickCirclesKnocksACopOut()
+	{
+		Open();
+		CuteRioter rioter = Level.Rioter(Vector3.zero);
+		CuteCop cop = Level.Cop(new Vector3(4, 0, 0));
+		WreckBallProp wreck = Prop<WreckBallProp>(new Vector3(0, 0.5f, 0.5f));
+		wreck.gameObject.AddComponent<LineRenderer>();
+		WreckingBall ball = At<WreckingBall>(wreck, "Ball");
+		foreach (Type t in new[] { typeof(SphereCollider), typeof(Rigidbody), typeof(MeshFilter) }) ball.gameObject.AddComponent(t);
+		ball.ChainBox = ball.gameObject.AddComponent<BoxCollider>();
+		wreck.myBall = ball.transform;
+		wreck.myHandle = At<Transform>(wreck, "Handle");
+		wreck.myBody = wreck.GetComponent<Rigidbody>();
+		wreck.CurveDistance = wreck.CurveChain = wreck.LaunchCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		Level.Play();
+		Assert.Equal(wreck.gameObject, rioter.carryObject);
+
+		float angle = 0;
+		Assert.True(RunUntil(() =>
+		{
+			angle += 20 * Mathf.Deg2Rad;
+			EngineHost.SetAxis("Horizontal", Mathf.Cos(angle));
+			EngineHost.SetAxis("Vertical", Mathf.Sin(angle));
+			return !cop.alive;
+		}, 400));
+		Assert.Equal(WreckBallProp.WreckBallCarryMode.CarriedByCrowd, wreck.CarryMode);
+		Assert.True(wreck.CircleComplete);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TeslaGrenadeThrownAtAPoweredDoorArcsToTheCopsAround()
+	{
+		Open();
+		CuteRioter rioter = Level.Rioter(Vector3.zero);
+		CuteCop cop = Level.Cop(new Vector3(3, 0, 8));
+		DoorDevice door = At<DoorDevice>(Root, "DoorDevice", new Vector3(0, 0, 6));
+		door.tag = "AutoAimable";
+		door.gameObject.AddComponent<BoxCollider>().size = new Vector3(4, 6, 1);
+		door.gameObject.AddComponent<Device>().Lit = true;
+		door.gameObject.AddComponent<AutoAimSpec>();
+		TeslaGrenade tesla = Prop<TeslaGrenade>(new Vector3(0, 0.5f, 0.5f));
+		Props grenade = tesla.GetComponent<Props>();
+		grenade.explosive = true;
+		grenade.propsType = 1;
+		tesla.gameObject.AddComponent<TeslaCoilEditor>();
+		tesla.partImpact = At<ParticleSystem>(tesla, "Impact");
+		tesla.damagePerArc = 10;
+		Level.Play();
+		// A powered door is a target for explosives only; the grenade arms 5 s after it wakes.
+		EngineHost.Step();
+		Assert.Equal(door.transform.position, PlayerController.instance.aimPoint.transform.position);
+		EngineHost.Step(300);
+
+		EngineHost.SetButton("Attack", true);
+		Assert.True(RunUntil(() => grenade.exploded, 60));
+		Assert.Equal(1, door.Health);
+		Assert.InRange(cop.life, cop.lifeMax - 22, cop.lifeMax - 18); // two arcs of 10 ±10%
+		Assert.Empty(EngineHost.Exceptions);
+	}
+}
