@@ -60,7 +60,7 @@ public class CutSceneTrigger : MonoBehaviour {
 		}
 
 		if (CutscenePoints.Length > 0) {
-
+			cutScenePoint = CutscenePoints[0];
 		} else {
 		
 			// With no CutscenePoints array, the two hidden single points build it: cutScenePoint

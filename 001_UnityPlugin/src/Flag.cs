@@ -201,7 +201,7 @@ public class Flag : MonoBehaviour
 	/// <summary>
 	/// Draws the links, reads the completion every timeCheckFlag seconds, and takes the flag when the
 	/// countdown armed by the last snapped link runs out, or, with no link, when every bound unit is
-	/// down. Taking it turns its switch off and completes its objective.
+	/// down. Taking it turns its switch off, completes its objective and opens the big cage of the first level.
 	/// </summary>
 	private void Update()
 	{
@@ -245,6 +245,10 @@ public class Flag : MonoBehaviour
 			if (this.objectif)
 			{
 				this.objectif.Completed();
+			}
+			if (this.cageFree != null)
+			{
+				this.cageFree.Open(base.transform.position);
 			}
 		}
 	}

@@ -124,6 +124,15 @@ public static class Level
 		return rioter.GetComponent<CuteRioter>();
 	}
 
+	// A camera shot of the level for its short cutscenes: the point and the end it travels to.
+	public static Transform Shot(string name, float duration = 0.5f)
+	{
+		CameraIntroPoint shot = At<CameraIntroPoint>(Root.transform, name);
+		shot.Duration = duration;
+		At<Transform>(shot.transform, "End");
+		return shot.transform;
+	}
+
 	// A classic cop of the level, facing the way asked, its vision cone 1 to 5 units ahead.
 	public static CuteCop Cop(Vector3 at, float facing = 0)
 	{
@@ -759,6 +768,117 @@ public class CrowdTests : GameTest
 		EngineHost.SetAxis("Vertical", 1);
 		GameObject rioter = PlayerController.riotersActive[0].gameObject;
 		Assert.True(RunUntil(() => watcher.attackTarget == rioter, 120));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// J12: in the first level, taking the flag opens the big cage beside it; its sleepers run to the flag and wake there.
+	[Fact]
+	public void TakingTheFirstLevelsFlagOpensTheBigCageAndItsRiotersRunOutToJoinTheCrowd()
+	{
+		Level.Open(3, "LevelTokyo01");
+		Transform r = Level.Root.transform;
+		Flag flag = Level.At<Flag>(r, "Flag");
+		flag.transform.position = new Vector3(1, 0, 6);
+		flag.LinkMaterial = flag.LinkMaterialBloom = EngineHost.CreateAsset<Material>("Link");
+		Level.At<Transform>(flag.transform, "root_flag/m_gameplayElement_flagRioters");
+		Level.At<Transform>(flag.transform, "root_flag/m_gameplayElement_flagCops");
+		Level.At<ParticleSystem>(flag.transform, "root_flag/PE - flagVictory");
+		Level.At<ParticleSystem>(flag.transform, "root_flag/PE - flagSparkles");
+		CuteCop cop = Level.Cop(new Vector3(1, 0, 9));
+		BigCageOfFreedom cage = Level.At<BigCageOfFreedom>(r, "CageDisplay");
+		cage.Pivot = Level.At<Transform>(cage.transform, "Door");
+		CuteRioter caged = Level.Rioter(new Vector3(10, 0, 10), true);
+		caged.transform.SetParent(cage.transform, true);
+		Level.Play();
+		EngineHost.Step(60);
+		Assert.Equal(Quaternion.identity, cage.Pivot.localRotation);
+		cop.DamagesReceived(cop.lifeMax, PlayerController.riotersActive[0].gameObject);
+		Assert.True(RunUntil(() => flag.taken, 120));
+		EngineHost.Step(70);
+		Assert.Equal(30, cage.Pivot.localRotation.eulerAngles.y, 2);
+		EngineHost.SetAxis("Vertical", 1);
+		Assert.True(RunUntil(() => Mean.z > 4, 120));
+		EngineHost.SetAxis("Vertical", 0);
+		Assert.True(RunUntil(() => PlayerController.riotersActive.Contains(caged), 400));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// J12: the secret cage (a balloon cage) rises once its device is lit; breaking it starts the assault of the
+	// barracks, and when no barrack has a wave left the rescue completes its objective. Antennas hold the doors.
+	[Fact]
+	public void TheSecretCageRisesWhenLitAndBreakingItRunsTheBarracksWavesUntilTheRescueIsDone()
+	{
+		Level.Open();
+		Transform r = Level.Root.transform;
+		SecretCageRescue rescue = Level.At<SecretCageRescue>(r, "Rescue");
+		rescue.transform.position = new Vector3(1, 0, 2.5f);
+		rescue.gameObject.AddComponent<Objectif>();
+		rescue.Anim = rescue.gameObject.AddComponent<Animation>();
+		rescue.HeightCageMin = -3;
+		rescue.myDevice = Level.At<Device>(r, "Switch");
+		rescue.devicefromdoors = new[] { Level.At<Device>(r, "DoorDevice") };
+		rescue.devicefromdoors[0].Lit = true;
+		rescue.DevicesFromLasers = new[] { Level.At<Device>(r, "Laser") };
+		rescue.CampointCompletion = new[] { Level.Shot("DoneShot") };
+		rescue.CamPointTrap = new[] { Level.Shot("TrapShot") };
+		CustomGyrophare gyro = Level.At<CustomGyrophare>(r, "Gyro");
+		gyro.gameObject.AddComponent<MeshRenderer>();
+		Level.At<MeshRenderer>(gyro.transform, "Light");
+		Level.At<ParticleSystem>(gyro.transform, "Sparks");
+		rescue.GyropharesTurnOn = new[] { gyro };
+		rescue.antennas = Enumerable.Range(0, 4).Select(i => Level.At<Objectif>(r, "Antenna" + i).gameObject.AddComponent<RadioAntenna>()).ToArray();
+
+		Barrack barrack = Level.At<Barrack>(r, "Barrack");
+		barrack.transform.position = new Vector3(8, 0, 4);
+		barrack.gameObject.AddComponent<AudioSource>();
+		barrack.gameObject.AddComponent<NavMeshObstacle>();
+		Level.At<MeshRenderer>(barrack.transform, "Building/Mesh/Wall");
+		Level.At<Animation>(barrack.transform, "Building/Mesh");
+		barrack.Gyrophare = Level.At<MeshRenderer>(barrack.transform, "Gyrophare").transform;
+		Level.At<MeshRenderer>(barrack.Gyrophare, "Light");
+		barrack.Flare1 = barrack.Flare2 = barrack.gameObject.AddComponent<LensFlare>();
+		barrack.GyroParts = barrack.gameObject.AddComponent<ParticleSystem>();
+		barrack.BarrackDestroyed = Level.At<MeshRenderer>(barrack.transform, "Ruins/Rubble").transform.parent.gameObject;
+		barrack.BarrackDestroyed.SetActive(false);
+		barrack.Waves = new[] { new BarrackWave { waveNumber = 0, waveCops = new[] { new BarrackWaveCops { prefabCop = Level.CopPrefab } } } };
+		rescue.barracks = new[] { barrack };
+
+		// The cage: its walls, mash trigger and burst effect (third child), a balloon, one rioter inside.
+		Transform cage = Level.At<BoxCollider>(r, "BalloonCage").transform;
+		rescue.CageRiot = cage;
+		RioterBox box = cage.gameObject.AddComponent<RioterBox>();
+		box.RioterPrefab = Level.RioterPrefab.transform;
+		box.rioterlocalpos = new[] { Vector3.zero };
+		box.UnlockAnimal = AnimalList.none;
+		box.walls = Enumerable.Range(0, 5).Select(i => Level.At<DestructibleStructPart>(cage, "Walls/Wall" + i).transform).ToArray();
+		foreach (Transform wall in box.walls) wall.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		Level.At<MeshRenderer>(cage, "Trigger").gameObject.AddComponent<BuildingTrigger>().TypeOfTrigger = TriggerType.RioterBox;
+		box.partbreak = Level.At<ParticleSystem>(cage, "Burst");
+		Level.At<BalloonTrap>(cage, "Balloon").PopCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		Perks.skill_TakeDownBuilding.ForceUnlockTest = true;
+		Level.Play();
+		EngineHost.Step(60);
+		Assert.Equal(-40, cage.position.y, 3);
+		rescue.myDevice.Lit = true;
+		Assert.True(RunUntil(() => cage.tag == "AutoAimable", 300));
+		Assert.Equal(new Vector3(1, 0, 2.9f), cage.position);
+		Assert.True(rescue.DevicesFromLasers[0].Lit);
+
+		for (int i = 0; i < 120 && !box.Opened; i++) Press("Attack Building");
+		Assert.True(RunUntil(() => PlayerController.copsActive.Count == 1, 600));
+		EngineHost.Step();
+		Assert.True(barrack.InWave);
+		Assert.False(rescue.GetComponent<Objectif>().completed);
+		PlayerController.copsActive[0].DamagesReceived(500, PlayerController.riotersActive[0].gameObject);
+		Assert.True(RunUntil(() => rescue.GetComponent<Objectif>().completed, 300));
+		Assert.True(RunUntil(() => barrack.BarrackDestroyed.activeSelf, 120));
+
+		foreach (RadioAntenna antenna in rescue.antennas.Skip(1)) antenna.collapsed = true;
+		EngineHost.Step();
+		Assert.True(rescue.devicefromdoors[0].Lit);
+		rescue.antennas[0].collapsed = true;
+		EngineHost.Step();
+		Assert.False(rescue.devicefromdoors[0].Lit);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }

@@ -163,4 +163,179 @@ public class StoryTests : GameTest
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	// J32: the trigger plays its shots (given as the CutscenePoints list) and shows and wakes its hidden rioter.
+	[Fact]
+	public void AnAwakeRioterEnteringACutsceneTriggerPlaysItsShotsAndWakesItsHiddenRioterButASleeperDoesNot()
+	{
+		Level.Open();
+		CutSceneTrigger trigger = Level.At<CutSceneTrigger>(Level.Root.transform, "CutsceneTrigger");
+		trigger.transform.position = new Vector3(1, 0, 5);
+		BoxCollider zone = trigger.gameObject.AddComponent<BoxCollider>();
+		zone.isTrigger = true;
+		zone.size = new Vector3(10, 2, 1);
+		trigger.CutscenePoints = new[] { Level.Shot("Shot") };
+		CuteRioter hidden = Level.Rioter(new Vector3(20, 0, 20), true), sleeper = Level.Rioter(new Vector3(20, 0, 0), true);
+		trigger.objectsToActivate = new[] { hidden.gameObject };
+		trigger.awakeRioterObjects = true;
+		trigger.waitToActivate = 0.5f;
+		trigger.setSave = "Seen_Shot";
+		trigger.HelicosAlert = new Copter[0];
+		Level.Play();
+		Assert.False(hidden.gameObject.activeSelf);
+		sleeper.transform.position = trigger.transform.position;
+		EngineHost.Step(5);
+		Assert.Equal(0, SaveLoad.GetInt("Seen_Shot", 0));
+
+		EngineHost.SetAxis("Vertical", 1);
+		Assert.True(RunUntil(() => SaveLoad.GetInt("Seen_Shot", 0) == 1, 120));
+		EngineHost.Step();
+		Assert.NotEqual(-1, AnarCam.instance.specialShortCutsceneMode);
+		Assert.False(zone.enabled);
+		Assert.True(RunUntil(() => trigger == null, 60));
+		Assert.True(hidden.gameObject.activeSelf);
+		Assert.Contains(hidden, PlayerController.riotersActive);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// J33: the credits level, its leave points (child 0: where their rioters walk off; child 1: the last rioter's stop).
+	[Fact]
+	public void TheCreditsLevelSendsEachRioterOffAtItsLeavePointAndTheLastOneEndsOnTheMenu()
+	{
+		Level.Open(6, "LevelCredits");
+		Transform r = Level.Root.transform;
+		CreditsManager credits = Level.At<CreditsManager>(r, "Credits");
+		credits.anarTech = r.GetComponentsInChildren<AnarTech>(true)[0];
+		credits.anarTech.anarScaleBypass = true;
+		credits.endPosition = Level.At<Transform>(r, "End").gameObject;
+		credits.endPosition.transform.position = new Vector3(1, 0, 20);
+		credits.CanvasToEnable = Level.At<Canvas>(r, "Roll").gameObject;
+		credits.CanvasToEnable.SetActive(false);
+		credits.CamOffsetCurve = credits.CamCurveCastle = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		credits.ChateauDeSable = Level.At<Transform>(r, "Castle");
+		for (int i = 0; i < 4; i++)
+		{
+			CreditsLeavePoint point = Level.At<CreditsLeavePoint>(credits.transform, "Leave" + i);
+			point.transform.position = new Vector3(1, 0, 4 + 4 * i);
+			BoxCollider zone = point.gameObject.AddComponent<BoxCollider>();
+			zone.isTrigger = true;
+			zone.size = new Vector3(20, 2, 1);
+			Level.At<Transform>(point.transform, "Away").position = new Vector3(-10, 0, 4 + 4 * i);
+			Level.At<Transform>(point.transform, "Stop").position = new Vector3(-14, 0, 20);
+			point.lastPoint = i == 3;
+			point.cutSceneEnd = new[] { Level.Shot("EndShot") };
+		}
+		Level.Play();
+		AnarCam.instance.WhiteFadeImage = Level.At<Image>(r, "WhiteFade");
+		EngineHost.SetAxis("Vertical", 1);
+		EngineHost.Step();
+		Assert.True(credits.CanvasToEnable.activeSelf);
+		Assert.Equal(new[] { 2, 2, 1, 1 }, credits.leavePoints.Select(p => p.cuteRiotersByeBye.Count));
+		CuteRioter first = credits.leavePoints[0].cuteRiotersByeBye[0], third = credits.leavePoints[1].cuteRiotersByeBye[0];
+		Assert.True(RunUntil(() => !first.characterActive, 120));
+		Assert.True(third.characterActive);
+		Assert.True(RunUntil(() => !PlayerController.instance.canControl, 300));
+		EngineHost.Step(60);
+		Assert.Equal(0, Vector3.Distance(new Vector3(-10, 0, 4), first.transform.position), 2);
+		Assert.Equal(0, Vector3.Distance(new Vector3(-10, 0, 8), third.transform.position), 2);
+		Assert.True(RunUntil(() => Application.loadedLevelName == "MenuFinal", 1200));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// J34: the tutorial level of the first play, as LevelTokyoIntroLevel holds it: its manager (trap trigger, music
+	// as children 0 and 1), the cage (its sound, its landing sound first, the prison, five falling parts, the walls),
+	// four copters (rotors under child 0, smoke) and the fade with the presents line beside it.
+	static IntroLevelManager IntroLevel(Vector3 trap)
+	{
+		Transform r = Level.Root.transform;
+		IntroLevelManager intro = Level.At<IntroLevelManager>(r, "IntroLevelManager");
+		intro.transform.position = trap;
+		BoxCollider zone = intro.gameObject.AddComponent<BoxCollider>();
+		zone.isTrigger = true;
+		zone.size = new Vector3(10, 2, 2);
+		intro.gameObject.AddComponent<AudioSource>();
+		Level.At<AudioSource>(intro.transform, "Fiesta");
+		Level.At<AudioSource>(intro.transform, "Alert");
+		intro.ParticlesTractRiot = Level.At<ParticleSystem>(r, "Tracts");
+		intro.CrowdLight = Level.At<Light>(r, "CrowdLight");
+		Transform cage = Level.At<AudioSource>(r, "Cage").transform;
+		cage.position = trap + Vector3.forward * 4;
+		Level.At<AudioSource>(cage, "Landing");
+		Level.At<Transform>(cage, "Prison");
+		intro.CageParts = Enumerable.Range(0, 5).Select(i => Level.At<ParticleSystem>(Level.At<MeshRenderer>(cage, "Part" + i).transform, "Dust").transform.parent).ToArray();
+		intro.CageWalls = Enumerable.Range(0, 3).Select(i => Level.At<NavMeshObstacle>(cage, "Wall" + i).transform).ToArray();
+		intro.CageScenePoint = Level.Shot("CageShot");
+		intro.HelicoPoint = Level.Shot("HelicoShot", 30);
+		intro.Copter = Enumerable.Range(0, 4).Select(i =>
+		{
+			Transform copter = Level.At<AudioSource>(r, "Copter" + i).transform;
+			copter.position = cage.position + new Vector3(i * 3 - 4, 12, 0);
+			foreach (string part in new[] { "Body/Hull", "Body/Top/Rotor", "Body/Top/Woosh", "Body/Back" }) Level.At<Transform>(copter, part);
+			Level.At<ParticleSystem>(copter, "smoke");
+			return copter;
+		}).ToArray();
+		intro.CableAttachs = Enumerable.Range(0, 4).Select(i => Level.At<Transform>(r, "Attach" + i)).ToArray();
+		intro.BlackFade = Level.At<Image>(r, "Outro/Black");
+		intro.TelranoPresents = Level.At<Text>(r, "Outro/Presents");
+		intro.AlphaCurveTeamPresent = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		Level.At<Transform>(r, "RioterContainer");
+		return intro;
+	}
+
+	[Fact]
+	public void TheIntroLevelOpensItsDoorAndSignToTheFourthRioterThenItsCageTrapsTheCrowdAndTheCoptersLiftItToTheFirstLevel()
+	{
+		Level.Open(3, "LevelTokyoIntroLevel");
+		Transform r = Level.Root.transform;
+		IntroLevelManager intro = IntroLevel(new Vector3(1, 0, 16));
+		CuteCop cop = Level.Cop(new Vector3(-4, 0, 20));
+		cop.name = "CopDeploy1";
+		Level.Rioter(new Vector3(2, 0, 1.5f), true);
+		IntroLevelDoor door = Level.At<IntroLevelDoor>(r, "Door");
+		door.Parts = new[] { Level.At<Transform>(door.transform, "Left"), Level.At<Transform>(door.transform, "Right") };
+		door.camPoint = Level.Shot("DoorShot");
+		TutoAppear sign = Level.At<TutoAppear>(r, "Sign");
+		sign.nbRioters = 4;
+		sign.appearCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		sign.InputShow = Level.At<Transform>(r, "SignInput");
+		RioterBox dummy = Level.At<RioterBox>(r, "Dummy");
+		dummy.ImActuallyATrainingDummy = true;
+		dummy.transform.position = new Vector3(1, 0, 4);
+		dummy.gameObject.AddComponent<TrainingDummy>();
+		dummy.gameObject.AddComponent<Rigidbody>();
+		dummy.gameObject.AddComponent<BoxCollider>();
+		try
+		{
+			Level.Play();
+			Assert.Equal(Vector3.zero, door.Parts[0].localPosition);
+			Assert.Equal(Vector3.zero, sign.transform.localScale);
+			Assert.True(RunUntil(() => PlayerController.nbActiveRioters == 4, 200));
+			EngineHost.Step(120);
+			Assert.Equal(-1.08f, door.Parts[0].localPosition.z, 3);
+			Assert.Equal(Vector3.one, sign.transform.localScale);
+			Assert.Equal(0, sign.InputShow.position.y);
+			Assert.True(PlayerController.instance.canControl);
+
+			// A dash into the dummy: every rioter strikes it, the frenzy counts the first blow only.
+			EngineHost.SetAxis("Vertical", 1);
+			EngineHost.Step(5);
+			Press("Dash");
+			EngineHost.Step(30);
+			Assert.Equal(50, PlayerController.instance.actFrenzy);
+			Assert.True(dummy.GetComponent<Rigidbody>().velocity.z > 0);
+
+			Assert.True(RunUntil(() => PlayerController.instance.CageTrapped, 300));
+			Assert.False(PlayerController.instance.canControl);
+			EngineHost.Step(300);
+			Assert.True(cop.gameObject.activeSelf);
+			Assert.Equal(new Vector3(-6, 0, 20), cop.transform.position);
+			Assert.True(RunUntil(() => Application.loadedLevelName == "LevelTokyo01", 1500));
+			Assert.True(AnarCam.ComeFromFirstLevel);
+			Assert.Equal(1, SaveLoad.GetInt("Progress_IntroLevel", 0));
+			Assert.True(intro == null);
+			Assert.NotNull(GameObject.Find("MusicDontFade"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+		finally { AnarCam.ComeFromFirstLevel = false; }
+	}
 }
