@@ -213,15 +213,15 @@ public class Flag : MonoBehaviour
 		{
 			link.UpdateLink();
 		}
-		if (this.taken)
-		{
-			return;
-		}
 		this.actTimeCheckFlag += Time.deltaTime;
 		if (this.actTimeCheckFlag > this.timeCheckFlag)
 		{
 			this.actTimeCheckFlag = 0f;
 			this.CheckFlag();
+		}
+		if (this.taken)
+		{
+			return;
 		}
 		bool take;
 		if (this.aboutToExplode > 0f)

@@ -537,4 +537,219 @@ public class SmashTests : GameTest
 		Assert.InRange(cop.life, cop.lifeMax - 22, cop.lifeMax - 18); // two arcs of 10 ±10%
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	// --- J15-J18, later parts ----------------------------------------------------------------------------
+
+	[Fact]
+	public void GatlingFiresAPacketPerShotAndIsDroppedOnceTheLastPacketIsOut()
+	{
+		Open();
+		CuteRioter rioter = Level.Rioter(Vector3.zero);
+		CuteCop cop = Level.Cop(new Vector3(0, 0, 8), 180);
+		cop.lifeMax = 10000;
+		Gatling gun = Prop<Gatling>(new Vector3(0, 0.5f, 0.5f));
+		gun.Ammo = 2;
+		gun.myAnim = At<Animator>(gun, "Graph");
+		gun.OverheatRender = At<MeshRenderer>(gun, "Graph/Heat");
+		gun.ShootRoots = new[] { At<Transform>(gun, "Graph/R0"), At<Transform>(gun, "Graph/R1"), At<Transform>(gun, "Graph/R2") };
+		gun.FlareCanon = At<ParticleSystem>(gun, "Flare/Fx").transform.parent;
+		gun.BulletShells = At<ParticleSystem>(gun, "Shells");
+		gun.ColorOverHeat = new Gradient();
+		gun.ShootingCadency = 0.05f;
+		SlowBullet bullet = Level.At<SlowBullet>(null, "Bullet", true);
+		bullet.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+		bullet.myRender = bullet.gameObject.AddComponent<MeshRenderer>();
+		bullet.PartImpact = Level.At<ParticleSystem>(bullet.transform, "Impact", true);
+		bullet.ImpactSound = bullet.gameObject.AddComponent<AudioSource>();
+		bullet.MoveSpeed = bullet.MoveSpeedFromRioter = 20;
+		gun.BulletPrefab = bullet.transform;
+		Level.Play();
+		Assert.Equal(gun.gameObject, rioter.carryObject);
+
+		// Each release fires ten bullets of 60 at the aim; the empty gun goes only once its last packet is out.
+		for (int shot = 1; shot <= 2; shot++)
+		{
+			int life = cop.life;
+			Hold("Attack", shot == 1 ? 90 : 5);
+			EngineHost.Step(60);
+			Assert.Equal(life - 600, cop.life);
+		}
+		Assert.True(gun == null);
+		Assert.Null(rioter.carryObject);
+		Assert.Equal(0, PlayerController.instance.CopDeviceNumber);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void SwarmRocketsFallOnTheAimedSpotAndAShotMidSalveCostsNoAmmo()
+	{
+		Open();
+		Level.Rioter(Vector3.zero);
+		CuteCop aimed = Level.Cop(new Vector3(10, 0, 0), -90), ahead = Level.Cop(new Vector3(0, 0, 10), 180);
+		SwarmRocketLauncher launcher = Prop<SwarmRocketLauncher>(new Vector3(0, 0.5f, 0.5f));
+		launcher.MaxNumberOfMissiles = 4;
+		launcher.Roots = new Transform[4];
+		for (int i = 0; i < 4; i++) launcher.Roots[i] = At<Transform>(launcher, "Root" + i);
+		launcher.RepopCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		Transform missile = Level.At<LensFlare>(null, "Missile", true).transform;
+		missile.gameObject.AddComponent<TrailRenderer>();
+		Level.At<Transform>(missile, "Graph", true);
+		Level.At<ParticleSystem>(missile, "Fume/Spray", true);
+		Level.At<ParticleSystem>(missile, "Fume", true);
+		launcher.MissilePrefab = missile;
+		Level.Play();
+		// A touch of the stick to the right turns the aim there.
+		EngineHost.SetAxis("Horizontal", 1);
+		EngineHost.Step();
+		EngineHost.SetAxis("Horizontal", 0);
+		int ammo = launcher.Ammo;
+
+		// A second shot while the salve flies is refused and costs nothing.
+		Hold("Attack", 90);
+		EngineHost.Step(20);
+		Hold("Attack", 5);
+		Assert.True(RunUntil(() => aimed.life < aimed.lifeMax, 120));
+		Assert.Equal(ammo - 1, launcher.Ammo);
+		Assert.False(launcher.ReadyToFire);
+		Assert.Equal(ahead.lifeMax, ahead.life);
+		Assert.True(RunUntil(() => launcher.ReadyToFire, 200)); // once every missile has grown back
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	static CopSwitch Button(Component parent, string name)
+	{
+		CopSwitch b = At<CopSwitch>(parent, name);
+		b.Devices = new SwitchDeviceLink[0];
+		b.InvisibleLink = b.NotPhysicalSwitch = true;
+		At<Transform>(b, "Base/Button");
+		return b;
+	}
+
+	// The big wheel of an assault level: its statue, bomb dispenser, last trap door, two light shows,
+	// one step of objects shown per hit, and a pillar on each side.
+	static GrandeRoue Wheel(Vector3 position)
+	{
+		GrandeRoue w = At<GrandeRoue>(Root, "Wheel", position);
+		w.grandeRoue = At<Rigidbody>(w, "GrandeRoue").gameObject;
+		w.grandeRoue.GetComponent<Rigidbody>().isKinematic = true;
+		w.grandeRoue.transform.localPosition = new Vector3(0, 10, 0);
+		w.grandeRoueDestroyPosition = At<Transform>(w, "Fallen").gameObject;
+		w.grandeRoueDestroyPosition.transform.localPosition = new Vector3(0, 0, 10);
+		w.speedCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		w.animYDestroy = AnimationCurve.EaseInOut(0, 1, 1, 0);
+		w.steps = new GR_Steps[6];
+		for (int i = 0; i < 6; i++)
+		{
+			w.steps[i] = new GR_Steps { activatedGameobjects = new[] { At<Transform>(w, "Step" + i).gameObject } };
+			w.steps[i].activatedGameobjects[0].SetActive(false);
+		}
+		w.peignoirTech = At<PeignoirTech>(w, "Show0");
+		w.peignoirTechTwo = At<PeignoirTech>(w, "Show1");
+		foreach (PeignoirTech show in new[] { w.peignoirTech, w.peignoirTechTwo })
+		{
+			show.material = EngineHost.CreateAsset<Material>("Show");
+			show.steps = new[] { new PeignoirTech.PTStep { particlesToLaunch = new ParticleSystem[0] } };
+		}
+		AssaultStatue statue = w.assaultStatue = At<AssaultStatue>(Root, "Statue", position + new Vector3(8, 0, 0));
+		statue.Head = At<MeshRenderer>(statue, "Body/Head").transform;
+		statue.Head.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		At<ParticleSystem>(statue.Head, "Hit");
+		statue.Gyrophare = At<MeshRenderer>(statue, "Gyro").transform;
+		At<MeshRenderer>(statue.Gyrophare, "Light");
+		statue.popgyro = statue.shakestatue = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		statue.ButtonStart = Button(statue, "Start");
+		statue.ButtonEnd = Button(statue, "End");
+		BombDispenser dispenser = w.bombDispenser = At<BombDispenser>(Root, "BombDispenser", position + new Vector3(-8, 0, 0));
+		dispenser.gameObject.AddComponent<Device>();
+		dispenser.trappeanim = dispenser.gameObject.AddComponent<Animation>();
+		dispenser.Graph = At<Transform>(dispenser, "Graph");
+		dispenser.Lights = new Renderer[0];
+		TrapDoor trap = w.lastBombTrapDoor = At<TrapDoor>(Root, "TrapDoor", position + new Vector3(-8, 0, 8));
+		trap.doorOne = At<Transform>(trap, "One").gameObject;
+		trap.doorTwo = At<Transform>(trap, "Two").gameObject;
+		trap.objectHidden = At<Transform>(trap, "Hidden").gameObject;
+		w.cuteSceneDestroy = new[] { At<Transform>(w, "Cam/End").parent };
+		At<CameraIntroPoint>(w, "Cam");
+		w.deactivateOnDestroy = new[] { At<Transform>(w, "Intact").gameObject };
+		w.activateOnDestroy = new[] { At<Transform>(w, "Ruin0").gameObject, At<Transform>(w, "Ruin1").gameObject };
+		for (int i = 0; i < 2; i++)
+		{
+			GrandeRouePillar pillar = At<GrandeRouePillar>(w, "Pillar" + i);
+			pillar.explosionPosition = pillar.gameObject;
+		}
+		return w;
+	}
+
+	[Fact]
+	public void BigWheelFallsOnceABombHasBlownUnderItsPillarsForEveryStep()
+	{
+		Open();
+		Level.Rioter(Vector3.zero);
+		GrandeRoue wheel = Wheel(new Vector3(0, 0, 20));
+		GrandeRouePillar[] pillars = wheel.GetComponentsInChildren<GrandeRouePillar>(true);
+		var slots = new BombSlot[6];
+		for (int i = 0; i < 6; i++) (slots[i] = Slot(new Vector3(4 * i - 10, 0, 12))).grandeRouePillar = pillars[i % 2];
+		Level.Play();
+		// The pillars' test key stays off in the game (it is also the attack key).
+		EngineHost.SetKey(Level.AttackKey, true);
+		EngineHost.Step(2);
+		EngineHost.SetKey(Level.AttackKey, false);
+		Assert.Equal(-1, wheel.actStep);
+
+		foreach (BombSlot slot in slots) slot.InsertBomb(((GameObject)UnityEngine.Object.Instantiate(BombPrefab().gameObject)).transform);
+		Assert.True(RunUntil(() => wheel.actStep == 5, 400));
+		Assert.True(wheel.assaultStatue.Broken);
+		Assert.All(wheel.steps, s => Assert.True(s.activatedGameobjects[0].activeSelf));
+		Assert.True(RunUntil(() => wheel.activateOnDestroy[1].activeSelf, 400));
+		Assert.Equal(wheel.grandeRoueDestroyPosition.transform.position, wheel.grandeRoue.transform.position);
+		Assert.False(wheel.deactivateOnDestroy[0].activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void PoliceTowerIsCapturedAndLitOnceTheCopsOfItsFlagAreDown()
+	{
+		Open();
+		CuteRioter rioter = Level.Rioter(Vector3.zero);
+		CuteCop[] cops = { Level.Cop(new Vector3(3, 0, 8), 180), Level.Cop(new Vector3(-3, 0, 8), 180) };
+		BuildingCop tower = At<BuildingCop>(Root, "PoliceTower", new Vector3(0, 0, 14));
+		tower.tag = "Building";
+		tower.lightCopBuilding = Color.red;
+		var lights = new Renderer[2];
+		for (int i = 0; i < 2; i++)
+		{
+			BuildingLevel level = At<BuildingLevel>(tower, "Level" + i);
+			level.transform.localPosition = new Vector3(0, 2 + 4 * i, 0);
+			level.gameObject.AddComponent<MeshRenderer>();
+			level.gameObject.AddComponent<Rigidbody>();
+			lights[i] = At<MeshRenderer>(level, "Lights/immeublePolice_light");
+			Transform gyro = At<MeshRenderer>(tower, "gyrophare" + i + "/Gyro").transform;
+			foreach (string n in new[] { "Spin", "On", "Broken" }) At<ParticleSystem>(gyro, n);
+		}
+		tower.topScreen = At<MeshRenderer>(tower, "Screen");
+		tower.topScreenMini = At<MeshRenderer>(tower, "ScreenMini");
+		tower.animTopScreen = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		Flag flag = tower.buildingFlag = At<Flag>(tower, "Flag");
+		flag.transform.localPosition = new Vector3(0, 0, -6);
+		flag.gameObject.AddComponent<Objectif>();
+		foreach (string n in new[] { "m_gameplayElement_flagRioters", "m_gameplayElement_flagCops" }) At<Transform>(flag, "root_flag/" + n);
+		foreach (string n in new[] { "PE - flagVictory", "PE - flagSparkles" }) At<ParticleSystem>(flag, "root_flag/" + n);
+		flag.LinkMaterial = flag.LinkMaterialBloom = EngineHost.CreateAsset<Material>("Link");
+		At<Objectif>(Root, "OtherObjective");
+		Level.Play();
+
+		cops[0].DamagesReceived(cops[0].lifeMax, rioter.gameObject);
+		Assert.True(RunUntil(() => flag.flagCompletion == 0.5f, 90));
+		Assert.False(tower.captured);
+
+		// The last one falls just after the flag counted its cops: the flag is taken before it counts again.
+		cops[1].DamagesReceived(cops[1].lifeMax, rioter.gameObject);
+		Assert.True(RunUntil(() => flag.taken, 30));
+		Assert.True(RunUntil(() => tower.captured, 150));
+		Assert.True(RunUntil(() => lights[1].material.GetColor("_TintColor") == Color.red, 90));
+		Assert.Equal(Color.red, lights[0].material.GetColor("_TintColor"));
+		Assert.Equal(Vector3.zero, tower.gyro1.transform.localScale);
+		Assert.True(flag.GetComponent<Objectif>().completed);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
