@@ -1935,7 +1935,7 @@ public class AnarCam : MonoBehaviour {
             } else {
                 tasks[whichtask].HighLight = 1;
             }
-        } else {
+        } else if (tasks.Exists(t => t.objs.Contains(reference))) {
             tasks[whichtask].HighLight = 1;
         }
         UpdateTasksDesc();

@@ -453,4 +453,394 @@ public class DeviceTests : GameTest
 		Assert.True(flag.taken);
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	// --- J20, J21 in a level (Level, SmashTests.Open) -----------------------------------------------
+
+	static T Put<T>(string name, Vector3 at) where T : Component
+	{
+		T c = Level.At<T>(Level.Root.transform, name);
+		c.transform.position = at;
+		return c;
+	}
+
+	static T On<T>(Component parent, string path) where T : Component { return Level.At<T>(parent.transform, path); }
+
+	static void Walk(string axis, float value, Func<bool> until)
+	{
+		EngineHost.SetAxis(axis, value);
+		Assert.True(RunUntil(until, 300));
+		EngineHost.SetAxis(axis, 0);
+	}
+
+	static Transform CamPoint(Component parent, string name)
+	{
+		On<Transform>(parent, name + "/End");
+		return On<CameraIntroPoint>(parent, name).transform;
+	}
+
+	// A barrack with one wave of one cop for each wave number given.
+	static Barrack Barrack(Vector3 at, params int[] waves)
+	{
+		Barrack b = Put<Barrack>("Barrack", at);
+		b.tag = "Barrack";
+		b.gameObject.AddComponent<AudioSource>();
+		b.gameObject.AddComponent<NavMeshObstacle>();
+		On<MeshRenderer>(b, "Building/Mesh/Wall").transform.parent.gameObject.AddComponent<Animation>();
+		b.Gyrophare = On<MeshRenderer>(b, "Gyro").transform;
+		On<MeshRenderer>(b.Gyrophare, "Light");
+		b.Flare1 = b.Flare2 = b.gameObject.AddComponent<LensFlare>();
+		b.GyroParts = b.gameObject.AddComponent<ParticleSystem>();
+		b.BarrackDestroyed = On<MeshRenderer>(b, "Ruins/Rubble").transform.parent.gameObject;
+		b.BarrackDestroyed.SetActive(false);
+		b.Waves = Array.ConvertAll(waves, n => new BarrackWave { waveNumber = n, waveCops = new[] { new BarrackWaveCops { prefabCop = Level.CopPrefab } } });
+		return b;
+	}
+
+	static void BeatTheWave(Barrack barrack)
+	{
+		Assert.True(RunUntil(() => barrack.coplist.Count > 0, 600));
+		EngineHost.Step();
+		foreach (CuteCop cop in barrack.coplist.ToArray()) cop.DamagesReceived(500, null);
+	}
+
+	[Fact]
+	public void ACopChasingTheCrowdOverAMineSetsItOffAndTheBlastHurtsOnlyWhoIsInItsRadius()
+	{
+		SmashTests.Open();
+		CuteRioter rioter = Level.Rioter(new Vector3(0, 0, 2));
+		CuteCop cop = Level.Cop(new Vector3(8, 0, 2), -90);
+		Mine mine = Put<Mine>("Mine", new Vector3(4.5f, 0, 2));
+		mine.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+		mine.gameObject.AddComponent<BoxCollider>();
+		mine.gameObject.AddComponent<Rigidbody>().useGravity = false;
+		mine.myProp = mine.gameObject.AddComponent<Props>();
+		On<MeshRenderer>(mine, "Mesh");
+		On<MeshRenderer>(mine, "Ring/Sign");
+		On<MeshRenderer>(mine, "Ring");
+		On<LensFlare>(mine, "Flare");
+		mine.DisabledSign = mine.DisabledSign2 = On<MeshRenderer>(mine, "Disabled");
+		mine.MineSparks = mine.EngageParts = On<ParticleSystem>(mine, "Sparks");
+		mine.RadiusCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		mine.Radius = 1;
+		// A prop rolling into it slower than 3 units a second does not set it off.
+		Props crate = Put<Props>("Crate", new Vector3(4.5f, 0.5f, 3.2f));
+		crate.tag = "Props";
+		crate.gameObject.AddComponent<BoxCollider>();
+		crate.gameObject.AddComponent<Rigidbody>().velocity = -Vector3.forward;
+		Level.Play();
+		Assert.False(mine.Amorced);
+
+		Walk("Horizontal", 1, () => cop.attackTarget != null);
+		Assert.True(RunUntil(() => mine == null, 120));
+		Assert.True(cop.life < cop.lifeMax);
+		Assert.Equal(100, rioter.life);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TheCrowdCallsAMeteorThatScaresTheCopsAndWarmsALavaGeyserWhoseLavaBurnsTheCrowdInReach()
+	{
+		SmashTests.Open();
+		CuteRioter rioter = Level.Rioter(new Vector3(2, 0, -2));
+		// A cop inside the meteor's trigger does not call it; it flees to the rally point once the meteor comes.
+		CuteCop cop = Level.Cop(new Vector3(3, 0, 12), 0);
+		Put<Transform>("CopRallyPoint", new Vector3(-20, 0, 20));
+		LavaGeyser lava = Put<LavaGeyser>("LavaGeyser", new Vector3(0, 0, 16));
+		lava.colcap = lava.gameObject.AddComponent<SphereCollider>();
+		lava.colcap.isTrigger = true;
+		lava.SphereDebug = lava.Lavarender = On<MeshRenderer>(lava, "Lava");
+		lava.WarmFume = lava.PartTopGeyser = lava.PartGeyserOver = lava.PartBubble = lava.PartWave = On<ParticleSystem>(lava, "Fume");
+		lava.GeyserSource = lava.gameObject.AddComponent<AudioSource>();
+		lava.ColumnRoot = On<Transform>(lava, "Column");
+		lava.Rocks = On<Transform>(lava, "Rocks");
+		lava.TexScale = new Texture2D(32, 1);
+		lava.SpreadCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		lava.LavaReach = 6;
+		lava.LavaSpeed = 1;
+		MoonLanding moon = Put<MoonLanding>("MoonLanding", new Vector3(0, 0, 9));
+		moon.Radius = 2;
+		(moon.myTrigger = moon.gameObject.AddComponent<SphereCollider>()).isTrigger = true;
+		moon.gameObject.AddComponent<MeshRenderer>();
+		moon.gameObject.AddComponent<NavMeshObstacle>();
+		moon.DangerArea = On<MeshRenderer>(moon, "Danger").transform;
+		moon.MeteorScaler = On<Transform>(moon, "Scaler");
+		moon.Meteor = moon.MeteorHeat = On<MeshRenderer>(moon, "Scaler/Meteor").transform;
+		moon.Crater = On<MeshRenderer>(moon, "Crater");
+		moon.ImpactParticles = On<ParticleSystem>(moon, "Impact");
+		moon.DangerAreaCurve = moon.MeteorCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		moon.fumes = new Fume[4];
+		for (int i = 0; i < 4; i++) (moon.fumes[i] = On<Fume>(moon, "Fume" + i)).Line = moon.fumes[i].gameObject.AddComponent<LineRenderer>();
+		moon.ForceWarmingOnCrash = lava;
+		Level.Play();
+		EngineHost.Step(30);
+		Assert.Equal(Vector3.zero, moon.MeteorScaler.localScale);
+
+		Walk("Vertical", 1, () => moon.MeteorScaler.localScale != Vector3.zero);
+		Walk("Vertical", 1, () => rioter.transform.position.z > 12);
+		Assert.True(RunUntil(() => moon.Crater.enabled, 150));
+		Assert.True(cop.flee);
+		Assert.True(lava.Warming);
+		Assert.True(RunUntil(() => !rioter.alive, 300));
+		Assert.True(lava.Lavarender.enabled);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void AnElectricAntennaOutOfItsHatchShootsAwakeRiotersUntilTheCopOnItsSwitchIsBeatenThenShootsCops()
+	{
+		SmashTests.Open();
+		CuteRioter rioter = Level.Rioter(new Vector3(0, 0, 0.5f)), back = Level.Rioter(new Vector3(-10, 0, -10));
+		CuteRioter sleeper = Level.Rioter(new Vector3(-4, 0, 9), true);
+		ElectricAntenna antenna = Put<ElectricAntenna>("ElectricAntenna", new Vector3(0, 0, 9));
+		antenna.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+		Device device = antenna.gameObject.AddComponent<Device>();
+		antenna.gameObject.AddComponent<DoorOpenCheck>();
+		On<RadioAntenna>(antenna, "Station");
+		antenna.Screen1 = On<MeshRenderer>(antenna, "Screen");
+		antenna.Area = On<MeshRenderer>(antenna, "Area/Ring/Cone").transform.parent.parent;
+		On<MeshRenderer>(antenna.Area, "Ring");
+		antenna.arcRoot = antenna.WeaponHolder = On<Transform>(antenna, "Holder");
+		antenna.Line1 = antenna.Line2 = On<LineRenderer>(antenna, "Lines");
+		antenna.CaptureComplete = On<ParticleSystem>(antenna, "Captured");
+		antenna.myTesla = On<TeslaCoil>(antenna.WeaponHolder, "Tesla");
+		foreach (Type t in new[] { typeof(TeslaCoilEditor), typeof(BoxCollider), typeof(Rigidbody), typeof(Props) }) antenna.myTesla.gameObject.AddComponent(t);
+		antenna.myTesla.GetComponent<Rigidbody>().isKinematic = antenna.myTesla.Attached = true;
+		antenna.myTesla.partImpact = antenna.myTesla.ShinePart = On<ParticleSystem>(antenna.myTesla, "Impact");
+		antenna.animTopScreen = antenna.SinCurveScale = antenna.capCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		antenna.Radius = 5;
+		antenna.ConeSize = 360;
+		TechHatch hatch = Put<TechHatch>("Hatch", antenna.transform.position);
+		hatch.myAntenna = antenna;
+		hatch.LatchContainer = On<Transform>(hatch, "Latches");
+		hatch.Latch1 = On<Transform>(hatch.LatchContainer, "Latch1");
+		hatch.Latch2 = On<Transform>(hatch.LatchContainer, "Latch2");
+		hatch.LatchHeight = hatch.LatchWidth = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		hatch.AntennaHeight = AnimationCurve.EaseInOut(0, 1, 1, 0);
+		hatch.Opened = true;
+		CopSwitch button = Switch(new Vector3(3, 0, 2), device);
+		CuteCop guard = Level.Cop(button.transform.position), cop = Level.Cop(new Vector3(3, 0, 12));
+		Level.Play();
+		Assert.True(guard.StandingOnButton && device.Lit);
+		Assert.True(RunUntil(() => antenna.OutOfHatchScale == 1, 120));
+		EngineHost.Step(120);
+		Assert.Equal(100, sleeper.life);
+
+		Walk("Vertical", 1, () => rioter.transform.position.z > 6);
+		Assert.True(RunUntil(() => !rioter.alive, 200));
+		guard.DamagesReceived(10, back.gameObject);
+		EngineHost.Step();
+		Assert.False(device.Lit);
+		Assert.True(RunUntil(() => cop.life < cop.lifeMax, 400));
+		Assert.True(antenna.GetComponent<DoorOpenCheck>().Open);
+		Assert.Equal(100, back.life);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ALitLaserWallHurtsTheCopInItsBeamAndCutsTheHookOfTheCraneItPowered()
+	{
+		SmashTests.Open();
+		Level.Rioter(new Vector3(0, 0, -6));
+		LaserDevice laser = Put<LaserDevice>("Laser", new Vector3(-6, 0.5f, 6));
+		laser.transform.rotation = Quaternion.Euler(0, 90, 0);
+		laser.BossLaser = false;
+		Device power = laser.gameObject.AddComponent<Device>();
+		laser.gameObject.AddComponent<LineRenderer>();
+		laser.Pack = On<Transform>(laser, "Pack");
+		for (int i = 0; i < 3; i++)
+		{
+			foreach (string part in new[] { "LaserStart", "LaserEnd", "LaserMid" }) On<MeshRenderer>(laser.Pack, "Graph" + i + "/" + part);
+			On<ParticleSystem>(laser.Pack, "Graph" + i + "/LaserStart/RayLoad");
+			On<LensFlare>(laser.Pack, "Graph" + i + "/LaserStart/Flare");
+			On<LensFlare>(laser.Pack, "Graph" + i + "/LaserEnd/Flare");
+			On<ParticleSystem>(laser.Pack, "Graph" + i + "/LaserMid/Glow");
+		}
+		On<ParticleSystem>(laser.Pack, "Persistence/Child");
+		On<ParticleSystem>(laser.Pack, "Persistence");
+		laser.Canon = On<Transform>(laser, "Canon");
+		laser.TotalLaserTime = 2;
+		laser.LaserPower = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 1));
+		laser.Mask_Objects = laser.Mask_Buildings = new LayerMask { value = 1 << 9 };
+		laser.Mask_Characters = new LayerMask { value = -1 };
+		// The crane turns while the cop holds its switch, a wrecking ball welded under its magnet.
+		CraneDevice crane = Put<CraneDevice>("Crane", new Vector3(6, 0, 6));
+		crane.gameObject.layer = 9;
+		crane.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 4, 2);
+		foreach (Type t in new[] { typeof(Crane), typeof(AudioSource), typeof(LineRenderer) }) crane.gameObject.AddComponent(t);
+		On<ParticleSystem>(crane, "PE - Sparkles");
+		On<ParticleSystem>(crane, "PE - CutableDestroyed");
+		crane.craneRotator = On<Transform>(crane, "Rotator").gameObject;
+		crane.signRotation = On<Transform>(crane, "Sign").gameObject;
+		crane.cutBase = On<Transform>(crane, "Base").gameObject;
+		crane.cutBaseCut = On<Transform>(crane, "BaseCut").gameObject;
+		crane.cablePoints = new[] { On<Transform>(crane, "Cable0"), On<Transform>(crane, "Cable1") };
+		crane.timeAnimCable = 1;
+		SpringJoint hook = On<SpringJoint>(crane.craneRotator.transform, "Hook");
+		(hook.connectedBody = On<Rigidbody>(hook, "Magnet")).transform.position = new Vector3(10, 5, 6);
+		hook.GetComponent<Rigidbody>().isKinematic = On<FixedJoint>(hook.connectedBody, "Weld").GetComponent<Rigidbody>().isKinematic = true;
+		WreckingBall ball = Put<WreckingBall>("Ball", new Vector3(10, 4.7f, 6));
+		ball.gameObject.AddComponent<SphereCollider>();
+		ball.gameObject.AddComponent<Rigidbody>();
+		CopSwitch button = Switch(new Vector3(0, 0, 6), crane.gameObject.AddComponent<Device>());
+		CuteCop cop = Level.Cop(button.transform.position);
+		Level.Play();
+		// Unlit, the laser is harmless.
+		EngineHost.Step(120);
+		Assert.Equal(100, cop.life);
+		Assert.True(crane.craneRotator.transform.eulerAngles.y > 10);
+		Assert.Same(ball.GetComponent<Rigidbody>(), crane.GetComponentInChildren<FixedJoint>().connectedBody);
+
+		power.Lit = true;
+		Assert.True(RunUntil(() => crane.cutBaseCut.activeSelf, 120));
+		Assert.True(cop.life < cop.lifeMax);
+		EngineHost.Step(2);
+		float angle = crane.craneRotator.transform.eulerAngles.y;
+		Assert.True(RunUntil(() => hook.connectedBody == null, 120));
+		Assert.Equal(angle, crane.craneRotator.transform.eulerAngles.y);
+		Assert.False(ball.hasEffect);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TheCrowdBreaksTheStatueAndItsObjectiveCompletesOnlyOnceTheAlarmsWaveIsBeaten()
+	{
+		SmashTests.Open();
+		Level.Rioter(Vector3.zero);
+		AssaultStatue statue = Put<AssaultStatue>("Statue", new Vector3(0, 0, 6));
+		statue.gameObject.AddComponent<Objectif>();
+		statue.Head = On<MeshRenderer>(statue, "Body/Head").transform;
+		statue.Head.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		On<ParticleSystem>(statue.Head, "Sparks");
+		statue.Gyrophare = On<MeshRenderer>(statue, "Gyro").transform;
+		On<MeshRenderer>(statue.Gyrophare, "Light");
+		statue.popgyro = statue.shakestatue = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		BuildingTrigger trigger = On<BuildingTrigger>(statue, "Trigger");
+		trigger.gameObject.AddComponent<MeshRenderer>();
+		trigger.TypeOfTrigger = TriggerType.AssaultStatue;
+		trigger.transform.localPosition = new Vector3(0, 1, -3);
+		statue.ButtonStart = Switch(new Vector3(5, 0, 0));
+		statue.ButtonEnd = Switch(new Vector3(-5, 0, 0));
+		Barrack barrack = Barrack(new Vector3(10, 0, 10), 0);
+		Level.Root.GetComponentsInChildren<BoulonTech>(true)[0].skill_TakeDownBuilding.ForceUnlockTest = true;
+		Level.Play();
+		Assert.True(SmashTests.Mash(() => statue.Broken));
+		Assert.True(statue.ButtonStart.TurnedOn);
+		Assert.True(RunUntil(() => barrack.coplist.Count > 0, 600));
+		EngineHost.Step(180);
+		Assert.False(statue.GetComponent<Objectif>().completed);
+
+		BeatTheWave(barrack);
+		Assert.True(RunUntil(() => statue.GetComponent<Objectif>().completed, 300));
+		Assert.False(statue.ButtonStart.TurnedOn);
+		Assert.True(AnarCam.instance.WinAnimationPlayed);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void AlertingTheConcertsCopsStartsWavesThatPowerItUpTillTheStageBlowsAndCompletesTheObjective()
+	{
+		SmashTests.Open();
+		Level.Rioter(Vector3.zero);
+		ConcertMain concert = Put<ConcertMain>("Concert", new Vector3(0, 0, 12));
+		foreach (Type t in new[] { typeof(Objectif), typeof(BoxCollider), typeof(AudioSource) }) concert.gameObject.AddComponent(t);
+		PeignoirTech lights = concert.gameObject.AddComponent<PeignoirTech>();
+		lights.material = EngineHost.CreateAsset<Material>("Stage");
+		lights.steps = new[] { new PeignoirTech.PTStep { particlesToLaunch = new ParticleSystem[0] } };
+		concert.oscillationDj = On<Oscillation>(concert, "Dj");
+		concert.dj = concert.oscillationDj.transform;
+		concert.djRotations = new[] { new Vector3(0, 30, 0) };
+		concert.aiguille = On<Transform>(concert, "Needle").gameObject;
+		concert.shakeDistanceCurve = concert.concertPowerCurved = concert.concertPowerMusicCurved = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		concert.oscillationsProjos = new Oscillation[0];
+		concert.vibrationsBaffles = new[] { On<ConcertVibrations>(concert, "Speaker") };
+		Rigidbody speaker = concert.vibrationsBaffles[0].gameObject.AddComponent<Rigidbody>();
+		speaker.isKinematic = true;
+		concert.SparklesHigh = new[] { On<ParticleSystem>(concert, "Sparkles") };
+		concert.explosionPos = new[] { On<Transform>(concert, "Boom") };
+		concert.finalCamPoint = CamPoint(concert, "Cam1");
+		concert.finalCamPoint2 = CamPoint(concert, "Cam2");
+		concert.cuteCops = new[] { Level.Cop(new Vector3(0, 0, 9), 180) };
+		concert.maxWaves = 2;
+		concert.barracks = new[] { Barrack(new Vector3(10, 0, 12), 0) };
+		Level.Play();
+		// The cops dance while none has seen the crowd.
+		EngineHost.Step(180);
+		Assert.False(concert.alertLaunched);
+
+		Walk("Vertical", 1, () => concert.alertLaunched);
+		Assert.Equal(0.5f, concert.concertPowerToGo);
+		BeatTheWave(concert.barracks[0]);
+		Assert.True(RunUntil(() => concert.concertPowerToGo > 1, 60));
+		Assert.True(RunUntil(() => concert.GetComponent<Objectif>().completed, 900));
+		Assert.False(speaker.isKinematic);
+		Assert.True(AnarCam.instance.WinAnimationPlayed);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void TakingDownAnAntennaAndKnockingOverALandmarkCompleteTheirObjectives()
+	{
+		SmashTests.Open();
+		CuteRioter rioter = Level.Rioter(Vector3.zero);
+		RadioAntenna antenna = Put<RadioAntenna>("Antenna", new Vector3(8, 0, 0));
+		antenna.gameObject.AddComponent<Objectif>();
+		antenna.generator = On<Rigidbody>(antenna, "Generator").transform;
+		antenna.generator.GetComponent<Rigidbody>().isKinematic = true;
+		antenna.RadioParticles = new ParticleSystem[0];
+		LandMark landmark = Put<LandMark>("LandMark", new Vector3(0, 0, 8));
+		landmark.gameObject.AddComponent<Objectif>();
+		On<MeshFilter>(landmark, "Piece").gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		// Mash triggers on the face toward the crowd: the antenna's faces -x.
+		foreach (Component target in new Component[] { antenna, landmark })
+		{
+			BuildingTrigger trigger = On<BuildingTrigger>(target, "Trigger");
+			trigger.gameObject.AddComponent<MeshRenderer>();
+			trigger.TypeOfTrigger = target == antenna ? TriggerType.Antenna : TriggerType.LandMark;
+			trigger.transform.localPosition = target == antenna ? new Vector3(-1.5f, 0, 0) : new Vector3(0, 1, -4);
+			trigger.transform.localRotation = Quaternion.Euler(0, target == antenna ? 90 : 0, 0);
+		}
+		Level.Root.GetComponentsInChildren<BoulonTech>(true)[0].skill_TakeDownBuilding.ForceUnlockTest = true;
+		Level.Play();
+		Walk("Horizontal", 1, () => rioter.transform.position.x > 5.5f);
+		EngineHost.Step(10);
+		Assert.True(SmashTests.Mash(() => antenna.collapsed));
+		Assert.True(RunUntil(() => antenna.GetComponent<Objectif>().completed, 10));
+		Assert.False(AnarCam.instance.WinAnimationPlayed);
+
+		Walk("Horizontal", -1, () => rioter.transform.position.x < 0.5f);
+		Walk("Vertical", 1, () => rioter.transform.position.z > 2.5f);
+		EngineHost.Step(30);
+		Assert.True(SmashTests.Mash(() => landmark.collapsed));
+		// The landmark's objective completes two seconds after its fall.
+		EngineHost.Step(90);
+		Assert.False(landmark.GetComponent<Objectif>().completed);
+		Assert.True(RunUntil(() => AnarCam.instance.WinAnimationPlayed, 60));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void CopsBeatingTheCartToNothingLoseTheLevel()
+	{
+		SmashTests.Open();
+		Level.Rioter(new Vector3(0, 0, -3));
+		ProtectPoint cart = Put<ProtectPoint>("ProtectPoint", Vector3.zero);
+		cart.tag = "Props";
+		foreach (Type t in new[] { typeof(Objectif), typeof(BoxCollider), typeof(AudioSource) }) cart.gameObject.AddComponent(t);
+		cart.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		On<Transform>(cart, "Graph");
+		cart.saddleGraph = On<ProtectPointSaddle>(cart, "Saddle").transform;
+		cart.particlesStopped = cart.particleElecStop = On<ParticleSystem>(cart, "Sparks");
+		cart.particlesDamage = new[] { cart.particlesStopped };
+		cart.MyCamPoint = CamPoint(cart, "Cam");
+		cart.path = new[] { Put<ProtectPathPoint>("Point", new Vector3(0, 0, 30)) };
+		cart.startLife = 30;
+		// A cop that sees the cart attacks it.
+		Level.Cop(new Vector3(0, 0, 3.5f), 180);
+		Level.Play();
+		Assert.True(RunUntil(() => cart.life == 0, 600));
+		Assert.True(RunUntil(() => AnarCam.instance.GameOverDone, 300));
+		Assert.True(RunUntil(() => FadeTransitionScript.Instance != null, 300));
+		Assert.Equal("LevelTokyo02", FadeTransitionScript.ToUse.leveltarget);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }

@@ -23,7 +23,7 @@ public class SmashTests : GameTest
 	// Opens the level with no crowd, the explosions' damage curve, the minimap's building icon on the camera;
 	// characters have kinematic bodies (a dead cop's turns dynamic) and capsules standing on their pivot, as
 	// the prefabs hold them.
-	static void Open()
+	internal static void Open()
 	{
 		Level.Open(0);
 		Level.Root.GetComponentsInChildren<ManagerGame>(true)[0].explosionFactor = AnimationCurve.EaseInOut(0, 0, 1, 1);
@@ -44,7 +44,7 @@ public class SmashTests : GameTest
 		EngineHost.SetButton(button, false);
 	}
 
-	static bool Mash(Func<bool> done)
+	internal static bool Mash(Func<bool> done)
 	{
 		bool press = false;
 		return RunUntil(() => { EngineHost.SetButton("Attack Building", press = !press); return done(); }, 300);
