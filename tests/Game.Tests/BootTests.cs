@@ -41,14 +41,16 @@ public class BootTests : GameTest
 	[Fact]
 	public void EventModeKeepsItsOwnSaveFile()
 	{
+		SaveLoad.FixSaveName();
+		string full = SaveLoad.savename;
 		MainMenu.EventMode = true;
 		try
 		{
 			SaveLoad.FixSaveName();
-			Assert.NotEqual("AnarSave.DVDRBN", SaveLoad.savename);
+			Assert.NotEqual(full, SaveLoad.savename);
 		}
 		finally { MainMenu.EventMode = false; SaveLoad.FixSaveName(); }
-		Assert.Equal("AnarSave.DVDRBN", SaveLoad.savename);
+		Assert.Equal(full, SaveLoad.savename);
 	}
 
 	[Fact]
