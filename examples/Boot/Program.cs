@@ -1,6 +1,6 @@
-// The start of the game. Unity would open the first scene, whose object carries GameInitialization, with the
-// fade transition prefab in the project's Resources and the HUD camera in the scene; this does that host's part,
-// then runs the frame loop until the game quits or the frame count (first argument, 600 by default) is reached.
+// The start of the game. Unity would open the first scene, whose objects carry SteamManager and GameInitialization,
+// with the fade transition prefab in the project's Resources and the HUD camera in the scene; this does that host's
+// part, then runs the frame loop until the game quits or the frame count (first argument, 600 by default) is reached.
 using System;
 using System.IO;
 using System.Linq;
@@ -26,7 +26,8 @@ public static class Boot
     {
         AddFadeTransitionPrefab();
 
-        // The first scene.
+        // The first scene; its Steam manager sets the language from Steam's before any text is shown.
+        new GameObject("SteamManager").AddComponent<SteamManager>();
         new GameObject("HudCamera").AddComponent<Camera>();
         new GameObject("GameInitialization").AddComponent<GameInitialization>();
     }

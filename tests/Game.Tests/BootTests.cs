@@ -12,8 +12,12 @@ public class BootTests : GameTest
 	public void BootLoadsGlossaryCreatesSaveAndFadesToTheSplash()
 	{
 		foreach (string f in Directory.GetFiles(Home, "*", SearchOption.AllDirectories)) File.Delete(f);
-		Boot.OpenFirstScene();
+		System.Environment.SetEnvironmentVariable("STEAM_LANGUAGE", "german");
+		try { Boot.OpenFirstScene(); }
+		finally { System.Environment.SetEnvironmentVariable("STEAM_LANGUAGE", null); }
 		Assert.True(RunUntil(() => Application.loadedLevelName == "ControllerSplash"));
+		Assert.Equal(Glossary.LanguageGlossary.German, Glossary.Language);
+		Glossary.Language = Glossary.LanguageGlossary.English;
 		Assert.True(Glossary.Initialized);
 		Assert.True(File.Exists(SavePath));
 		Assert.Equal(1, SaveLoad.GetInt("Tokyo_Unlocked", -5));
