@@ -53,8 +53,7 @@ public class ACBuilding : MonoBehaviour
                 destroyArray[j++] = transform.gameObject;
             }
         }
-        // The roof is put in the destroy list after the other levels.
-        destroyArray[j++] = buildingModelTop;
+        // The roof is kept: new levels go in below it.
         for (int z = 0; z < destroyArray.Length; z++)
         {
             DestroyImmediate(destroyArray[z], false);
