@@ -78,9 +78,9 @@ public class ACLevel : MonoBehaviour
         // overwritten; otherwise it copies forward for the same reason.
         if (decalX > 0 || decalY > 0)
         {
-            for (int j = (int)mapSize.y; j >= 0; j--)
+            for (int j = decalY > 0 ? (int)mapSize.y : 0; decalY > 0 ? j >= 0 : j <= mapSize.y; j += decalY > 0 ? -1 : 1)
             {
-                for (int i = (int)mapSize.x; i >= 0; i--)
+                for (int i = decalX > 0 ? (int)mapSize.x : 0; decalX > 0 ? i >= 0 : i <= mapSize.x; i += decalX > 0 ? -1 : 1)
                 {
                     // Targets off the map are skipped, so cells shifted out are lost and vacated
                     // cells keep their old values.
@@ -110,9 +110,9 @@ public class ACLevel : MonoBehaviour
     {
         if (decalX > 0 || decalY > 0)
         {
-            for (int j = (int)mapSize.y; j >= 0; j--)
+            for (int j = decalY > 0 ? (int)mapSize.y : 0; decalY > 0 ? j >= 0 : j <= mapSize.y; j += decalY > 0 ? -1 : 1)
             {
-                for (int i = (int)mapSize.x; i >= 0; i--)
+                for (int i = decalX > 0 ? (int)mapSize.x : 0; decalX > 0 ? i >= 0 : i <= mapSize.x; i += decalX > 0 ? -1 : 1)
                 {
                     // Same shift as DecalMap, applied to the building objects so they stay aligned
                     // with the cells.
