@@ -69,7 +69,7 @@ public class AnarCam_Editor : MonoBehaviour
             }
             else
             {
-                // A single null entry makes the drawing loop below return at once.
+                // A single null entry makes the drawing loop below stop at once.
                 observer.CinematicPoints = new Transform[1];
                 observer.CinematicPoints[0] = null;
             }
@@ -77,10 +77,10 @@ public class AnarCam_Editor : MonoBehaviour
             // Each point needs at least one child, used as the second end of the drawn path.
             for (int i = 0; i < observer.CinematicPoints.Length; i++)
             {
-                // Returning here also skips the cleanup passes below for this frame, not just the
-                // drawing.
+                // Stopping here only ends the drawing; the cleanup passes below still run this
+                // frame.
                 if (observer.CinematicPoints[i] == null)
-                    return;
+                    break;
                 Debug.DrawLine(observer.CinematicPoints[i].transform.position, observer.CinematicPoints[i].transform.GetChild(0).position);
                 Color col = new Color(0.65f, 0.65f, 1);
                 Debug.DrawLine(observer.CinematicPoints[i].transform.position, observer.CinematicPoints[i].transform.position + observer.CinematicPoints[i].transform.forward, col);
