@@ -57,6 +57,7 @@ public class AnarTechStorm : MonoBehaviour {
 			// The next flash length is drawn only after this one ends, then AnarTech restores the
 			// light for the current scale.
 			timeLightning=Random.Range(timeLightningMin,timeLightningMax);
+			actTimeLightning=timeLightning;
 			anarTech.enabled=true;
 			anarTech.ApplyAnarTech(anarTech.anarScale);
 		}
