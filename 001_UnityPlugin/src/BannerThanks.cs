@@ -7,9 +7,9 @@ public class BannerThanks : MonoBehaviour {
 	public AnimationCurve animThanksBanner;
 
 	/// <summary>
-	/// Static, so the last instance to run Awake owns it and every banner animates that one rect.
+	/// This banner's own rect, set in Awake, so each banner animates itself.
 	/// </summary>
-	private static RectTransform thanksRect;
+	private RectTransform thanksRect;
 
 	void Awake() {
 		thanksRect = this.GetComponent<RectTransform>();
