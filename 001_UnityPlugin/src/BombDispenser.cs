@@ -86,7 +86,7 @@ public class BombDispenser : MonoBehaviour
 		if (alarmAutoDispense > 0 && AnarCam.instance.CutscenePos == 1) {
 			alarmAutoDispense = Mathf.Max (0, alarmAutoDispense - Time.deltaTime);
 			if (alarmAutoDispense == 0 && Vector3.Distance (transform.position, PlayerController.meanPointRioters) < 20
-				&& SpecialBomb == null) {
+				&& (SpecialBomb == null || SpecialBomb.Length == 0)) {
 				SpitBomb ();	
 			}
 		}
