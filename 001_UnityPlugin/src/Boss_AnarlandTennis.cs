@@ -663,7 +663,8 @@ public int Debug_ShowActiveArms;
 					monkey = PlayerController.riotersActive[i].transform;
 					if(i != monkeyspottarget) {
 						PlayerController.riotersActive[i].transform.position = PositionSpawn.GetChild(monkeyspottarget).position;
-						PlayerController.riotersActive[monkeyspottarget].transform.position = PositionSpawn.GetChild(i).position;
+						if(monkeyspottarget < PlayerController.riotersActive.Count)
+							PlayerController.riotersActive[monkeyspottarget].transform.position = PositionSpawn.GetChild(i).position;
 					}
 				}
 			}
