@@ -702,5 +702,9 @@ public class BoulonTech : MonoBehaviour
 		FakeRioterBonus = 0;
 	}
 
+	private void OnLevelWasLoaded (int level) {
+		OnLevelWasLoadead();
+	}
+
 	private float DeadBlink = 0f;
 }
