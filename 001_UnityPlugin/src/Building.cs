@@ -429,6 +429,8 @@ public class Building : MonoBehaviour
                                     if (rigid2.gameObject.GetComponent<Rigidbody>() && rigid2 != rigid)
                                     {
                                         var buildingLevel = rigid.GetComponent<BuildingLevel>();
+                                        if (buildingLevel == null)
+                                            continue;
                                         if (!buildingLevel.topLevel)
                                         {
                                             Physics.IgnoreCollision(rigid.GetComponent<Collider>(), rigid2.GetComponent<Collider>());
