@@ -184,9 +184,9 @@ public class BuildingCable : MonoBehaviour
         /// <summary>
         /// Unbreakable system, when a cable tells that is unbreakable, we inform everything connected to him also
         /// </summary>
-        if (this.Unbreakable)
+        if (this.Unbreakable && this.linkcable != null)
         {
-            // Pushes the flag to the linked end only; linkcable must not be null here.
+            // Pushes the flag to the linked end only.
             this.linkcable.Unbreakable = true;
         }
 
@@ -196,7 +196,7 @@ public class BuildingCable : MonoBehaviour
     {
         // Moves only after Break or when never fixed: it swings toward the other end over about
         // 0.77 s (1/1.3), dipping by up to half the cable length midway.
-        if (!this.Unbreakable && !isfixed)
+        if (!this.Unbreakable && !isfixed && linkcable != null && linkcable.linkcable == this)
         {
             detachpos = Mathf.Min(1f, detachpos + Time.deltaTime * 1.3f);
             transform.position = Vector3.Lerp(startpos, linkcable.transform.position, detachpos) - Vector3.up * Mathf.Sin(Mathf.PI * detachpos) * lengthadd / 2;
