@@ -157,11 +157,14 @@ public class BuildingCop : Building
         if (collapsed && !endLaunched)
         {
             actTimeFinal += Time.deltaTime;
-            // Completes about 4 s after collapse; endLaunched is never set, so Completed is called
-            // again every frame after that.
+            // Completes about 4 s after collapse, once.
             if (actTimeFinal > timeFinal && objectif)
             {
-                objectif.Completed();
+                if (!objectif.completed)
+                {
+                    objectif.Completed();
+                }
+                endLaunched = true;
             }
         }
 
