@@ -279,6 +279,10 @@ public class BuildingTrigger : MonoBehaviour
 		if (TypeOfTrigger == TriggerType.Door && myRenderer.enabled)
 			door.CanBeTakenDown = 0.2f;
 
+		// A landmark trigger with no LandMark on its parent has nothing to take down.
+		if (TypeOfTrigger == TriggerType.LandMark && landmark == null)
+			show = false;
+
 		// is there an other trigger closer ?
 		if (show && PlayerController.showTriggerBuilding != this && PlayerController.showTriggerBuilding != null) {
 			if (Vector3.Distance (transform.position, PlayerController.meanPointRioters) < Vector3.Distance (PlayerController.showTriggerBuilding.transform.position, PlayerController.meanPointRioters)) {
