@@ -265,7 +265,7 @@ public class CopSwitch : MonoBehaviour {
 
 		if (!InvisibleLink) {
 			for (int o = 0; o < Devices.Length; o++) {
-				if (!TurnedOn) {
+				if (!TurnedOn || Devices [o].LinkedDevice == null) {
 					// Parking the spark ten units below the origin hides it while the switch is
 					// off.
 					Waves [o].position = -Vector3.up * 10;
