@@ -233,13 +233,13 @@ public class Copter : MonoBehaviour
             // The first renderer's material is copied and shared by every renderer that used it,
             // so hit and life values affect this copter only.
             var helicorendepr = (Graph.GetComponentsInChildren<Renderer>());
-            var firstmat = helicorendepr[0].material;
+            var firstmat = helicorendepr[0].sharedMaterial;
             helicomat = Instantiate(firstmat);
             for (int k = 0; k < helicorendepr.Length; k++)
             {
-                if (helicorendepr[k].material == firstmat)
+                if (helicorendepr[k].sharedMaterial == firstmat)
                 {
-                    helicorendepr[k].material = helicomat;
+                    helicorendepr[k].sharedMaterial = helicomat;
                 }
             }
 
