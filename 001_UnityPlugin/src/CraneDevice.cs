@@ -65,6 +65,8 @@ public class CraneDevice : MonoBehaviour
             UpdateCable();
 
             // Raycast to find the physic prop below
+            if (!hookJoint.connectedBody)
+                return;
             Ray downard = new Ray(hookJoint.connectedBody.transform.position + Vector3.up * 0.5f, -Vector3.up);
             // Looks 1 unit down from half a unit above the hooked body to find a prop to weld onto
             // the fixed joint; the fixed joint's own body is skipped.
