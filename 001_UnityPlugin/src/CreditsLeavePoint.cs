@@ -10,6 +10,7 @@ public class CreditsLeavePoint : MonoBehaviour
     private Vector3 leavePosition;
     public bool lastPoint;
     public Transform[] cutSceneEnd;
+    private bool lastSceneStarted;
 
     private void Start()
     {
@@ -34,12 +35,13 @@ public class CreditsLeavePoint : MonoBehaviour
                     cutRioter.characterActive = false;
                     cutRioter.navMeshAgent.SetDestination(leavePosition);
                 }
-                else
+                else if (!lastSceneStarted)
                 {
+                    lastSceneStarted = true;
                     PlayerController.instance.canControl = false;
                     cutRioter.navMeshAgent.SetDestination(leavePosition);
-                    // On the last point the follower stays active, so each further trigger entry
-                    // can start another copy of the sequence.
+                    // On the last point the follower stays active, so the flag above keeps the
+                    // sequence from starting more than once.
                     StartCoroutine(LastPointScene());
                 }
             }
