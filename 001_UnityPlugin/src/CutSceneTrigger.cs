@@ -195,9 +195,9 @@ public class CutSceneTrigger : MonoBehaviour {
 			}
 		}
 		canDestroy = true;
-		// With zero delay the object is kept alive, since the mouth coroutines may still be
-		// running on it.
-		if (waitToActivate > 0f) {
+		// With zero delay or a mouth entrance target the object is kept alive, since the mouth
+		// coroutines may still be running on it.
+		if (waitToActivate > 0f && BaseMouthEntranceTarget == null) {
 			Destroy(gameObject);
 		}
 	}
