@@ -520,10 +520,8 @@ public class CuteCop : CuteCharacters
 
                     // The safe timer lets investigation go on if the agent never reports arrival
                     // within 5 seconds.
-                    if ((navMeshAgent.pathStatus == NavMeshPathStatus.PathComplete && navMeshAgent.remainingDistance == 0) || actSafeTimerInvestigate > safeTimerInvestigate)
+                    if ((navMeshAgent.pathStatus == NavMeshPathStatus.PathComplete && navMeshAgent.remainingDistance <= navMeshAgent.stoppingDistance) || actSafeTimerInvestigate > safeTimerInvestigate)
                     {
-                        actSafeTimerInvestigate = 0;
-
                         actTimeRandomPosInvest += Time.deltaTime;
                         if (actTimeRandomPosInvest > timeRandomPosInvest)
                         {
@@ -546,6 +544,7 @@ public class CuteCop : CuteCharacters
                         {
                             actTimeInvestigating = 0;
                             actTimePreInvestigating = 0;
+                            actSafeTimerInvestigate = 0;
                             GoTo(positionBeforeInvestigating);
                             investigating = false;
                             investigationRotationReset = false;
