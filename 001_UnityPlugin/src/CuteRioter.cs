@@ -628,15 +628,16 @@ public class CuteRioter:CuteCharacters{
 			attackTarget = null;
 			base.GoTo (_goToPoint);
 			
-			// The sit reset only clears AlarmSit; its threshold test can never pass with AlarmSit
-			// at 0, so Sitting is left as it was.
+			// Every move order clears AlarmSit and Sitting, so a sitter sits again only after
+			// SitThreshold without orders; the threshold test can never pass with AlarmSit at 0.
 			if (!navMeshFree) {
 				if (navMeshAgent != null && navMeshAgent.isOnNavMesh) {
 					navMeshAgent.SetDestination (goToPoint); 
 				}
 				
-				if (LikestoSit && Sitting){
+				if (LikestoSit){
 					AlarmSit = 0f;
+					Sitting = false;
 					if (AlarmSit > SitThreshold){
 						Sitting = true;
 						actTimeIdleMove = 0f;
@@ -1475,9 +1476,8 @@ public class CuteRioter:CuteCharacters{
 
 		if (PlayerController.instance.LoadingCopDevice && ControllerInterface.Instance.controllerType != ControllerInterface.ControllerType.Keyboard)
 		{
-			// Loading a device on a gamepad halves the last agent speed, overriding all of the
-			// above.
-			calculatedSpeed = navMeshAgent.speed / 2f;
+			// Loading a device on a gamepad halves the speed computed above.
+			calculatedSpeed = calculatedSpeed / 2f;
 		}
 
 
