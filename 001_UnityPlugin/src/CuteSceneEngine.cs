@@ -393,13 +393,13 @@ public class CuteSceneEngine : MonoBehaviour
             {
                 if (DelayBeforeNextMap >= 0)
                 {
-                    // The Max clamp lets the delay reach exactly 0, so the load fires only once;
-                    // after that the >= 0 check still passes, but the == 0 branch is not entered
-                    // again.
+                    // The Max clamp lets the delay reach exactly 0, so the load fires; the delay
+                    // is then set below 0, so the >= 0 check fails on later frames.
                     DelayBeforeNextMap = Mathf.Max(0, DelayBeforeNextMap - Time.deltaTime);
 
                     if (DelayBeforeNextMap == 0)
                     {
+                        DelayBeforeNextMap = -1;
                         if (!FindObjectOfType<Script_ScoreDisplayer>())
                         {
 
