@@ -167,6 +167,8 @@ public class CutsceneSound : MonoBehaviour
     /// </summary>
     public void Reset()
     {
+        if (!Application.isPlaying)
+            return;
         transform.parent.gameObject.SetActive(false);
         transform.parent.gameObject.SetActive(true);
         // Removes the sources built by Start, except detached SoundStays ones, before Start builds
