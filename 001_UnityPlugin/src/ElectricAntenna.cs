@@ -158,7 +158,7 @@ public class ElectricAntenna : MonoBehaviour
 		// Rebuild path: once the coil has been lost and the hatch is fully closed again, a new
 		// coil is made from the prefab and every capture and collapse state is reset. This relies
 		// on the transform values cached in Start, which are only cached when TeslaPrefab is set.
-		if (myTesla == null && myHatch != null && myHatch.OpenProgress == 0) {
+		if (myTesla == null && TeslaPrefab != null && myHatch != null && myHatch.OpenProgress == 0) {
 			transform.GetChild (0).GetComponent<RadioAntenna> ().collapsed = false;
 			CaptureRioters = true;
 			Transform tes = (Transform)Instantiate (TeslaPrefab);
@@ -177,6 +177,8 @@ public class ElectricAntenna : MonoBehaviour
 			collapsed = false;
 			Captured = false;
 			CanBeCaptured = true;
+			Line1.enabled = true;
+			Line2.enabled = true;
 
 			captureareaprogress = 0;
 			collapseProgress = 0;
@@ -272,6 +274,8 @@ public class ElectricAntenna : MonoBehaviour
 				collapsed = false;
 				transform.GetChild (0).GetComponent<RadioAntenna> ().collapsed = false;
 				Captured = false;
+				Line1.enabled = true;
+				Line2.enabled = true;
 				collapsed = false;	
 			}
 			if (collapseProgress < 1) {
