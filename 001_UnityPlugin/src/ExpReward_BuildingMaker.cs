@@ -134,6 +134,10 @@ public class BuildingSurfaceFinder : MonoBehaviour
                         ok = false;
                     }
                 }
+                else
+                {
+                    ok = false;
+                }
                 break;
             }
         }
