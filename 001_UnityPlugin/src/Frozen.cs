@@ -88,8 +88,15 @@ public class Frozen : MonoBehaviour
 		this.frozenCuteCharacter = base.GetComponent<CuteCharacters>();
 		if (!this.instaFreeze)
 		{
-			// Insta-freeze skips Freeze here, so nav speed and constraints are never saved for it.
 			this.Freeze();
+		}
+		else
+		{
+			// Insta-freeze skips Freeze here, so only the values UnFreeze restores are saved.
+			this.rigidConstraints = this.frozenRigid.constraints;
+			this.rigidKinematic = this.frozenRigid.isKinematic;
+			this.navSpeed = this.frozenCuteCharacter.navMeshAgent.speed;
+			this.navAcceleration = this.frozenCuteCharacter.navMeshAgent.acceleration;
 		}
 	}
 
