@@ -29,7 +29,8 @@ public class FrozenFloor : MonoBehaviour
 		{
 			if (cuteCharacters.characterActive && cuteCharacters.alive)
 			{
-				Frozen frozen = cuteCharacters.gameObject.AddComponent<Frozen>();
+				Frozen frozen = cuteCharacters.gameObject.GetComponent<Frozen>();
+				if (!frozen) frozen = cuteCharacters.gameObject.AddComponent<Frozen>();
 				frozen.prefabIceCube = this.prefabIceCube;
 				frozen.timeBeforeIceCube = this.timeBeforeIceCube;
 				frozen.canUnFreeze = false;
