@@ -121,7 +121,7 @@ public static class Glossary
     // Each row is split on every comma with no quote handling, so a translation can never contain
     // a real comma. The sheet stores commas as semicolons, and FixCommas turns them back after the
     // row is read.
-    StreamReader sr = new StreamReader(GenerateStreamFromString(((TextAsset)Resources.Load("Translations.csv")).text));
+    StreamReader sr = new StreamReader(GenerateStreamFromString(((TextAsset)Resources.Load("Translations")).text));
     while (!sr.EndOfStream)
     {
       String line = sr.ReadLine();

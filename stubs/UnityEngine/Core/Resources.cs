@@ -37,7 +37,7 @@ namespace UnityEngine
         static bool Matches(string file, string path)
         {
             string rel = Path.GetRelativePath(EngineHost.ResourcesPath, file).Replace('\\', '/');
-            return rel == path || Path.ChangeExtension(rel, null) == path;
+            return Path.ChangeExtension(rel, null) == path;
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true }; }
