@@ -8,7 +8,7 @@ using System.Collections;
 public class LDElementWater : MonoBehaviour
 {
 	public bool preElectrified;
-	public bool electrified = true;
+	public bool electrified = false;
 	public float damages = 100;
 	public float timeDealDamages = 6f;
 	public float timeElectrifiedDelay = 1f;
