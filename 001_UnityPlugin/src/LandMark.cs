@@ -109,6 +109,7 @@ public class LandMark : MonoBehaviour
 			// While WaitForCutsceneToComplete is set, the timer stays at 0 and Completed is not
 			// called here.
 			if (alarmCompleteObjective==0f && !WaitForCutsceneToComplete){
+				alarmCompleteObjective=-1f;
 				GetComponent<Objectif>().Completed();
 			}
 		}
