@@ -43,6 +43,7 @@ using UnityEngine;
 		internal string[] KeyUnlockWhenComplete;
 		private float lastangle = -20;
 		private bool MustUpdateScale = true, MustUpdateFlagLocalRot;
+		private Vector3 miniScaleBase, miniScaleSet;
 		
 		
 		/// <summary>
@@ -101,9 +102,13 @@ using UnityEngine;
 				this.MustUpdateFlagLocalRot = false;
 			}
 			if (this.MiniObject != null) {
-				// Scale is multiplied, not set, each frame, so any non-zero angle compounds it;
-				// angle 8 grows it 10% per frame.
-				this.MiniObject.localScale = this.MiniObject.localScale * (1 + angle / 80f);
+				// The selector sets the pop scale before this; angle 8 makes it 10% larger. A scale
+				// still as this set it last frame is not multiplied again.
+				if (this.MiniObject.localScale != this.miniScaleSet) {
+					this.miniScaleBase = this.MiniObject.localScale;
+				}
+				this.miniScaleSet = this.miniScaleBase * (1 + angle / 80f);
+				this.MiniObject.localScale = this.miniScaleSet;
 			}
 			return false;
 		}
