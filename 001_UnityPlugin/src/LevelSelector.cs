@@ -1276,6 +1276,7 @@ public class LevelSelector : MonoBehaviour{
 							debugreason += "linknull_";
 						}else{
 							//Look for links with this info
+							done = true;
 							for(int j = 0; j < links.Count; j++){
 								if(links[j].Point == links[levelselected].LinkedPoints[0])
 								{
@@ -1292,6 +1293,7 @@ public class LevelSelector : MonoBehaviour{
 										done = true;
 										break;	
 									}
+									done = false;
 									levelselected = j;
 									
 								MainMenu.levelstoplay.Add(new MenuLevelData(levelselected, TownID, KeyPrefs+levelselected.ToString(), links[levelselected].SceneName, links[levelselected].RealLevelName, links[levelselected].UnlockKey, links[levelselected].SpecialCityUnlock ));			
