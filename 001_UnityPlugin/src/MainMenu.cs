@@ -1316,7 +1316,8 @@ public class MainMenu : MonoBehaviour {
 						else
 						{
 							DisplayCorrectBackgroundCity(menuchoices[1]-1); 
-							maps[menuchoices[0]].Active = false;
+							for(int u = 0; u < maps.Length; u++)
+								maps[u].Active = false;
 							MoveScreen(MenuScreen.TownSelect);
 						}
 					}
