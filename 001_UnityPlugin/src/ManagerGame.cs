@@ -411,8 +411,8 @@ public class ManagerGame : MonoBehaviour {
 			targets = Physics.SphereCastAll(ray, explosionRadius, 2);
 			int hit = 0;
 			// Damage is computed once from the curve. A character with moreDamageByExplosion
-			// multiplies the shared value, so every later target in the same blast also takes the
-			// raised damage.
+			// takes 1.5 times that value; other targets in the same blast keep the base
+			// damage.
 			int expdammages = (int)((float)explosionMaxDamages * explosionFactor.Evaluate(power / 100));
 			foreach (RaycastHit t in targets) {
 				if (t.transform.tag == "Props") {
@@ -450,8 +450,9 @@ public class ManagerGame : MonoBehaviour {
 							damageCause = fromProp;
 							if (fromProp.GetComponent<Props>()) damageCause = fromProp.GetComponent<Props>().carrier;
 						}
-						if (c.moreDamageByExplosion) expdammages = (int)(expdammages * 1.5f);
-						c.DamagesReceived(expdammages, damageCause);
+						int charDammages = expdammages;
+						if (c.moreDamageByExplosion) charDammages = (int)(expdammages * 1.5f);
+						c.DamagesReceived(charDammages, damageCause);
 						if (fromProp != null && c.type == ((int)CuteCharacters.Type.cop) && c.life <= 0 && fromProp.transform.name.Contains("Mine")) {
 							AchievementsSystem.SendStat(AchievementsSystem.Achievement.MINES_COPS);
 						}
