@@ -101,7 +101,7 @@ public class MeleeHitBox : MonoBehaviour {
 		if (ejectProps && props) {
 			// Props are pushed outward horizontally from the box's collider, aimed at a height of
 			// 1.5.
-			Vector3 exitNormal = (new Vector3(colliderBox.transform.position.x, 1.5f, colliderBox.transform.position.z) - new Vector3(transform.position.x, colliderBox.transform.position.y, transform.position.z)).normalized;
+			Vector3 exitNormal = (new Vector3(props.propRigidbody.position.x, 1.5f, props.propRigidbody.position.z) - colliderBox.transform.position).normalized;
 			props.propRigidbody.AddForce(exitNormal * 15, ForceMode.Impulse);
 		}
 
