@@ -86,7 +86,7 @@ public class MenuMouseButton : MonoBehaviour {
 		if (BumpOnHover && !Hover)
 		{
 			// RefScale is captured only when hover starts, and the shrink returns to it.
-			RefScale = transform.localScale.x; 
+			RefScale = transform.localScale.x / (1f + HoverProgress * 0.1f); 
 			Hover = true; 
 		}
 		//for menu cancel effect anim play
