@@ -195,7 +195,7 @@ public class Music : MonoBehaviour {
                 Sound.Manager.RioterWahou.Play();
 
             // Min keeps source1 from rising again if it was already quieter.
-            source1.volume = Mathf.Min(source1.volume, volplayvictory) * MaxMusicVol;
+            source1.volume = Mathf.Min(source1.volume, volplayvictory * MaxMusicVol);
             source2.volume = (1 - volplayvictory) * 0.8f * MaxMusicVol;
         }
 	
