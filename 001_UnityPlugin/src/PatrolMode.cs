@@ -37,7 +37,7 @@ public class PatrolMode : MonoBehaviour {
 		patrolRotations[0] = transform.rotation;
 		int i = 1;
 
-		// Null entries are skipped, leaving trailing slots at zero position and identity rotation.
+		// Null entries are skipped, and the arrays are trimmed to the filled slots afterwards.
 		foreach(GameObject obj in patrolGameObjectsPositions)
 		{
 			if(obj != null)
@@ -47,6 +47,8 @@ public class PatrolMode : MonoBehaviour {
 				i++;
 			}
 		}
+		System.Array.Resize(ref patrolPositions, i);
+		System.Array.Resize(ref patrolRotations, i);
 
 		coneCollider = transform.FindChild("Cone").GetComponent<MeshCollider>();
 
