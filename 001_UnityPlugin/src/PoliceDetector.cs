@@ -175,6 +175,10 @@ public class PoliceDetector : MonoBehaviour {
 					InvestigateEffect();
 					detectAnimation = true;
 				}
+				else
+				{
+					investigatePosition = Vector3.zero;
+				}
 			}
 		}
 
@@ -195,6 +199,7 @@ public class PoliceDetector : MonoBehaviour {
 				{
 					cuteCop.CallAllies(detectTarget);
 					cuteCop.Attack (detectTarget);
+					detectTarget = null;
 				}
 
 				// No I heard on this side !
