@@ -76,6 +76,7 @@ public class Props : MonoBehaviour {
     internal GameObject carrier;
     public bool thrown;
     private int numBounce;
+    private int damagesBeforeBounce;
     private bool TreeFallen;
 	private bool TreeStuck;
     private Vector3 localTop = Vector3.zero;
@@ -227,6 +228,7 @@ public class Props : MonoBehaviour {
                                 {
                                     // Damage drops only once, on the second hit: 50 becomes 12
                                     // with integer division, and every later bounce keeps 12.
+                                    damagesBeforeBounce = damagesOnThrow;
                                     damagesOnThrow /= 4;
                                     partBounce = Particle.manager.Bounce1.GetOne();
                                 }
@@ -575,6 +577,10 @@ public class Props : MonoBehaviour {
 		carrier = null;
 		thrown = false;
         // Resetting numBounce ends the chain, so the next throw starts at full damage.
+        if (numBounce > 1)
+        {
+            damagesOnThrow = damagesBeforeBounce;
+        }
         numBounce = 0;
         
     }
