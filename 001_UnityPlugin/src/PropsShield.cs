@@ -156,7 +156,7 @@ public class PropsShield : MonoBehaviour {
 						springPropObj.anchor = otherRigid.centerOfMass;
 						// The anchor offset is measured at the moment of contact, so the prop is
 						// held where it hit rather than pulled to the center.
-						springPropObj.connectedAnchor = transform.position - other.transform.position;
+						springPropObj.connectedAnchor = transform.InverseTransformPoint (other.transform.position);
 						springPropObj.spring = 100f;
 						otherRigid.useGravity = false;
 						// Dividing by 10 damps the incoming throw so the spring can hold the prop,
@@ -209,6 +209,10 @@ public class PropsShield : MonoBehaviour {
 	void ShowShield () {
 
 		shieldHidden = false;
+		foreach(MeshRenderer mesh in meshesShield)
+		{
+			mesh.enabled = true;
+		}
 		StartCoroutine (AnimShieldShow() );
 	
 	}
