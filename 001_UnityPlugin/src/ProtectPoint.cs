@@ -203,12 +203,12 @@ public class ProtectPoint : MonoBehaviour {
 
 				if(!this.objectif.completed)
 				{
-					// Progress jumps straight to 1 on the first deploying frame, so the rocket,
-					// radio collapse and completion coroutine each start once. The guard keeps
+					// Progress fills over TimeToDeployBomb seconds. The rocket, radio collapse and
+					// completion coroutine each start once when it reaches 1. The guard keeps
 					// them from running again on later frames.
 					if (DeployingBomb && BombDeployProgress < 1f)
 					{
-						BombDeployProgress = 1f;
+						BombDeployProgress += Time.deltaTime / TimeToDeployBomb;
 						DeployUI.fillAmount = Mathf.Clamp01(BombDeployProgress);
 						if (RocketToFire != null && BombDeployProgress >= 1f)
 						{
@@ -219,7 +219,7 @@ public class ProtectPoint : MonoBehaviour {
 							}
 						}
 
-						if (RadioToHack != null)
+						if (RadioToHack != null && BombDeployProgress >= 1f)
 						{
 							RadioToHack.Collapse((RadioToHack.transform.position - this.transform.position).normalized);
 						}
@@ -350,7 +350,7 @@ public class ProtectPoint : MonoBehaviour {
 					}
 				}
 				
-				if(canMove && hasStarted){
+				if(canMove && hasStarted && indexPath < pathPosition.Count){
 					// Spins the saddle per frame on top of the slower spin in FixedUpdate.
 					saddleGraph.transform.Rotate(new Vector3(0, -1600 * Time.deltaTime * speed, 0));
 					
@@ -484,7 +484,7 @@ public class ProtectPoint : MonoBehaviour {
 				graph.transform.localRotation = Quaternion.Euler(new Vector3(0, shakeCurve.Evaluate(actTimeShake / timeShake) * shakeForce, graph.transform.localRotation.eulerAngles.z));
 			}
 
-			if(canMove && hasStarted){
+			if(canMove && hasStarted && indexPath < pathPosition.Count){
 			    Vector3 dir = (pathPosition[indexPath] - transform.position).normalized;
 			    float spd = speed;
 					

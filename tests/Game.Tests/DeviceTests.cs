@@ -416,7 +416,7 @@ public class DeviceTests : GameTest
 		Assert.False(cart.hasStarted);
 
 		rioter.transform.position = cart.transform.position;
-		Assert.True(RunUntil(() => cart.GetComponent<Objectif>().completed, 600));
+		Assert.True(RunUntil(() => cart.GetComponent<Objectif>().completed, 1800));
 		Assert.True(antenna.collapsed);
 		Assert.True(antenna.GetComponent<Objectif>().completed);
 		Assert.DoesNotContain(rioter, PlayerController.riotersActive);
