@@ -121,8 +121,10 @@ public class RadioAntenna : MonoBehaviour {
 				if (electricBase != null && electricTarget != null) {
 					// The obstacle is disabled and its x size set to 0, letting agents pass the
 					// fallen antenna. RepairRoutine grows it back to OriginalObstacleSize.
-					MyObstacle.enabled = false;
-					MyObstacle.size = new Vector3 (0f, MyObstacle.size.y, MyObstacle.size.z);
+					if (MyObstacle != null) {
+						MyObstacle.enabled = false;
+						MyObstacle.size = new Vector3 (0f, MyObstacle.size.y, MyObstacle.size.z);
+					}
 					Captured = true;
 				}
 			}
@@ -180,12 +182,14 @@ public class RadioAntenna : MonoBehaviour {
 
 	IEnumerator RepairRoutine(){
 		float getbackhere = 0;
-		MyObstacle.enabled = true;
+		if (MyObstacle != null)
+			MyObstacle.enabled = true;
 		while (getbackhere < 1) {
 			// Progress grows by 3 per second, so the repair takes about a third of a second. It is
 			// clamped to exactly 1 so the check below runs.
 			getbackhere = Mathf.Min(1,getbackhere + Time.deltaTime * 3f);
-			MyObstacle.size =new Vector3(OriginalObstacleSize.x * getbackhere,MyObstacle.size.y,MyObstacle.size.z);
+			if (MyObstacle != null)
+				MyObstacle.size =new Vector3(OriginalObstacleSize.x * getbackhere,MyObstacle.size.y,MyObstacle.size.z);
 			// The lerp starts from the current pose, so the generator moves in faster than linear.
 			// It lands exactly on its rest pose when the factor reaches 1.
 			generator.localPosition = Vector3.Lerp(generator.localPosition,Vector3.zero ,getbackhere);
