@@ -1516,15 +1516,17 @@ public class SpiderBoss : MonoBehaviour
 		{
 			Sound.Manager.Metal_Poc.Play();
 			ModeProgress -= 0.1f;
+			bool _eyeEmptied = false;
 
 			if(eyeball == EyeBalls[2].gameObject && EyeHealth[2] > 0)
 			{
 				Sound.Manager.BossDamage.Play(UnityEngine.Random.Range(1.3f, 1.8f), 0.5f);
 				EyeHurt[2] = 1f;
 				EyeHealth[2]--;
+				_eyeEmptied = EyeHealth[2] <= 0;
 			}
 			
-			if(EyeHealth[2] <= 0)
+			if(_eyeEmptied)
 			{
 				ModeStep = 0;
 				Mode = BossMode.Spawn;
