@@ -50,6 +50,8 @@ public class SpriteGlossary : MonoBehaviour
 			}
 			// Only the entry matching the current language applies its sprite and offset; the
 			// others do nothing.
+			base.transform.position = OriginalPosition;
+			base.transform.rotation = OriginalRotation;
 			SpriteRenderer component = GetComponent<SpriteRenderer>();
 			Spr_EN.ShowSprite(component, base.transform);
 			Spr_FR.ShowSprite(component, base.transform);
