@@ -266,7 +266,7 @@ public class TeslaCoil : PickupWeapon
 		}
 		Manager.BassKick.Play(transform.position);
 		Manager.ElectricShock.Play(transform.position);
-		partImpact.transform.position=HitVector;
+		partImpact.transform.position=HitBody!=null ? HitBody.position + Vector3.up*0.4f : HitVector;
 		partImpact.Play();
 		AddShinePlayed=false;
 	}
