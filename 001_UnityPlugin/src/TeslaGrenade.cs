@@ -239,7 +239,7 @@ public class TeslaGrenade : MonoBehaviour
 			// or 26 degree offset by j % 3 and a length of 1 to 4 by j % 4, so neighbouring arcs
 			// do not overlap.
 			Vector3 vector6 = Quaternion.Euler(((float)j / (float)ArcNumber * 360f + (float)(j % 3 * 13)) * Vector3.up) * Vector3.right * (1f + (float)(j % 4 * 1));
-			for (int k = 0; k < size; k++)
+			for (int k = 0; k < (int)size; k++)
 			{
 				// The sine term is zero at both ends and peaks mid-arc, so the bolt starts and
 				// ends exactly on its points; the jitter blend runs from randomsarc2 toward scaled
