@@ -26,11 +26,11 @@ public class TrapDoor : MonoBehaviour
 
 	public void Update()
 	{
-		// Tags the object on the first frame it is enabled, despite the flag's name, so it is
-		// auto-aimable even before the door opens.
+		// Untags the object on the first frame it is enabled, so it is not auto-aimable
+		// until the door opens and it has risen.
 		if (activateAutoAimable && !autoAimableDeactivated)
 		{
-			objectHidden.tag = "AutoAimable";
+			objectHidden.tag = "Untagged";
 			autoAimableDeactivated = true;
 		}
 	}
