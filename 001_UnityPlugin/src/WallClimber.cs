@@ -211,8 +211,8 @@
 		
 		    if (myMode == ClimberMode.SeenRioters || myMode == ClimberMode.WaitOnWall) {
 				// myBuildingClip is only set when Start or a jump found a building; this check
-				// assumes it is set.
-				if (myBuildingClip.collapsed) {
+				// is skipped while it is unset.
+				if (myBuildingClip != null && myBuildingClip.collapsed) {
 		    		HitShine = 1;
 		    		myMode = ClimberMode.Falling;
 					NavMeshHit hit;
@@ -541,6 +541,8 @@
 		}
 
 		public void Die() {
+			if (!alive) return;
+			alive = false;
 			myGatling.Detach(3, false);
 			for (int i = 0; i<Debris.Length; i++) {
 				Debris[i].gameObject.SetActive(true);
