@@ -139,7 +139,7 @@ public class TeslaCoil : PickupWeapon
 			Vector3 hitpos;
 			hitpos=transform.TransformPoint((antenna1+antenna2)/2.0f);
 				
-			for (int i=0; i<size; i++) {
+			for (int i=0; i<(int)size; i++) {
 				// The sine lifts the middle of the bolt (3 units at most, plus jitter) while both
 				// ends stay fixed.
 				Vector3 p=Vector3.Lerp (hitpos, hit, i / (size - 1.0f)) + Mathf.Sin (i / (size - 1.0f) * Mathf.PI)* (Vector3.Lerp(randomsarc1[i]*1.3f,randomsarc2[i],1-timeDuration/duration)*0.5f+Vector3.up*3.0f+addDistort*2.0f);
@@ -175,7 +175,7 @@ public class TeslaCoil : PickupWeapon
 
 	public void RandomizeArc ()
 	{
-		for (int i=0; i<size; i++) {
+		for (int i=0; i<(int)size; i++) {
 			randomsarc1[i]=Random.insideUnitSphere;
 			randomsarc2[i]=Random.insideUnitSphere;
 		}
