@@ -85,7 +85,7 @@ public class HUDFPS : MonoBehaviour
     /// <summary>
     /// Stats are static, so they outlive the HUD object and need resetting per scene.
     /// </summary>
-    void OnSceneWasLoaded()
+    void OnLevelWasLoaded(int level)
     {
         maxFPS = 0;
         minFPS = 0;
