@@ -191,6 +191,33 @@ public class CopTests : GameTest
 		return copter;
 	}
 
+	// A wall climber at (3.5, 5, 0), beside the wall of a block at the origin when the scene has one.
+	static WallClimber Climber()
+	{
+		GameObject go = Inactive("Climber");
+		go.transform.position = new Vector3(3.5f, 5, 0);
+		go.AddComponent<NavMeshObstacle>();
+		go.AddComponent<AutoAimSpec>();
+		go.AddComponent<MeshRenderer>();
+		go.AddComponent<ParticleSystem>();
+		WallClimber climber = go.AddComponent<WallClimber>();
+		climber.MyHitBox = go.AddComponent<MeleeHitBox>();
+		climber.GatlingPrefab = GatlingPrefab();
+		climber.GlassRender = go.GetComponent<MeshRenderer>();
+		climber.StunParts = climber.ImpactOnWall = go.GetComponent<ParticleSystem>();
+		climber.FallHeightCurve = climber.FallProgCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+		foreach (string part in new[] { "Gatling", "Wheels", "WheelsGraph", "VisionCone", "BallPivot" })
+			new GameObject(part).transform.SetParent(go.transform, false);
+		climber.myPrevGatling = go.transform.GetChild(0);
+		climber.myPrevGatling.localPosition = new Vector3(0, 3, 0);
+		climber.Wheels = go.transform.GetChild(1);
+		climber.WheelsGraph = go.transform.GetChild(2);
+		climber.VisionCone = go.transform.GetChild(3);
+		climber.BallPivot = go.transform.GetChild(4);
+		go.SetActive(true);
+		return climber;
+	}
+
 	// --- J13 ----------------------------------------------------------------------------------------
 
 	[Fact]
@@ -268,6 +295,24 @@ public class CopTests : GameTest
 		EngineHost.SetButton("Dash", true);
 		Assert.True(RunUntil(() => dashed.life < dashed.lifeMax, 30));
 		Assert.Equal(dashed.lifeMax - PlayerController.instance.dashDamages, dashed.life);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ACopWhoseInvestigationNeverArrivesStillGivesItUpAfterAWhile()
+	{
+		Level();
+		CuteRioter rioter = Rioter(new Vector3(0, 0, -3));
+		CuteCop bumped = Cop<CuteCop>(Vector3.zero);
+		EngineHost.SetAxis("Vertical", 1);
+		Assert.True(RunUntil(() => bumped.investigating, 60));
+		EngineHost.SetAxis("Vertical", 0);
+
+		rioter.transform.position = new Vector3(0, 0, -30);
+		bumped.navMeshAgent.Stop();
+		bumped.navMeshAgent.SetDestination(new Vector3(0, 0, 5));
+		Assert.True(RunUntil(() => !bumped.investigating, 60 * 12));
+		Assert.False(bumped.alerted);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -658,27 +703,7 @@ public class CopTests : GameTest
 		storey.transform.localScale = new Vector3(6, 10, 6);
 		Add<BuildingSurfaceFinder>().Shapes = new[] { new BuildingShape { MeshKey = "Block", RightSize = new Vector3(3, 2, 2) } };
 
-		GameObject go = Inactive("Climber");
-		go.transform.position = new Vector3(3.5f, 5, 0);
-		go.AddComponent<NavMeshObstacle>();
-		go.AddComponent<AutoAimSpec>();
-		go.AddComponent<MeshRenderer>();
-		go.AddComponent<ParticleSystem>();
-		WallClimber climber = go.AddComponent<WallClimber>();
-		climber.MyHitBox = go.AddComponent<MeleeHitBox>();
-		climber.GatlingPrefab = GatlingPrefab();
-		climber.GlassRender = go.GetComponent<MeshRenderer>();
-		climber.StunParts = climber.ImpactOnWall = go.GetComponent<ParticleSystem>();
-		climber.FallHeightCurve = climber.FallProgCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
-		foreach (string part in new[] { "Gatling", "Wheels", "WheelsGraph", "VisionCone", "BallPivot" })
-			new GameObject(part).transform.SetParent(go.transform, false);
-		climber.myPrevGatling = go.transform.GetChild(0);
-		climber.myPrevGatling.localPosition = new Vector3(0, 3, 0);
-		climber.Wheels = go.transform.GetChild(1);
-		climber.WheelsGraph = go.transform.GetChild(2);
-		climber.VisionCone = go.transform.GetChild(3);
-		climber.BallPivot = go.transform.GetChild(4);
-		go.SetActive(true);
+		WallClimber climber = Climber();
 
 		Assert.True(RunUntil(() => climber.myMode == WallClimber.ClimberMode.SeenRioters, 120));
 		Assert.True(Vector3.Distance(Vector3.right, climber.transform.up) < 1e-4f);
@@ -696,6 +721,18 @@ public class CopTests : GameTest
 		climber.PropDamage();
 		EngineHost.Step();
 		Assert.True(climber == null);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void AWallClimberWithNoBuildingBesideItJustWaitsOnItsWall()
+	{
+		Level();
+		Rioter(new Vector3(30, 0, 0));
+		WallClimber climber = Climber();
+
+		EngineHost.Step(30);
+		Assert.Equal(WallClimber.ClimberMode.WaitOnWall, climber.myMode);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }

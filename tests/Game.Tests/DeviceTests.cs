@@ -233,6 +233,19 @@ public class DeviceTests : GameTest
 	}
 
 	[Fact]
+	public void ASwitchWithAnEmptyDeviceSlotLightsItsOtherDevice()
+	{
+		OpenLevel();
+		Device device = Add<Device>();
+		CopSwitch sw = Switch(new Vector3(10, 0, 0), null, device);
+		EngineHost.Step(2);
+		sw.Switch(true);
+		EngineHost.Step(5);
+		Assert.True(device.Lit);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
 	public void ADeviceStaysLitWhileAnyOfItsSwitchesIsOnAndTheBlockerOpensWhenAllAreOff()
 	{
 		OpenLevel();
@@ -355,6 +368,34 @@ public class DeviceTests : GameTest
 	}
 
 	[Fact]
+	public void AnInstaFrozenCopOnIceIsCubedAndKeepsItsSpeedForWhenItMelts()
+	{
+		OpenLevel();
+		Make<FrozenFloor>("Ice", f =>
+		{
+			f.gameObject.layer = 17;
+			BoxCollider ice = f.gameObject.AddComponent<BoxCollider>();
+			ice.isTrigger = true;
+			ice.size = new Vector3(10, 1, 10);
+		});
+		GameObject cube = EngineHost.CreatePrefab("IceCube");
+		foreach (Type t in new[] { typeof(Rigidbody), typeof(BoxCollider), typeof(Props) }) cube.AddComponent(t);
+		Child(cube, "Graph");
+		Child(cube, "Melt").AddComponent<ParticleSystem>();
+		CuteCop cop = Cop(Vector3.zero);
+		float speed = cop.navMeshAgent.speed;
+		// Its Frozen is set as the scene holds it, before it wakes.
+		cop.gameObject.SetActive(false);
+		Frozen frozen = cop.gameObject.AddComponent<Frozen>();
+		frozen.instaFreeze = true;
+		frozen.prefabIceCube = cube;
+		cop.gameObject.SetActive(true);
+		Assert.True(RunUntil(() => cop.transform.parent != null, 60));
+		Assert.Equal(speed, cop.navMeshAgent.speed);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
 	public void SleepingSmokePutsAnActiveRioterToSleepAndOutOfTheCrowd()
 	{
 		OpenLevel();
@@ -405,6 +446,7 @@ public class DeviceTests : GameTest
 			p.saddleGraph = Child(saddle, "Wheel").transform;
 			p.particlesStopped = p.particleElecStop = p.gameObject.AddComponent<ParticleSystem>();
 			p.path = new[] { At(Add<ProtectPathPoint>("Point"), 5, 0), At(Add<ProtectPathPoint>("Point"), 10, 0) };
+			p.path[1].timeWait = 0.5f;
 			p.RadioToHack = antenna;
 		});
 		Add<Objectif>("OtherObjective");
@@ -416,10 +458,38 @@ public class DeviceTests : GameTest
 		Assert.False(cart.hasStarted);
 
 		rioter.transform.position = cart.transform.position;
+		Assert.True(RunUntil(() => Vector3.Distance(cart.transform.position, new Vector3(10, 0, 0)) < 0.2f, 600));
+		// The bomb deploys over TimeToDeployBomb seconds once the cart stands at its last point.
+		EngineHost.Step(60);
+		Assert.False(cart.GetComponent<Objectif>().completed);
 		Assert.True(RunUntil(() => cart.GetComponent<Objectif>().completed, 1800));
 		Assert.True(antenna.collapsed);
 		Assert.True(antenna.GetComponent<Objectif>().completed);
 		Assert.DoesNotContain(rioter, PlayerController.riotersActive);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ARepairedStationAntennaStandsBackUpSwitchedOff()
+	{
+		OpenLevel();
+		RadioAntenna station = Make<RadioAntenna>("Station", a =>
+		{
+			a.generator = Child(a.gameObject, "Generator").transform;
+			a.generator.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+			a.Screen = Child(a.gameObject, "Screen").AddComponent<MeshRenderer>();
+			a.RadioParticles = new ParticleSystem[0];
+		});
+		Switch(new Vector3(0, 0, 3), Add<Device>()).transform.SetParent(station.transform, true);
+		EngineHost.Step();
+		station.Collapse(Vector3.right);
+		EngineHost.Step(30);
+		Assert.NotEqual(Vector3.zero, station.generator.localPosition);
+
+		station.Repair();
+		Assert.True(RunUntil(() => !station.collapsed, 60));
+		Assert.Equal(Vector3.zero, station.generator.localPosition);
+		Assert.True(station.TurnedOff);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -280,6 +281,26 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void LeavingTheEventMapForTheTownsClosesIt()
+	{
+		try
+		{
+			MainMenu menu = Menu();
+			MainMenu.EventMode = true;
+			SaveLoad.SetInt("Progress_IntroLevel", 1);
+			OpenMenu(menu, MainMenu.MenuScreen.Title);
+			Press("Attack", 120);
+			Press("Attack", 120);
+			Assert.True(menu.maps[5].Active);
+			Press("Cancel", 120);
+			Assert.Equal(MainMenu.MenuScreen.TownSelect, menu.currentScreen);
+			Assert.False(menu.maps[5].Active);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+		finally { MainMenu.EventMode = false; SaveLoad.FixSaveName(); }
+	}
+
+	[Fact]
 	public void PosterMenuLoadsTheLevelOfThePosterChosenWithTheStick()
 	{
 		Transform root = Level("Menu");
@@ -365,6 +386,23 @@ public class MenuTests : GameTest
 		Assert.True(RunUntil(() => Application.loadedLevelName != "MenuFinal"));
 		Assert.Equal("LevelTokyo02", Application.loadedLevelName);
 		Assert.Equal("Tokyo_1", MainMenu.LevelPlayingKey);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ADistrictLeadingToAnotherTownStillOpensItsSign()
+	{
+		MainMenu menu = Menu();
+		menu.maps[0].links[1].LinkedPoints = new[] { menu.maps[1].links[0].Point };
+		MainMenu.MenuComeBackScreen = MainMenu.MenuScreen.DistrictSelect;
+		SaveLoad.SetInt("Tokyo_0", 1);
+		SaveLoad.SetInt("Tokyo_1", 0);
+		menu.transform.root.gameObject.SetActive(true);
+		EngineHost.Step(130);
+		Thread choose = new Thread(() => { Stick("Horizontal", 1); Press("Attack", 30); }) { IsBackground = true };
+		choose.Start();
+		Assert.True(choose.Join(10000));
+		Assert.True(PreviewDistricts.instance.ShowSign);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -730,6 +768,31 @@ public class MenuTests : GameTest
 		Assert.Equal(1, SaveLoad.GetInt("Tokyo_1", -1));
 		Assert.Equal(4, SaveLoad.GetInt("Progress_Coins", -1));
 		Assert.Equal(MainMenu.MenuScreen.DistrictSelect, MainMenu.MenuComeBackScreen);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ACutsceneEndingOnTheScoreScreenStartsItOnce()
+	{
+		Script_ScoreDisplayer score = ScoreScreen("Tokyo_1");
+		Obj("Drawing", Obj("Slide", Obj("CutesceneContainer", null), typeof(CutsceneSlideParameters)));
+		CuteSceneEngine engine = Stage.Held<CuteSceneEngine>("CutsceneCamera");
+		engine.TVMusics = new[] { EngineHost.CreateAsset<AudioClip>("TVIntro"), EngineHost.CreateAsset<AudioClip>("TVLoop") };
+		engine.gameObject.AddComponent<AudioSource>().clip = engine.TVMusics[0];
+		engine.SpecialSound = Obj<AudioSource>("SpecialSound", null);
+		engine.SwipeTransition = Obj("Swipe", null, typeof(SpriteRenderer));
+		engine.ShutDownParticles = Obj<ParticleSystem>("ShutDown", null);
+		engine.Fill = Obj<Image>("Fill", null);
+		engine.Void = Obj<Image>("Void", null);
+		engine.TextFill = Obj<Text>("FillText", null);
+		engine.TextVoid = Obj<Text>("VoidText", null);
+		engine.SkipBar = Obj("SkipBar", null);
+		engine.gameObject.SetActive(true);
+		Assert.True(RunUntil(() => engine.ShutDownParticles.isPlaying));
+		Assert.True(RunUntil(() => score.Active));
+		score.CompletionTime = 123;
+		EngineHost.Step(2);
+		Assert.Equal(123, score.CompletionTime);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

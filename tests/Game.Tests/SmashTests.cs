@@ -95,6 +95,10 @@ public class SmashTests : GameTest
 		// A face that another building hides gets no trigger.
 		Building hidden = Building(new Vector3(12, 0, 10));
 		At<BoxCollider>(Root, "Wall", new Vector3(12, 1, 5.5f)).tag = "BackgroundBuilding";
+		// A landmark trigger on a statue that is no landmark is never shown, even closer to the crowd.
+		BuildingTrigger phantom = At<BuildingTrigger>(At<Transform>(Root, "Statue", new Vector3(0, 0, 5.5f)), "Trigger");
+		phantom.gameObject.AddComponent<MeshRenderer>();
+		phantom.TypeOfTrigger = TriggerType.LandMark;
 		Perks.skill_TakeDownBuilding.ForceUnlockTest = true;
 		Level.Play();
 		Assert.Null(hidden.GetComponentInChildren<BuildingTrigger>());
@@ -234,6 +238,21 @@ public class SmashTests : GameTest
 	}
 
 	[Fact]
+	public void SelfCollapsingBuildingLetsAllItsLevelsFallPastABodyThatIsNoLevel()
+	{
+		Open();
+		Level.Rioter(Vector3.zero);
+		Building building = Building(new Vector3(0, 0, 20));
+		building.collapseSelf = true;
+		At<Rigidbody>(building, "Antenna").gameObject.AddComponent<BoxCollider>();
+		Level.Play();
+		building.Collapse(false, true);
+		EngineHost.Step(200);
+		Assert.All(building.GetComponentsInChildren<BuildingLevel>(), l => Assert.True(l.collapseSelf));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
 	public void SurfaceFinderGivesTheWallOfTheFaceANormalPointsTo()
 	{
 		Open();
@@ -321,6 +340,21 @@ public class SmashTests : GameTest
 		Assert.True(RunUntil(() => landmark.collapsed, 600));
 		Assert.All(landmark.GetComponentsInChildren<Rigidbody>(), r => Assert.False(r.isKinematic));
 		Assert.Equal(0, PlayerController.instance.bombsCarried);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void BombDispenserDropsABombOnItsOwnShortlyAfterTheLevelStarts()
+	{
+		Open();
+		CuteRioter rioter = Level.Rioter(Vector3.zero);
+		BombDispenser dispenser = At<BombDispenser>(Root, "BombDispenser", new Vector3(0, 0, -4));
+		dispenser.gameObject.AddComponent<Device>();
+		dispenser.trappeanim = dispenser.gameObject.AddComponent<Animation>();
+		dispenser.Graph = At<Transform>(dispenser, "Graph");
+		dispenser.Bombprefab = BombPrefab();
+		Level.Play();
+		Assert.True(RunUntil(() => rioter.carryObject != null, 400));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -525,6 +559,7 @@ public class SmashTests : GameTest
 		tesla.gameObject.AddComponent<TeslaCoilEditor>();
 		tesla.partImpact = At<ParticleSystem>(tesla, "Impact");
 		tesla.damagePerArc = 10;
+		tesla.size = 10.5f; // bolts of 10 vertices
 		Level.Play();
 		// A powered door is a target for explosives only; the grenade arms 5 s after it wakes.
 		EngineHost.Step();

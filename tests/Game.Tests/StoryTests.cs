@@ -198,6 +198,26 @@ public class StoryTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	[Fact]
+	public void ACutsceneTriggerLeadingTheCrowdIntoTheMouthLivesOnUntilTheWinAnimationPlays()
+	{
+		Level.Open();
+		CutSceneTrigger trigger = Level.At<CutSceneTrigger>(Level.Root.transform, "CutsceneTrigger");
+		trigger.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		trigger.CutscenePoints = new[] { Level.Shot("Shot") };
+		trigger.BaseMouthEntranceTarget = Level.Shot("Mouth");
+		trigger.lightMouth = true;
+		trigger.objectsToActivate = new GameObject[0];
+		trigger.waitToActivate = 0.5f;
+		trigger.HelicosAlert = new Copter[0];
+		Level.Play();
+		trigger.Play();
+		Assert.False(PlayerController.instance.canControl);
+		Assert.True(RunUntil(() => AnarCam.instance.WinAnimationPlayed, 150));
+		Assert.True(trigger != null);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	// J33: the credits level, its leave points (child 0: where their rioters walk off; child 1: the last rioter's stop).
 	[Fact]
 	public void TheCreditsLevelSendsEachRioterOffAtItsLeavePointAndTheLastOneEndsOnTheMenu()
