@@ -1,4 +1,4 @@
-// J1 (boot), J2 (the save file), J3 (text in the player's language), J37 (scene transitions).
+// Boot, the save file, text in the player's language, scene transitions.
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;

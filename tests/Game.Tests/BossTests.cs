@@ -1,4 +1,4 @@
-// J22 (the Paris boss), J23 (the shark), J24 (Reykjavik), J25 (the monkey), J26 (the donut).
+// The Paris boss, the shark, Reykjavik, the monkey, the donut.
 using System;
 using System.Reflection;
 using UnityEngine;

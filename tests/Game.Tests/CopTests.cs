@@ -1,4 +1,4 @@
-// J13 (cops on the ground), J14 (drones, snipers, helicopters, wall climbers).
+// Cops on the ground; drones, snipers, helicopters, wall climbers.
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -218,7 +218,7 @@ public class CopTests : GameTest
 		return climber;
 	}
 
-	// --- J13 ----------------------------------------------------------------------------------------
+	// --- cops on the ground -------------------------------------------------------------------------
 
 	[Fact]
 	public void CopSeesTheCrowdChasesAndHitsItThenFallsToItsBlows()
@@ -564,7 +564,7 @@ public class CopTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// --- J14 ----------------------------------------------------------------------------------------
+	// --- drones, snipers, helicopters, wall climbers ------------------------------------------------
 
 	[Fact]
 	public void SniperLocksItsLaserOnARioterShootsAndFallsWhenItsLadderGoes()

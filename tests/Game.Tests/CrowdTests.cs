@@ -1,4 +1,4 @@
-// J5 (keyboard or gamepad prompts), J9 (a level: pause, win, loss, restart, stats), J10 (camera and HUD), J11 (steering the crowd), J12 (growing the crowd).
+// Keyboard or gamepad prompts, a level (pause, win, loss, restart, stats), camera and HUD, steering the crowd, growing the crowd.
 using System;
 using System.IO;
 using System.Linq;
@@ -330,7 +330,7 @@ public class CrowdTests : GameTest
 		EngineHost.Step();
 	}
 
-	// J11
+	// Steering the crowd
 	[Fact]
 	public void MoveInputWalksTheCrowdAheadOfTheCameraDashSpeedsItAndReleasingStopsIt()
 	{
@@ -461,7 +461,7 @@ public class CrowdTests : GameTest
 		return box;
 	}
 
-	// J12
+	// Growing the crowd
 	[Fact]
 	public void ACloseSleeperWakesAndAnOpenedCageFreesItsRiotersIntoTheCrowd()
 	{
@@ -528,7 +528,7 @@ public class CrowdTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// J10
+	// Camera and HUD
 	[Fact]
 	public void TheCameraFollowsTheCrowdTurnsAndZoomsWithTheRightStickAndTheHudCountsTheCrowd()
 	{
@@ -594,7 +594,7 @@ public class CrowdTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// J9
+	// A level: pause, win, loss, restart, stats
 	[Fact]
 	public void PauseFreezesTheLevelContinueResumesItAndRestartReloadsIt()
 	{
@@ -710,7 +710,7 @@ public class CrowdTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// J5
+	// Keyboard or gamepad prompts
 	[Fact]
 	public void AKeySwitchesToKeyboardPromptsAndTheStickBackToGamepadOnes()
 	{
@@ -755,7 +755,7 @@ public class CrowdTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Issue 4: a cop's cone tells a rioter from another cop by CuteCharacters.type.
+	// A cop's cone tells a rioter from another cop by CuteCharacters.type.
 	[Fact]
 	public void ACopsConeSpotsAnActiveRioterButNotAnotherCop()
 	{
@@ -771,7 +771,7 @@ public class CrowdTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// J12: in the first level, taking the flag opens the big cage beside it; its sleepers run to the flag and wake there.
+	// In the first level, taking the flag opens the big cage beside it; its sleepers run to the flag and wake there.
 	[Fact]
 	public void TakingTheFirstLevelsFlagOpensTheBigCageAndItsRiotersRunOutToJoinTheCrowd()
 	{
@@ -803,7 +803,7 @@ public class CrowdTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// J12: the secret cage (a balloon cage) rises once its device is lit; breaking it starts the assault of the
+	// The secret cage (a balloon cage) rises once its device is lit; breaking it starts the assault of the
 	// barracks, and when no barrack has a wave left the rescue completes its objective. Antennas hold the doors.
 	[Fact]
 	public void TheSecretCageRisesWhenLitAndBreakingItRunsTheBarracksWavesUntilTheRescueIsDone()

@@ -1,4 +1,4 @@
-// J19 (switches and devices), J20 (hazards), J21 (level objectives).
+// Switches and devices, hazards, level objectives.
 using System;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -189,7 +189,7 @@ public class DeviceTests : GameTest
 		return cop;
 	}
 
-	// --- J19 ---------------------------------------------------------------------------------------------
+	// --- switches and devices ----------------------------------------------------------------------------
 
 	static CopSwitch Switch(Vector3 position, params Device[] devices)
 	{
@@ -291,7 +291,7 @@ public class DeviceTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// --- J20 ---------------------------------------------------------------------------------------------
+	// --- hazards -----------------------------------------------------------------------------------------
 
 	[Fact]
 	public void ARioterEnteringADamageTriggerIsHurt()
@@ -416,7 +416,7 @@ public class DeviceTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// --- J21 ---------------------------------------------------------------------------------------------
+	// --- level objectives --------------------------------------------------------------------------------
 
 	[Fact]
 	public void EscortingTheCartToItsLastPointTakesTheAntennaDownAndCompletesTheObjective()
@@ -524,7 +524,7 @@ public class DeviceTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// --- J20, J21 in a level (Level, SmashTests.Open) -----------------------------------------------
+	// --- hazards and objectives in a level (Level, SmashTests.Open) ---------------------------------
 
 	static T Put<T>(string name, Vector3 at) where T : Component
 	{

@@ -1,4 +1,4 @@
-// J40: the Game DVR wrapper's calls reach the completion handlers (native side: the stand-in in stubs/GameDVR).
+// The Game DVR wrapper's calls reach the completion handlers (native side: the stand-in in stubs/GameDVR).
 using System;
 using System.Collections.Generic;
 using System.IO;

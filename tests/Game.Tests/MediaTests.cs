@@ -1,4 +1,4 @@
-// J35 (sound and music), J36 (effects and ambience).
+// Sound and music, effects and ambience.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J6 (main menu), J7 (perk shop), J8 (city map), J4 (settings), J27 (score of a finished level), J28 (heads).
+// Main menu, perk shop, city map, settings, score of a finished level, heads.
 using System;
 using System.IO;
 using System.Reflection;
@@ -207,7 +207,7 @@ public class MenuTests : GameTest
 		EngineHost.Step(frames);
 	}
 
-	// --- J6: the main menu ------------------------------------------------------------------------------
+	// --- the main menu ----------------------------------------------------------------------------------
 
 	// Runs the menu scene from its start, the intro skipped, to the given screen.
 	static MainMenu OpenMenu(MainMenu menu, MainMenu.MenuScreen screen)
@@ -356,7 +356,7 @@ public class MenuTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// --- J8: the city map -------------------------------------------------------------------------------
+	// --- the city map -----------------------------------------------------------------------------------
 
 	// The menu back from a level, on the map of Tokyo, with the first district done (rank A, one of its two heads found).
 	static MainMenu TokyoMap(int secondDistrict)
@@ -419,7 +419,7 @@ public class MenuTests : GameTest
 		Assert.Equal("MenuFinal", Application.loadedLevelName);
 	}
 
-	// --- J4: settings -----------------------------------------------------------------------------------
+	// --- settings ---------------------------------------------------------------------------------------
 
 	// A level with the crowd's controller and its settings screen, which the level's camera holds (the camera itself stays off).
 	static SettingScreen LevelSettings(bool freshSave)
@@ -505,7 +505,7 @@ public class MenuTests : GameTest
 		Assert.Null(dropdown.Find("Dropdown List"));
 	}
 
-	// --- J7: the perk shop ------------------------------------------------------------------------------
+	// --- the perk shop ----------------------------------------------------------------------------------
 
 	// A rioter as its prefab holds it: the graph with its animator and body, and the 55 heads.
 	static CuteRioter Rioter(string name, Transform parent)
@@ -609,7 +609,7 @@ public class MenuTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// --- J28: heads -------------------------------------------------------------------------------------
+	// --- heads ------------------------------------------------------------------------------------------
 
 	static Script_HeadCollector HeadCollector(MainMenu menu)
 	{
@@ -683,7 +683,7 @@ public class MenuTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// --- J27: the score of a finished level -------------------------------------------------------------
+	// --- the score of a finished level ------------------------------------------------------------------
 
 	// The level's score screen on the HUD camera, with the heads carousel; the level's camera holds the blur (it stays off).
 	static Script_ScoreDisplayer ScoreScreen(string playKey, bool freshSave = true, int coins = 0)
@@ -816,7 +816,7 @@ public class MenuTests : GameTest
 		Assert.Equal("LevelTokyo02", FadeTransitionScript.ToUse.leveltarget);
 	}
 
-	// J28: a head freed during the level is unlocked when the score screen shows it.
+	// A head freed during the level is unlocked when the score screen shows it.
 	[Fact]
 	public void HeadFreedInTheLevelIsUnlockedOnTheScoreScreen()
 	{

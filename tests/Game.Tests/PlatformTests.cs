@@ -1,4 +1,4 @@
-// J29 (achievements and stats), J30 (Steam start-up and version label), J31 (Xbox storage sample).
+// Achievements and stats, Steam start-up and version label, Xbox storage sample.
 using System;
 using Steamworks;
 using UnityEngine;

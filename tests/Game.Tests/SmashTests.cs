@@ -1,4 +1,4 @@
-// J15 (smash buildings, doors, barriers), J16 (landmarks and set pieces), J17 (props), J18 (weapons).
+// Smash buildings, doors, barriers; landmarks and set pieces; props; weapons.
 using System;
 using UnityEngine;
 using Xunit;
@@ -61,7 +61,7 @@ public class SmashTests : GameTest
 		return p.GetComponent<T>() ?? p.gameObject.AddComponent<T>();
 	}
 
-	// --- J15 ---------------------------------------------------------------------------------------------
+	// --- smash buildings, doors, barriers ----------------------------------------------------------------
 
 	// A building of three kinematic levels with its mash trigger on the -z face, facing into it.
 	static Building Building(Vector3 position)
@@ -271,7 +271,7 @@ public class SmashTests : GameTest
 		Assert.False(finder.GetWallArea(building, Vector3.zero, building.transform.up, out bottomLeft, out upRight));
 	}
 
-	// --- J16 ---------------------------------------------------------------------------------------------
+	// --- landmarks and set pieces ------------------------------------------------------------------------
 
 	// A landmark of two stacked kinematic pieces.
 	static LandMark Landmark(Vector3 position)
@@ -417,7 +417,7 @@ public class SmashTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// --- J17 ---------------------------------------------------------------------------------------------
+	// --- props -------------------------------------------------------------------------------------------
 
 	[Fact]
 	public void RioterPicksUpAPropAndThrowsItAtACop()
@@ -470,7 +470,7 @@ public class SmashTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// --- J18 ---------------------------------------------------------------------------------------------
+	// --- weapons -----------------------------------------------------------------------------------------
 
 	[Fact]
 	public void PickedUpMortarFiresAtTheAimUntilItsAmmoRunsOut()
@@ -573,7 +573,7 @@ public class SmashTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// --- J15-J18, later parts ----------------------------------------------------------------------------
+	// --- smashing, props and weapons, later parts --------------------------------------------------------
 
 	[Fact]
 	public void GatlingFiresAPacketPerShotAndIsDroppedOnceTheLastPacketIsOut()

@@ -1,4 +1,4 @@
-// J32 (story slide shows), J33 (credits), J34 (tutorial).
+// Story slide shows, credits, tutorial.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -164,7 +164,7 @@ public class StoryTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// J32: the trigger plays its shots (given as the CutscenePoints list) and shows and wakes its hidden rioter.
+	// The trigger plays its shots (given as the CutscenePoints list) and shows and wakes its hidden rioter.
 	[Fact]
 	public void AnAwakeRioterEnteringACutsceneTriggerPlaysItsShotsAndWakesItsHiddenRioterButASleeperDoesNot()
 	{
@@ -218,7 +218,7 @@ public class StoryTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// J33: the credits level, its leave points (child 0: where their rioters walk off; child 1: the last rioter's stop).
+	// The credits level, its leave points (child 0: where their rioters walk off; child 1: the last rioter's stop).
 	[Fact]
 	public void TheCreditsLevelSendsEachRioterOffAtItsLeavePointAndTheLastOneEndsOnTheMenu()
 	{
@@ -262,7 +262,7 @@ public class StoryTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// J34: the tutorial level of the first play, as LevelTokyoIntroLevel holds it: its manager (trap trigger, music
+	// The tutorial level of the first play, as LevelTokyoIntroLevel holds it: its manager (trap trigger, music
 	// as children 0 and 1), the cage (its sound, its landing sound first, the prison, five falling parts, the walls),
 	// four copters (rotors under child 0, smoke) and the fade with the presents line beside it.
 	static IntroLevelManager IntroLevel(Vector3 trap)

@@ -1,4 +1,4 @@
-// J38 (developer tools), J39 (editor tools in edit mode).
+// Developer tools, editor tools in edit mode.
 using System;
 using System.IO;
 using System.Linq;
