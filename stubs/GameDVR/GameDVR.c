@@ -2,7 +2,7 @@
 #include <stdint.h>
 #include <stdio.h>
 
-/* GameDVRResult in 002_DVR/src/DVR/GameDVRPlugin.cs */
+/* GameDVRResult in DVR/src/DVR/GameDVRPlugin.cs */
 enum { SUCCESS = 0, FAILED_NOTREADY = 3 };
 
 #define MAX_RECORDINGS 64

@@ -1,4 +1,4 @@
-// Part of the plain stand-in of the Unity engine: Resources reads text assets from 001_UnityPlugin/Resources;
+// Part of the plain stand-in of the Unity engine: Resources reads text assets from UnityPlugin/Resources;
 // any other asset is a blank placeholder named after its path, unless the host registered one (EngineHost.AddResource).
 using System;
 using System.IO;
