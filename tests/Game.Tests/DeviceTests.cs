@@ -343,17 +343,23 @@ public class DeviceTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	[Fact]
-	public void IceFreezesARioterOnItAndLetsItGoOffIt()
+	// A floor of ice, 10 by 10, at the origin.
+	static FrozenFloor IceFloor()
 	{
-		OpenLevel();
-		Make<FrozenFloor>("Ice", f =>
+		return Make<FrozenFloor>("Ice", f =>
 		{
 			f.gameObject.layer = 17;
 			BoxCollider ice = f.gameObject.AddComponent<BoxCollider>();
 			ice.isTrigger = true;
 			ice.size = new Vector3(10, 1, 10);
 		});
+	}
+
+	[Fact]
+	public void IceFreezesARioterOnItAndLetsItGoOffIt()
+	{
+		OpenLevel();
+		IceFloor();
 		CuteRioter rioter = Rioter(new Vector3(20, 0, 0));
 		EngineHost.Step(3);
 		rioter.transform.position = Vector3.zero;
@@ -371,13 +377,7 @@ public class DeviceTests : GameTest
 	public void AnInstaFrozenCopOnIceIsCubedAndKeepsItsSpeedForWhenItMelts()
 	{
 		OpenLevel();
-		Make<FrozenFloor>("Ice", f =>
-		{
-			f.gameObject.layer = 17;
-			BoxCollider ice = f.gameObject.AddComponent<BoxCollider>();
-			ice.isTrigger = true;
-			ice.size = new Vector3(10, 1, 10);
-		});
+		IceFloor();
 		GameObject cube = EngineHost.CreatePrefab("IceCube");
 		foreach (Type t in new[] { typeof(Rigidbody), typeof(BoxCollider), typeof(Props) }) cube.AddComponent(t);
 		Child(cube, "Graph");

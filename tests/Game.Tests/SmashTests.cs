@@ -313,6 +313,17 @@ public class SmashTests : GameTest
 		return bomb.transform;
 	}
 
+	// A dispenser of those bombs, 4 units behind the crowd.
+	static BombDispenser Dispenser()
+	{
+		BombDispenser dispenser = At<BombDispenser>(Root, "BombDispenser", new Vector3(0, 0, -4));
+		dispenser.gameObject.AddComponent<Device>();
+		dispenser.trappeanim = dispenser.gameObject.AddComponent<Animation>();
+		dispenser.Graph = At<Transform>(dispenser, "Graph");
+		dispenser.Bombprefab = BombPrefab();
+		return dispenser;
+	}
+
 	[Fact]
 	public void BombFromTheDispenserThrownIntoItsSlotBlowsUpTheLandmark()
 	{
@@ -322,11 +333,7 @@ public class SmashTests : GameTest
 		BombSlot slot = Slot(new Vector3(0, 0, 6));
 		slot.landmarkDestroy = landmark;
 		// The dispenser 4 units behind the crowd drops its bomb at the crowd's feet.
-		BombDispenser dispenser = At<BombDispenser>(Root, "BombDispenser", new Vector3(0, 0, -4));
-		dispenser.gameObject.AddComponent<Device>();
-		dispenser.trappeanim = dispenser.gameObject.AddComponent<Animation>();
-		dispenser.Graph = At<Transform>(dispenser, "Graph");
-		dispenser.Bombprefab = BombPrefab();
+		BombDispenser dispenser = Dispenser();
 		Level.Play();
 		Assert.Equal("Untagged", slot.tag);
 		dispenser.GetComponent<Device>().Lit = true;
@@ -348,11 +355,7 @@ public class SmashTests : GameTest
 	{
 		Open();
 		CuteRioter rioter = Level.Rioter(Vector3.zero);
-		BombDispenser dispenser = At<BombDispenser>(Root, "BombDispenser", new Vector3(0, 0, -4));
-		dispenser.gameObject.AddComponent<Device>();
-		dispenser.trappeanim = dispenser.gameObject.AddComponent<Animation>();
-		dispenser.Graph = At<Transform>(dispenser, "Graph");
-		dispenser.Bombprefab = BombPrefab();
+		Dispenser();
 		Level.Play();
 		Assert.True(RunUntil(() => rioter.carryObject != null, 400));
 		Assert.Empty(EngineHost.Exceptions);
