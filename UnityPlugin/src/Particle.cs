@@ -245,6 +245,8 @@ public class Particle : MonoBehaviour
     {
         GameObject eff = GameObject.Instantiate(particles);
         eff.transform.position = pos;
+        eff.SetActive(false);
+        eff.SetActive(true);
         if (Autoplay)
         {
             ParticleSystem effsys;
@@ -252,8 +254,6 @@ public class Particle : MonoBehaviour
             effsys.Play();
 
         }
-        eff.SetActive(false);
-        eff.SetActive(true);
         systems_oneshot.Add(eff.GetComponent<ParticleSystem>());
         return eff;
     }

@@ -209,6 +209,11 @@ public class MediaTests : GameTest
 		Assert.True(stomp.GetComponent<ParticleSystem>().isPlaying);
 		GameObject stars = particles.StunStars.GetOne(true);
 		Assert.True(stars.GetComponent<ParticleSystem>().isPlaying);
+		particles.LoveStart.part = Stage.Puff();
+		particles.LoveStart.part.GetComponent<ParticleSystem>().playOnAwake = false;
+		GameObject love = particles.LoveStart.GetOneShot(Vector3.zero, true);
+		EngineHost.Step();
+		Assert.True(love != null && love.GetComponent<ParticleSystem>().isPlaying);
 
 		EngineHost.Step(200);
 		Assert.Equal(precharged + 1, master.childCount);

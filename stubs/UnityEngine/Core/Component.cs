@@ -8,8 +8,9 @@ namespace UnityEngine
         [NonSerialized] internal GameObject m_GameObject;
         [NonSerialized] internal bool awoken, started;
 
-        // What the engine's own components do when woken and each frame (MonoBehaviours get messages instead).
+        // What the engine's own components do when woken, activated or deactivated and each frame (MonoBehaviours get messages instead).
         internal virtual void EngineAwake() { }
+        internal virtual void EngineEnable(bool on) { }
         internal virtual void EngineUpdate() { }
 
         public GameObject gameObject { get { return m_GameObject; } internal set { m_GameObject = value; } }

@@ -159,6 +159,7 @@ namespace UnityEngine
                 c.EngineAwake();
                 Send(c, "Awake");
             }
+            if (!c.destroyed) c.EngineEnable(true);
             if (c is Behaviour b && b.enabled && !c.destroyed) Send(c, "OnEnable");
         }
 
@@ -176,6 +177,7 @@ namespace UnityEngine
             foreach (GameObject g in go.transform.Walk(false).ToArray())
                 foreach (Component c in g.components.ToArray())
                 {
+                    c.EngineEnable(false);
                     if (c is Behaviour b && b.enabled) Send(c, "OnDisable");
                     if (c is MonoBehaviour mb) StopCoroutines(co => co.owner == mb);
                 }

@@ -17,7 +17,7 @@ namespace UnityEngine
         [NonSerialized] bool m_Playing, m_Paused;
         [NonSerialized] float m_Time;
         [NonSerialized] readonly List<Particle> m_Particles = new List<Particle>();
-        internal bool playOnAwake = true;
+        public bool playOnAwake { get; set; } = true;
 
         public float duration { get; } = 5f;
         public bool loop { get; set; } = true;
@@ -102,7 +102,13 @@ namespace UnityEngine
             if (m_Time >= duration) { if (loop) m_Time %= duration; else m_Playing = false; }
         }
 
-        internal override void EngineAwake() { if (playOnAwake) m_Playing = true; }
+        // As Unity: a system stops and loses its particles when its object goes inactive, and plays again on
+        // activation only if it plays on awake.
+        internal override void EngineEnable(bool on)
+        {
+            if (on) { if (playOnAwake) { m_Playing = true; m_Time = 0f; } }
+            else { m_Playing = m_Paused = false; m_Particles.Clear(); }
+        }
 
         internal override void EngineUpdate() { if (!m_Paused) Advance(Time.deltaTime); }
     }
