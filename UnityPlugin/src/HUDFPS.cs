@@ -39,8 +39,8 @@ public class HUDFPS : MonoBehaviour
     void Update()
     {                            
         timeleft -= Time.deltaTime;
-        // Sums instantaneous fps scaled by timeScale, so while paused the samples read 0.
-        accum += Time.timeScale / Time.deltaTime;
+        // Sums instantaneous fps scaled by timeScale; while paused the frame time is 0 and the samples read 0.
+        accum += Time.deltaTime > 0 ? Time.timeScale / Time.deltaTime : 0;
         ++frames;                                                 
         if (timeleft <= 0)
         {            

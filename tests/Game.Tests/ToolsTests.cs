@@ -127,6 +127,12 @@ public class ToolsTests : GameTest
 		Add<HUDFPS>("HudFPS");
 		EngineHost.Step(2);
 		Assert.Same(hud, Assert.Single(Object.FindObjectsOfType<HUDFPS>()));
+		Time.timeScale = 0; // a pause
+		EngineHost.Step(3);
+		Time.timeScale = 1;
+		EngineHost.Step(40);
+		Assert.DoesNotContain("NaN", GameObject.Find("FPS").GetComponent<Text>().text);
+		Assert.False(float.IsNaN(HUDFPS.moyFPS));
 
 		GameObject cam = new GameObject("Main Camera");
 		cam.SetActive(false);
