@@ -347,7 +347,9 @@ public class TeslaGrenade : MonoBehaviour
 				{
 					hitBodies[j] = bodynear[num];
 					hitPoints[j] = hitBodies[j].position;
-					((Component)hitBodies[j]).GetComponent<CuteCharacters>().DamagesReceived((int)((float)damagePerArc * UnityEngine.Random.Range(0.9f, 1.1f) * (float)((!DashThunder) ? 1 : 0.25f)), (myProp != null) ? GetComponent<Props>().carrier : ((Component)PlayerController.riotersActive[0]).gameObject);
+					// Each arc deals at least 1, as the cast would take a damagePerArc of 1 at -10%, or a
+					// dash thunder's quarter, down to 0.
+					((Component)hitBodies[j]).GetComponent<CuteCharacters>().DamagesReceived(Mathf.Max(1, (int)((float)damagePerArc * UnityEngine.Random.Range(0.9f, 1.1f) * (float)((!DashThunder) ? 1 : 0.25f))), (myProp != null) ? GetComponent<Props>().carrier : ((Component)PlayerController.riotersActive[0]).gameObject);
 					list[num]--;
 					// A body leaves the rotation once dead or out of hits; num is not advanced,
 					// since removal shifts the next body into its slot, and is wrapped to stay in

@@ -576,6 +576,22 @@ public class SmashTests : GameTest
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	[Fact]
+	public void TeslaGrenadeAtItsDefaultDamageHurtsACopWithEveryArc()
+	{
+		Open();
+		Level.Rioter(new Vector3(40, 0, 40));
+		CuteCop[] cops = { Level.Cop(new Vector3(3, 0, 3)), Level.Cop(new Vector3(-3, 0, 3)), Level.Cop(new Vector3(0, 0, -3)) };
+		TeslaGrenade tesla = Prop<TeslaGrenade>(Vector3.zero);
+		tesla.gameObject.AddComponent<TeslaCoilEditor>();
+		tesla.partImpact = At<ParticleSystem>(tesla, "Impact");
+		Level.Play();
+		EngineHost.Step(300); // the grenade arms 5 s after it wakes
+		tesla.ElectricExplosion(tesla.transform.position);
+		Assert.All(cops, c => Assert.Equal(c.lifeMax - 2, c.life)); // two arcs of 1 each
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	// --- smashing, props and weapons, later parts --------------------------------------------------------
 
 	[Fact]
