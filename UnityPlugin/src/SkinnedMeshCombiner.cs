@@ -67,9 +67,11 @@ public class SkinnedMeshCombiner : MonoBehaviour {
              boneTransforms.Add(bone);
 
           // The UV loop takes one rect per mesh in order, so this list has to hold one texture per
-          // renderer.
+          // renderer: one without a texture takes a plain white one.
           if(smrs[i].material.mainTexture != null)
             tex.Add(smrs[i].GetComponent<Renderer>().material.mainTexture as Texture2D);
+          else
+            tex.Add(Texture2D.whiteTexture);
 
           CombineInstance combineInstance = new CombineInstance();
           combineInstance.mesh = smr.sharedMesh;

@@ -262,7 +262,8 @@ public class MediaTests : GameTest
 		{
 			SkinnedMeshRenderer part = new GameObject("Part" + i).AddComponent<SkinnedMeshRenderer>();
 			part.transform.SetParent(combiner.transform);
-			part.sharedMesh = new Mesh();
+			part.sharedMesh = new Mesh { vertices = new Vector3[1], uv = new[] { new Vector2(1, 1) } };
+			if (i == 1) part.material.mainTexture = new Texture2D(8, 8); // the first part has no texture
 			part.bones = new[] { new GameObject("Bone" + i).transform, new GameObject("Tip" + i).transform };
 		}
 		combiner.gameObject.SetActive(true);
@@ -272,6 +273,8 @@ public class MediaTests : GameTest
 		Assert.Equal(new[] { "Bone0", "Tip0", "Bone1", "Tip1" }, whole.bones.Select(b => b.name));
 		Assert.Equal(4, whole.sharedMesh.bindposes.Length);
 		Assert.Equal(2, whole.materials.Length);
+		Assert.Equal(new Vector2(1, 1), whole.sharedMesh.uv[1]); // the textured part's corner of the atlas
+		Assert.True(whole.sharedMesh.uv[0].x < 1);
 		Assert.Equal(0, combiner.transform.childCount);
 		Assert.Empty(EngineHost.Exceptions);
 	}

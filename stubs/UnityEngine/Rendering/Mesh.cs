@@ -1,4 +1,4 @@
-// Part of the plain stand-in of the Unity engine: meshes are blank art (no vertices unless combined from others).
+// Part of the plain stand-in of the Unity engine: meshes are blank art (of their vertices only the count is kept).
 using System;
 using System.Linq;
 
@@ -25,6 +25,7 @@ namespace UnityEngine
         public Mesh() { }
 
         public int vertexCount { get { return m_VertexCount; } }
+        public Vector3[] vertices { get { return new Vector3[m_VertexCount]; } set { m_VertexCount = value.Length; } }
         public int subMeshCount { get; set; } = 1;
         public Vector2[] uv { get; set; } = new Vector2[0];
         public BoneWeight[] boneWeights { get; set; } = new BoneWeight[0];

@@ -7,9 +7,20 @@ namespace UnityEngine
     {
         int m_Width, m_Height;
         Color[] pixels;
+        static Texture2D white;
 
         internal Texture2D() : this(0, 0) { }
         public Texture2D(int width, int height) { m_Width = width; m_Height = height; pixels = new Color[width * height]; }
+
+        // As Unity: a small plain white texture.
+        public static Texture2D whiteTexture
+        {
+            get
+            {
+                if (ReferenceEquals(white, null)) { white = new Texture2D(4, 4); Array.Fill(white.pixels, Color.white); }
+                return white;
+            }
+        }
 
         public override int width { get { return m_Width; } }
         public override int height { get { return m_Height; } }
